@@ -22,7 +22,7 @@ namespace IS.DaldeNia.DAL.Registration
 
             string query = MakeQueryStr(startDate, endDate, inspectorateId, searchBy);
             count = _unitOfWork.ExecuteQuery<int>(MakeCountQueryStr(query)).First();
-            var retVal = _unitOfWork.ExecuteQuery<Core.Data.CertificationView>(GetPaging(query, start + 1, limit, sortBy), startDate, endDate, inspectorateId).ToList();
+            var retVal = _unitOfWork.ExecuteQuery<Core.Data.CertificationView>(GetPaging(query, start, limit, sortBy), startDate, endDate, inspectorateId).ToList();
 
             return retVal;
         }

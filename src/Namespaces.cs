@@ -7,3 +7,7 @@ namespace IS.DaldeNia.DAL.NSI { }
 namespace IS.DaldeNia.DAL.Registration.Checkup.Interface { }
 namespace IS.DaldeNia.Platform.Common { }
 namespace IS.DaldeNia.Platform.DAL.Common.Interface { }
+namespace IS.DaldeNia.Core.Data.Infrastructure.ParamQuery.Operation { }
+namespace IS.DaldeNia.DAL.EPGU { }
+namespace IS.DaldeNia.DAL.Operation.Util { }
+namespace IS.DaldeNia.Platform.Core.Data.Infrastructure.ParamQuery.Operators { }

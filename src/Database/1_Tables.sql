@@ -4,7 +4,15 @@
 -- Inspectorates (regional offices); code 0 stands for all inspectorates.
 CREATE TABLE [dbo].[InspectorateSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Code] int NOT NULL
+    [Code] int NOT NULL,
+    [RegionCode] int NOT NULL
+);
+GO
+
+-- Inspectors (officials) of an inspectorate.
+CREATE TABLE [dbo].[InspectorSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_Inspector_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
 );
 GO
 
@@ -96,5 +104,135 @@ CREATE TABLE [dbo].[SetOfParametersSet] (
     [Note] nvarchar(max) NULL,
     [Parameters] nvarchar(max) NULL,
     [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_SetOfParameters_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
+);
+GO
+
+-- Insurance companies of an inspectorate; a removed one only loses IsActive.
+CREATE TABLE [dbo].[InsuranceCompanySet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(max) NULL,
+    [IsActive] bit NOT NULL,
+    [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_InsuranceCompany_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
+);
+GO
+
+-- Leasing companies of an inspectorate; a removed one only loses IsActive.
+CREATE TABLE [dbo].[LeasingCompanySet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(max) NULL,
+    [IsActive] bit NOT NULL,
+    [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_LeasingCompany_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
+);
+GO
+
+-- Mortgage (pledge-holder) companies of an inspectorate; a removed one only loses IsActive.
+CREATE TABLE [dbo].[MortgageCompanySet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(max) NULL,
+    [IsActive] bit NOT NULL,
+    [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_MortgageCompany_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
+);
+GO
+
+-- Owners of temporarily registered cars, per inspectorate; a removed one only loses IsActive.
+CREATE TABLE [dbo].[TempRegistrationOwnerSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(max) NULL,
+    [Address] nvarchar(max) NULL,
+    [IsActive] bit NOT NULL,
+    [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_TempRegistrationOwner_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
+);
+GO
+
+-- Amusement rides (attractions).
+CREATE TABLE [dbo].[AttractionSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY
+);
+GO
+
+-- Insurance policies of attractions.
+CREATE TABLE [dbo].[OsagoAttractionSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [InsuranceCompany_Id] bigint NULL CONSTRAINT [FK_OsagoAttraction_InsuranceCompany] REFERENCES [dbo].[InsuranceCompanySet] ([Id]),
+    [Attraction_Id] bigint NULL CONSTRAINT [FK_OsagoAttraction_Attraction] REFERENCES [dbo].[AttractionSet] ([Id])
+);
+GO
+
+-- Scans attached to a row of another table, named by ObjectType and Object_Id.
+CREATE TABLE [dbo].[PhotocopySet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Object_Id] bigint NOT NULL,
+    [ObjectType] nvarchar(50) NULL
+);
+GO
+
+-- Cars (self-propelled machines and trailers).
+CREATE TABLE [dbo].[CarSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY
+);
+GO
+
+-- Departures of cars to other inspectorates.
+CREATE TABLE [dbo].[CarDepartureSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Car_Id] bigint NULL CONSTRAINT [FK_CarDeparture_Car] REFERENCES [dbo].[CarSet] ([Id]),
+    [Inspector_Id] bigint NULL CONSTRAINT [FK_CarDeparture_Inspector] REFERENCES [dbo].[InspectorSet] ([Id])
+);
+GO
+
+-- Arrivals of cars, each after its departure.
+CREATE TABLE [dbo].[CarArrivalSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CarDeparture_Id] bigint NULL CONSTRAINT [FK_CarArrival_CarDeparture] REFERENCES [dbo].[CarDepartureSet] ([Id])
+);
+GO
+
+-- Persons (owners).
+CREATE TABLE [dbo].[PersonSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY
+);
+GO
+
+-- Certifications (attestations) of persons.
+CREATE TABLE [dbo].[CertificationSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CreationDate] datetime NOT NULL,
+    [Person_Id] bigint NULL CONSTRAINT [FK_Certification_Person] REFERENCES [dbo].[PersonSet] ([Id]),
+    [Inspectorate_Id] bigint NULL CONSTRAINT [FK_Certification_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
+);
+GO
+
+-- Constraints (restrictions, arrests) imposed on cars: of one type, or of several held in CarConstraintCarConstraintTypeSet.
+CREATE TABLE [dbo].[CarConstraintSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Car_Id] bigint NOT NULL CONSTRAINT [FK_CarConstraint_Car] REFERENCES [dbo].[CarSet] ([Id]),
+    [CarConstraintType_Id] bigint NULL CONSTRAINT [FK_CarConstraint_CarConstraintType] REFERENCES [dbo].[CarConstraintTypeSet] ([Id]),
+    [Inspector_Id] bigint NULL CONSTRAINT [FK_CarConstraint_Inspector] REFERENCES [dbo].[InspectorSet] ([Id]),
+    [Inspectorate_Id] bigint NULL CONSTRAINT [FK_CarConstraint_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id]),
+    [ConstraintDate] datetime NOT NULL,
+    [ConstraintReason] nvarchar(max) NULL
+);
+GO
+
+-- Types held by a constraint of several types, each removed on its own.
+CREATE TABLE [dbo].[CarConstraintCarConstraintTypeSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CarConstraint_Id] bigint NOT NULL CONSTRAINT [FK_CarConstraintCarConstraintType_CarConstraint] REFERENCES [dbo].[CarConstraintSet] ([Id]),
+    [CarConstraintType_Id] bigint NOT NULL CONSTRAINT [FK_CarConstraintCarConstraintType_CarConstraintType] REFERENCES [dbo].[CarConstraintTypeSet] ([Id]),
+    [Inspector_Id] bigint NULL CONSTRAINT [FK_CarConstraintCarConstraintType_Inspector] REFERENCES [dbo].[InspectorSet] ([Id]),
+    [IsRemoved] bit NOT NULL,
+    [RemovalDate] datetime NULL,
+    [RemovalReason] nvarchar(max) NULL
+);
+GO
+
+-- Removals (liftings) of car constraints.
+CREATE TABLE [dbo].[CarConstraintRemovalSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CarConstraint_Id] bigint NULL CONSTRAINT [FK_CarConstraintRemoval_CarConstraint] REFERENCES [dbo].[CarConstraintSet] ([Id]),
+    [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_CarConstraintRemoval_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id]),
+    [Inspector_Id] bigint NULL CONSTRAINT [FK_CarConstraintRemoval_Inspector] REFERENCES [dbo].[InspectorSet] ([Id]),
+    [RemovalDate] datetime NULL,
+    [RemovalReason] nvarchar(max) NULL
 );
 GO

@@ -12,6 +12,8 @@ namespace SqlServerStandIn
         public const string Collation = "Cyrillic_General_CI_AS";
 
         private static readonly Regex Dbo = new Regex(@"(\[dbo\]|\bdbo)\.", RegexOptions.IgnoreCase);
+        private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex DateLiteral = new Regex(@"'(\d{4}-\d{2}-\d{2})T(\d{2}:\d{2}:\d{2})(?:(\.\d*[1-9])0*|\.0+)?'");
         private static readonly Regex Identity = new Regex(@"\b(big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s*NOT\s+NULL\s+PRIMARY\s+KEY", RegexOptions.IgnoreCase);
         private static readonly Regex Text = new Regex(@"\b(n?varchar|n?char|n?text)\b(\s*\(\s*(\d+|max)\s*\))?", RegexOptions.IgnoreCase);
 
@@ -20,7 +22,11 @@ namespace SqlServerStandIn
         /// </summary>
         public static string Translate(string sql)
         {
-            return Dbo.Replace(sql, "");
+            sql = Dbo.Replace(sql, "");
+            sql = IsNull.Replace(sql, "IFNULL(");
+            // Date literals take the form the provider stores dates in ("yyyy-MM-dd HH:mm:ss" and the
+            // fraction without trailing zeros), so that they compare as text.
+            return DateLiteral.Replace(sql, "'$1 $2$3'");
         }
 
         /// <summary>

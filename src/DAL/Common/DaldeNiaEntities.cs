@@ -1,5 +1,7 @@
 using System.Data.Entity;
+using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.ModelConfiguration.Conventions;
+using System.Linq;
 using IS.DaldeNia.Core.Data;
 using IS.DaldeNia.Platform.Core.Data;
 
@@ -7,7 +9,7 @@ namespace IS.DaldeNia.DAL.Common
 {
     /// <summary>
     /// The generated database context: one set per table, each table named after its entity
-    /// with "Set" appended.
+    /// with "Set" appended; a link is stored in the column &lt;Navigation&gt;_Id.
     /// </summary>
     public partial class DaldeNiaEntities : DbContext
     {
@@ -16,22 +18,57 @@ namespace IS.DaldeNia.DAL.Common
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
             modelBuilder.Conventions.Remove<PluralizingTableNameConvention>();
+            modelBuilder.Conventions.AddBefore<ForeignKeyAssociationMultiplicityConvention>(new UnderscoreIdForeignKeyConvention());
             modelBuilder.Types().Configure(t => t.ToTable(t.ClrType.Name + "Set"));
+            modelBuilder.Entity<CarArrival>().HasOptional(x => x.CarDeparture).WithOptionalDependent(x => x.CarArrival);
+        }
+
+        /// <summary>
+        /// Takes a property &lt;Navigation&gt;_Id (or &lt;Principal type&gt;_Id where the dependent has
+        /// no navigation) as the foreign key of the link.
+        /// </summary>
+        private class UnderscoreIdForeignKeyConvention : ForeignKeyDiscoveryConvention
+        {
+            protected override bool MatchDependentKeyProperty(AssociationType associationType, AssociationEndMember dependentAssociationEnd,
+                EdmProperty dependentProperty, EntityType principalEntityType, EdmProperty principalKeyProperty)
+            {
+                var navigations = dependentAssociationEnd.GetEntityType().NavigationProperties
+                    .Where(x => x.RelationshipType == associationType).Select(x => x.Name).ToList();
+                if (navigations.Count == 0)
+                    navigations.Add(principalEntityType.Name);
+                return navigations.Any(x => dependentProperty.Name == x + "_" + principalKeyProperty.Name);
+            }
         }
 
         public virtual DbSet<AggregateDocumentType> AggregateDocumentTypeSet { get; set; }
         public virtual DbSet<AggregateType> AggregateTypeSet { get; set; }
+        public virtual DbSet<Attraction> AttractionSet { get; set; }
+        public virtual DbSet<Car> CarSet { get; set; }
+        public virtual DbSet<CarArrival> CarArrivalSet { get; set; }
         public virtual DbSet<CarChangeReason> CarChangeReasonSet { get; set; }
+        public virtual DbSet<CarConstraint> CarConstraintSet { get; set; }
+        public virtual DbSet<CarConstraintCarConstraintType> CarConstraintCarConstraintTypeSet { get; set; }
+        public virtual DbSet<CarConstraintRemoval> CarConstraintRemovalSet { get; set; }
         public virtual DbSet<CarConstraintType> CarConstraintTypeSet { get; set; }
+        public virtual DbSet<CarDeparture> CarDepartureSet { get; set; }
         public virtual DbSet<CarTaxRate> CarTaxRateSet { get; set; }
         public virtual DbSet<CarType> CarTypeSet { get; set; }
+        public virtual DbSet<Certification> CertificationSet { get; set; }
         public virtual DbSet<CheckupResult> CheckupResultSet { get; set; }
         public virtual DbSet<CheckupResultForNote> CheckupResultForNoteSet { get; set; }
         public virtual DbSet<DeregistrationReason> DeregistrationReasonSet { get; set; }
         public virtual DbSet<EngineType> EngineTypeSet { get; set; }
         public virtual DbSet<EquipmentType> EquipmentTypeSet { get; set; }
+        public virtual DbSet<Inspector> InspectorSet { get; set; }
         public virtual DbSet<Inspectorate> InspectorateSet { get; set; }
+        public virtual DbSet<InsuranceCompany> InsuranceCompanySet { get; set; }
+        public virtual DbSet<LeasingCompany> LeasingCompanySet { get; set; }
+        public virtual DbSet<MortgageCompany> MortgageCompanySet { get; set; }
+        public virtual DbSet<OsagoAttraction> OsagoAttractionSet { get; set; }
         public virtual DbSet<OwnershipDocumentType> OwnershipDocumentTypeSet { get; set; }
+        public virtual DbSet<Person> PersonSet { get; set; }
+        public virtual DbSet<Photocopy> PhotocopySet { get; set; }
         public virtual DbSet<SetOfParameters> SetOfParametersSet { get; set; }
+        public virtual DbSet<TempRegistrationOwner> TempRegistrationOwnerSet { get; set; }
     }
 }

@@ -7,5 +7,6 @@ namespace IS.DaldeNia.Platform.Core.Data
     {
         public long Id { get; set; }
         public int Code { get; set; }
+        public int RegionCode { get; set; }
     }
 }

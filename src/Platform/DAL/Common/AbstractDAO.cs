@@ -1,3 +1,5 @@
+using System;
+
 namespace IS.DaldeNia.Platform.DAL.Common
 {
     /// <summary>
@@ -10,6 +12,24 @@ namespace IS.DaldeNia.Platform.DAL.Common
         protected AbstractDAO(UnitOfWorkBase unitOfWork)
         {
             _unitOfWork = unitOfWork;
+        }
+
+        /// <summary>
+        /// Wraps a query so that it returns limit rows from the 0-based row start, in the order
+        /// sort (an ORDER BY list) with Id breaking ties. The {n} of the query stay for binding.
+        /// </summary>
+        protected string GetPaging(string query, int start, int limit, string sort)
+        {
+            return String.Format("select * from (select row_number() over(order by " + sort + ", Id) as _pagenumber, t.* from ({0}) t) q where _pagenumber between {1} and {2} order by " + sort,
+                query, start + 1, start + limit);
+        }
+
+        /// <summary>
+        /// Number of rows before a 1-based page.
+        /// </summary>
+        protected int GetOffset(int page, int limit)
+        {
+            return (page - 1) * limit;
         }
     }
 }

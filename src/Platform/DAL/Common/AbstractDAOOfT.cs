@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Linq.Expressions;
+using IS.DaldeNia.Platform.Core.Data.Infrastructure.ParamQuery;
 
 namespace IS.DaldeNia.Platform.DAL.Common
 {
@@ -41,6 +42,22 @@ namespace IS.DaldeNia.Platform.DAL.Common
         public virtual List<T> GetAll()
         {
             return DbSetView.ToList();
+        }
+
+        /// <summary>
+        /// The rows of a parameter-driven list.
+        /// </summary>
+        public virtual List<T> GetAll(BaseQueryParam param)
+        {
+            return GetAllQueryMain(param).ToList();
+        }
+
+        /// <summary>
+        /// The query of a parameter-driven list; by default every row of DbSetView.
+        /// </summary>
+        protected virtual IQueryable<T> GetAllQueryMain(BaseQueryParam param)
+        {
+            return DbSetView;
         }
 
         /// <summary>

@@ -1,0 +1,10 @@
+namespace IS.DaldeNia.Core.Data
+{
+    /// <summary>
+    /// Car (self-propelled machine or trailer).
+    /// </summary>
+    public partial class Car
+    {
+        public long Id { get; set; }
+    }
+}

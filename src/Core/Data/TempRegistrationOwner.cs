@@ -1,0 +1,17 @@
+using IS.DaldeNia.Platform.Core.Data;
+
+namespace IS.DaldeNia.Core.Data
+{
+    /// <summary>
+    /// Owner of temporarily registered cars, per inspectorate; removal only clears IsActive.
+    /// </summary>
+    public partial class TempRegistrationOwner
+    {
+        public long Id { get; set; }
+        public string Name { get; set; }
+        public string Address { get; set; }
+        public bool IsActive { get; set; }
+        public long Inspectorate_Id { get; set; }
+        public virtual Inspectorate Inspectorate { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace IS.DaldeNia.Platform.Core.Data
+{
+    /// <summary>
+    /// Inspector (official) of an inspectorate.
+    /// </summary>
+    public partial class Inspector
+    {
+        public long Id { get; set; }
+        public long Inspectorate_Id { get; set; }
+        public virtual Inspectorate Inspectorate { get; set; }
+    }
+}

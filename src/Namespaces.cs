@@ -11,3 +11,6 @@ namespace IS.DaldeNia.Core.Data.Infrastructure.ParamQuery.Operation { }
 namespace IS.DaldeNia.DAL.EPGU { }
 namespace IS.DaldeNia.DAL.Operation.Util { }
 namespace IS.DaldeNia.Platform.Core.Data.Infrastructure.ParamQuery.Operators { }
+namespace IS.DaldeNia.Core.Data.Infrastructure.ParamQuery.NSI.Register { }
+namespace IS.DaldeNia.Core.Data.Infrastructure.ParamQuery.Register { }
+namespace IS.DaldeNia.Platform.Core.Data.Interface { }

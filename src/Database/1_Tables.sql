@@ -166,9 +166,11 @@ CREATE TABLE [dbo].[PhotocopySet] (
 );
 GO
 
--- Cars (self-propelled machines and trailers).
+-- Cars (self-propelled machines and trailers); UpdateTimestamp grows with every change of the row.
 CREATE TABLE [dbo].[CarSet] (
-    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [IssueYear] int NULL,
+    [UpdateTimestamp] rowversion NOT NULL
 );
 GO
 
@@ -234,5 +236,111 @@ CREATE TABLE [dbo].[CarConstraintRemovalSet] (
     [Inspector_Id] bigint NULL CONSTRAINT [FK_CarConstraintRemoval_Inspector] REFERENCES [dbo].[InspectorSet] ([Id]),
     [RemovalDate] datetime NULL,
     [RemovalReason] nvarchar(max) NULL
+);
+GO
+
+-- Operations done by inspectors; the data of each kind of operation is in OperationSet_<Kind>, keyed by the same Id.
+CREATE TABLE [dbo].[OperationSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [OperationDate] datetime NULL,
+    [Inspector_Id] bigint NOT NULL CONSTRAINT [FK_Operation_Inspector] REFERENCES [dbo].[InspectorSet] ([Id])
+);
+GO
+
+-- Registrations of cars and changes of their data, with the machine passport (PSM) and registration certificate (SVR) issued.
+CREATE TABLE [dbo].[OperationSet_CarOperation] (
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_CarOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [Car_Id] bigint NULL CONSTRAINT [FK_CarOperation_Car] REFERENCES [dbo].[CarSet] ([Id]),
+    [WorkNumber] nvarchar(50) NULL,
+    [PsmSerie] nvarchar(10) NULL,
+    [PsmNumber] int NULL,
+    [SvrSerie] nvarchar(10) NULL,
+    [SvrNumber] int NULL
+);
+GO
+
+-- Deregistrations of cars.
+CREATE TABLE [dbo].[OperationSet_CarDeregistrationOperation] (
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_CarDeregistrationOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [Car_Id] bigint NULL CONSTRAINT [FK_CarDeregistrationOperation_Car] REFERENCES [dbo].[CarSet] ([Id])
+);
+GO
+
+-- Pledges of cars.
+CREATE TABLE [dbo].[OperationSet_MortgageOperation] (
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_MortgageOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id])
+);
+GO
+
+-- Temporary registrations of cars.
+CREATE TABLE [dbo].[OperationSet_TempRegistrationOperation] (
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_TempRegistrationOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id])
+);
+GO
+
+-- Removals of pledges, by inspectorate.
+CREATE TABLE [dbo].[MortgageRemovalSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [MortgageOperation_Id] bigint NULL CONSTRAINT [FK_MortgageRemoval_MortgageOperation] REFERENCES [dbo].[OperationSet_MortgageOperation] ([Id]),
+    [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_MortgageRemoval_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
+);
+GO
+
+-- Cars pledged by a pledge, each as registered by a car operation.
+CREATE TABLE [dbo].[MortgagedCarSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CarOperation_Id] bigint NULL CONSTRAINT [FK_MortgagedCar_CarOperation] REFERENCES [dbo].[OperationSet_CarOperation] ([Id]),
+    [MortgageOperation_Id] bigint NULL CONSTRAINT [FK_MortgagedCar_MortgageOperation] REFERENCES [dbo].[OperationSet_MortgageOperation] ([Id])
+);
+GO
+
+-- Leasings of temporarily registered cars.
+CREATE TABLE [dbo].[TempRegistrationLeasingSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TempRegistrationOperation_Id] bigint NULL CONSTRAINT [FK_TempRegistrationLeasing_TempRegistrationOperation] REFERENCES [dbo].[OperationSet_TempRegistrationOperation] ([Id])
+);
+GO
+
+-- Leasings of cars from leasing companies.
+CREATE TABLE [dbo].[LeasingSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Car_Id] bigint NULL CONSTRAINT [FK_Leasing_Car] REFERENCES [dbo].[CarSet] ([Id]),
+    [LeasingCompany_Id] bigint NULL CONSTRAINT [FK_Leasing_LeasingCompany] REFERENCES [dbo].[LeasingCompanySet] ([Id]),
+    [StartDate] datetime NOT NULL
+);
+GO
+
+-- Documents of car aggregates (units) in car operations: issued, or shown by the owner (IsShown).
+CREATE TABLE [dbo].[AggregateDocumentSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CarOperation_Id] bigint NULL CONSTRAINT [FK_AggregateDocument_CarOperation] REFERENCES [dbo].[OperationSet_CarOperation] ([Id]),
+    [AggregateType_Id] bigint NULL CONSTRAINT [FK_AggregateDocument_AggregateType] REFERENCES [dbo].[AggregateTypeSet] ([Id]),
+    [IsShown] bit NOT NULL
+);
+GO
+
+-- Car operations exported to the tax service (IMNS), with the errors its protocols returned.
+CREATE TABLE [dbo].[ImnsExportSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CarOperation_Id] bigint NULL CONSTRAINT [FK_ImnsExport_CarOperation] REFERENCES [dbo].[OperationSet_CarOperation] ([Id]),
+    [Inspector_Id] bigint NULL CONSTRAINT [FK_ImnsExport_Inspector] REFERENCES [dbo].[InspectorSet] ([Id]),
+    [ImnsExportDate] datetime NULL,
+    [FileName] nvarchar(255) NULL,
+    [Document_Id] uniqueidentifier NULL,
+    [DateOperation] datetime NULL,
+    [DateAccept] datetime NULL,
+    [DateImportProtocol] datetime NULL,
+    [Error] nvarchar(max) NULL,
+    [IsErrorCorrected] bit NOT NULL
+);
+GO
+
+-- Log of register reads: the register, the filter, when and by which inspector.
+CREATE TABLE [dbo].[LogSelectSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [RegisterName] nvarchar(100) NULL,
+    [Message] nvarchar(max) NULL,
+    [Date] datetime NOT NULL,
+    [Inspector_Id] bigint NOT NULL
 );
 GO

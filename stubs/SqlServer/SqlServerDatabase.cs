@@ -1,6 +1,10 @@
 // SQL Server stand-in: creates a SQLite database file from the project's T-SQL schema (src/Database/*.sql,
-// copied beside the program as Database/*.sql), batch by batch.
+// copied beside the program as Database/*.sql), batch by batch. The inline functions of the schema are kept in
+// the table __InlineFunctions and expanded where a command calls them.
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data.Common;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -10,6 +14,9 @@ namespace SqlServerStandIn
 {
     public static class SqlServerDatabase
     {
+        private static readonly ConcurrentDictionary<string, IDictionary<string, InlineFunction>> functions =
+            new ConcurrentDictionary<string, IDictionary<string, InlineFunction>>();
+
         /// <summary>
         /// Creates the database file anew and returns its connection string.
         /// </summary>
@@ -24,25 +31,61 @@ namespace SqlServerStandIn
                 ForeignKeys = true,
                 JournalMode = SQLiteJournalModeEnum.Wal,
                 BusyTimeout = 10000,
+                BinaryGUID = false,
             }.ConnectionString;
+
+            var folder = Path.Combine(AppContext.BaseDirectory, "Database");
+            var batches = Directory.GetFiles(folder, "*.sql").OrderBy(f => f, StringComparer.Ordinal)
+                .SelectMany(f => Regex.Split(File.ReadAllText(f), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                .Where(b => b.Trim().Length > 0)
+                .ToList();
+            var inline = batches.Select(InlineFunction.Parse).Where(f => f != null)
+                .ToDictionary(f => f.Name, StringComparer.OrdinalIgnoreCase);
+            functions[connectionString] = inline;
 
             using (var connection = new SQLiteConnection(connectionString))
             {
                 connection.Open();
-                var folder = Path.Combine(AppContext.BaseDirectory, "Database");
-                foreach (var file in Directory.GetFiles(folder, "*.sql").OrderBy(f => f, StringComparer.Ordinal))
-                    foreach (var batch in Regex.Split(File.ReadAllText(file), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
-                    {
-                        if (batch.Trim().Length == 0)
-                            continue;
-                        using (var command = connection.CreateCommand())
-                        {
-                            command.CommandText = TSqlTranslator.TranslateBatch(batch);
-                            command.ExecuteNonQuery();
-                        }
-                    }
+                Execute(connection, "CREATE TABLE [__InlineFunctions] ([Name] TEXT, [Definition] TEXT)");
+                foreach (var batch in batches)
+                {
+                    if (InlineFunction.Parse(batch) != null)
+                        Execute(connection, "INSERT INTO [__InlineFunctions] VALUES (@p0, @p1)", InlineFunction.Parse(batch).Name, batch);
+                    else
+                        Execute(connection, TSqlTranslator.TranslateBatch(batch, inline));
+                }
             }
             return connectionString;
+        }
+
+        /// <summary>
+        /// The inline functions of the database the connection is open on.
+        /// </summary>
+        public static IDictionary<string, InlineFunction> Functions(DbConnection connection)
+        {
+            return functions.GetOrAdd(connection.ConnectionString, key =>
+            {
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "SELECT [Definition] FROM [__InlineFunctions]";
+                    var definitions = new List<string>();
+                    using (var reader = command.ExecuteReader())
+                        while (reader.Read())
+                            definitions.Add(reader.GetString(0));
+                    return definitions.Select(InlineFunction.Parse).ToDictionary(f => f.Name, StringComparer.OrdinalIgnoreCase);
+                }
+            });
+        }
+
+        private static void Execute(SQLiteConnection connection, string sql, params object[] values)
+        {
+            using (var command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                for (var i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                command.ExecuteNonQuery();
+            }
         }
     }
 }

@@ -6,19 +6,24 @@ namespace SqlServerStandIn
 {
     public class TSqlCommandInterceptor : IDbCommandInterceptor
     {
+        private static void Translate(DbCommand command)
+        {
+            command.CommandText = TSqlTranslator.Translate(command.CommandText, SqlServerDatabase.Functions(command.Connection));
+        }
+
         public void ReaderExecuting(DbCommand command, DbCommandInterceptionContext<DbDataReader> interceptionContext)
         {
-            command.CommandText = TSqlTranslator.Translate(command.CommandText);
+            Translate(command);
         }
 
         public void NonQueryExecuting(DbCommand command, DbCommandInterceptionContext<int> interceptionContext)
         {
-            command.CommandText = TSqlTranslator.Translate(command.CommandText);
+            Translate(command);
         }
 
         public void ScalarExecuting(DbCommand command, DbCommandInterceptionContext<object> interceptionContext)
         {
-            command.CommandText = TSqlTranslator.Translate(command.CommandText);
+            Translate(command);
         }
 
         public void ReaderExecuted(DbCommand command, DbCommandInterceptionContext<DbDataReader> interceptionContext) { }

@@ -1,5 +1,6 @@
 // SQL Server stand-in: turns the T-SQL that the project's code and schema use into SQLite. It covers only the
 // constructs that SQL uses; the text EF generates for SQLite passes through unchanged.
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 namespace SqlServerStandIn
@@ -16,13 +17,16 @@ namespace SqlServerStandIn
         private static readonly Regex DateLiteral = new Regex(@"'(\d{4}-\d{2}-\d{2})T(\d{2}:\d{2}:\d{2})(?:(\.\d*[1-9])0*|\.0+)?'");
         private static readonly Regex Identity = new Regex(@"\b(big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s*NOT\s+NULL\s+PRIMARY\s+KEY", RegexOptions.IgnoreCase);
         private static readonly Regex Text = new Regex(@"\b(n?varchar|n?char|n?text)\b(\s*\(\s*(\d+|max)\s*\))?", RegexOptions.IgnoreCase);
+        private static readonly Regex CreateTable = new Regex(@"\bCREATE\s+TABLE\s+\[?(\w+)\]?", RegexOptions.IgnoreCase);
+        private static readonly Regex RowVersion = new Regex(@"\[?(\w+)\]?\s+rowversion\s+NOT\s+NULL", RegexOptions.IgnoreCase);
 
         /// <summary>
-        /// Rewrites a query or statement.
+        /// Rewrites a query or statement; calls of the schema's inline functions are expanded.
         /// </summary>
-        public static string Translate(string sql)
+        public static string Translate(string sql, IDictionary<string, InlineFunction> functions)
         {
-            sql = Dbo.Replace(sql, "");
+            sql = WithoutSchema(sql);
+            sql = InlineFunction.ExpandCalls(sql, functions);
             sql = IsNull.Replace(sql, "IFNULL(");
             // Date literals take the form the provider stores dates in ("yyyy-MM-dd HH:mm:ss" and the
             // fraction without trailing zeros), so that they compare as text.
@@ -30,15 +34,36 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
+        /// Drops the schema name dbo from the names of the text.
+        /// </summary>
+        public static string WithoutSchema(string sql)
+        {
+            return Dbo.Replace(sql, "");
+        }
+
+        /// <summary>
         /// Rewrites one batch of the schema script.
         /// </summary>
-        public static string TranslateBatch(string batch)
+        public static string TranslateBatch(string batch, IDictionary<string, InlineFunction> functions)
         {
-            batch = Translate(batch);
-            if (!Regex.IsMatch(batch, @"\bCREATE\s+TABLE\b", RegexOptions.IgnoreCase))
+            batch = Translate(batch, functions);
+            var table = CreateTable.Match(batch);
+            if (!table.Success)
                 return batch;
             batch = Identity.Replace(batch, "INTEGER PRIMARY KEY AUTOINCREMENT");
-            return Text.Replace(batch, m => m.Groups[1].Value + (m.Groups[3].Value.ToLower() == "max" ? "" : m.Groups[2].Value) + " COLLATE " + Collation);
+            batch = Text.Replace(batch, m => m.Groups[1].Value + (m.Groups[3].Value.ToLower() == "max" ? "" : m.Groups[2].Value) + " COLLATE " + Collation);
+            var rowVersion = RowVersion.Match(batch);
+            if (!rowVersion.Success)
+                return batch;
+            // rowversion: a number from one counter of the database, set anew after every insert and update of the row.
+            batch = RowVersion.Replace(batch, "[$1] INTEGER NOT NULL DEFAULT 0").TrimEnd().TrimEnd(';') + ";\n"
+                + "CREATE TABLE IF NOT EXISTS [__RowVersion] ([Value] INTEGER NOT NULL);\n"
+                + "INSERT INTO [__RowVersion] SELECT 0 WHERE NOT EXISTS (SELECT 1 FROM [__RowVersion]);\n";
+            foreach (var action in new[] { "INSERT", "UPDATE" })
+                batch += string.Format("CREATE TRIGGER [{0}_{1}_{2}] AFTER {2} ON [{0}] BEGIN UPDATE [__RowVersion] SET [Value] = [Value] + 1; "
+                    + "UPDATE [{0}] SET [{1}] = (SELECT [Value] FROM [__RowVersion]) WHERE rowid = NEW.rowid; END;\n",
+                    table.Groups[1].Value, rowVersion.Groups[1].Value, action);
+            return batch;
         }
     }
 }

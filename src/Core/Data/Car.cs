@@ -6,5 +6,6 @@ namespace IS.DaldeNia.Core.Data
     public partial class Car
     {
         public long Id { get; set; }
+        public int? IssueYear { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace IS.DaldeNia.DAL.Common
 {
     /// <summary>
     /// The generated database context: one set per table, each table named after its entity
-    /// with "Set" appended; a link is stored in the column &lt;Navigation&gt;_Id.
+    /// with "Set" appended (a kind of operation keeps its own columns in OperationSet_&lt;Kind&gt;); a link is stored in the column &lt;Navigation&gt;_Id.
     /// </summary>
     public partial class DaldeNiaEntities : DbContext
     {
@@ -19,7 +19,9 @@ namespace IS.DaldeNia.DAL.Common
         {
             modelBuilder.Conventions.Remove<PluralizingTableNameConvention>();
             modelBuilder.Conventions.AddBefore<ForeignKeyAssociationMultiplicityConvention>(new UnderscoreIdForeignKeyConvention());
-            modelBuilder.Types().Configure(t => t.ToTable(t.ClrType.Name + "Set"));
+            modelBuilder.Types().Configure(t => t.ToTable(t.ClrType.BaseType == typeof(object)
+                ? t.ClrType.Name + "Set"
+                : t.ClrType.BaseType.Name + "Set_" + t.ClrType.Name));
             modelBuilder.Entity<CarArrival>().HasOptional(x => x.CarDeparture).WithOptionalDependent(x => x.CarArrival);
         }
 
@@ -40,35 +42,43 @@ namespace IS.DaldeNia.DAL.Common
             }
         }
 
+        public virtual DbSet<AggregateDocument> AggregateDocumentSet { get; set; }
         public virtual DbSet<AggregateDocumentType> AggregateDocumentTypeSet { get; set; }
         public virtual DbSet<AggregateType> AggregateTypeSet { get; set; }
         public virtual DbSet<Attraction> AttractionSet { get; set; }
-        public virtual DbSet<Car> CarSet { get; set; }
         public virtual DbSet<CarArrival> CarArrivalSet { get; set; }
         public virtual DbSet<CarChangeReason> CarChangeReasonSet { get; set; }
-        public virtual DbSet<CarConstraint> CarConstraintSet { get; set; }
         public virtual DbSet<CarConstraintCarConstraintType> CarConstraintCarConstraintTypeSet { get; set; }
         public virtual DbSet<CarConstraintRemoval> CarConstraintRemovalSet { get; set; }
+        public virtual DbSet<CarConstraint> CarConstraintSet { get; set; }
         public virtual DbSet<CarConstraintType> CarConstraintTypeSet { get; set; }
         public virtual DbSet<CarDeparture> CarDepartureSet { get; set; }
+        public virtual DbSet<Car> CarSet { get; set; }
         public virtual DbSet<CarTaxRate> CarTaxRateSet { get; set; }
         public virtual DbSet<CarType> CarTypeSet { get; set; }
         public virtual DbSet<Certification> CertificationSet { get; set; }
-        public virtual DbSet<CheckupResult> CheckupResultSet { get; set; }
         public virtual DbSet<CheckupResultForNote> CheckupResultForNoteSet { get; set; }
+        public virtual DbSet<CheckupResult> CheckupResultSet { get; set; }
         public virtual DbSet<DeregistrationReason> DeregistrationReasonSet { get; set; }
         public virtual DbSet<EngineType> EngineTypeSet { get; set; }
         public virtual DbSet<EquipmentType> EquipmentTypeSet { get; set; }
+        public virtual DbSet<ImnsExport> ImnsExportSet { get; set; }
         public virtual DbSet<Inspector> InspectorSet { get; set; }
         public virtual DbSet<Inspectorate> InspectorateSet { get; set; }
         public virtual DbSet<InsuranceCompany> InsuranceCompanySet { get; set; }
         public virtual DbSet<LeasingCompany> LeasingCompanySet { get; set; }
+        public virtual DbSet<Leasing> LeasingSet { get; set; }
+        public virtual DbSet<LogSelect> LogSelectSet { get; set; }
         public virtual DbSet<MortgageCompany> MortgageCompanySet { get; set; }
+        public virtual DbSet<MortgageRemoval> MortgageRemovalSet { get; set; }
+        public virtual DbSet<MortgagedCar> MortgagedCarSet { get; set; }
+        public virtual DbSet<Registration.Operation> OperationSet { get; set; }
         public virtual DbSet<OsagoAttraction> OsagoAttractionSet { get; set; }
         public virtual DbSet<OwnershipDocumentType> OwnershipDocumentTypeSet { get; set; }
         public virtual DbSet<Person> PersonSet { get; set; }
         public virtual DbSet<Photocopy> PhotocopySet { get; set; }
         public virtual DbSet<SetOfParameters> SetOfParametersSet { get; set; }
+        public virtual DbSet<TempRegistrationLeasing> TempRegistrationLeasingSet { get; set; }
         public virtual DbSet<TempRegistrationOwner> TempRegistrationOwnerSet { get; set; }
     }
 }

@@ -25,6 +25,14 @@ namespace IS.DaldeNia.Platform.DAL.Common
         }
 
         /// <summary>
+        /// GetPaging; the position of each row in the ordered list comes back as _pagenumber.
+        /// </summary>
+        protected string GetPagingWithIndex(string query, int start, int limit, string sort)
+        {
+            return GetPaging(query, start, limit, sort);
+        }
+
+        /// <summary>
         /// Number of rows before a 1-based page.
         /// </summary>
         protected int GetOffset(int page, int limit)

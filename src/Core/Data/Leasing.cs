@@ -1,0 +1,15 @@
+using System;
+
+namespace IS.DaldeNia.Core.Data
+{
+    /// <summary>
+    /// Leasing of a car from a leasing company, from StartDate.
+    /// </summary>
+    public partial class Leasing
+    {
+        public long Id { get; set; }
+        public virtual Car Car { get; set; }
+        public virtual LeasingCompany LeasingCompany { get; set; }
+        public DateTime StartDate { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace IS.DaldeNia.Core.Data
+{
+    /// <summary>
+    /// Row of the register of issued machine passports (PSM), vwPsmRegister.
+    /// </summary>
+    public partial class PsmRegisterView
+    {
+        public long Id { get; set; }
+        public DateTime? OperationDate { get; set; }
+    }
+}

@@ -1,0 +1,134 @@
+// SQL Server stand-in: an inline table-valued function of the schema (CREATE FUNCTION ... RETURNS TABLE AS RETURN
+// (SELECT ...)). SQLite has no such functions, so a call is expanded in place into its SELECT with the arguments put
+// in for the parameters, DEFAULT arguments included: what SQL Server itself does with an inline function.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace SqlServerStandIn
+{
+    public class InlineFunction
+    {
+        private static readonly Regex Header = new Regex(@"\bCREATE\s+FUNCTION\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex Returns = new Regex(@"^\s*RETURNS\s+TABLE\s+AS\s+RETURN\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex Parameter = new Regex(@"^\s*@(\w+)\s+[^=]+?(?:=\s*(.+))?$", RegexOptions.Singleline);
+        private static readonly Regex Variable = new Regex(@"@(\w+)");
+
+        public string Name { get; private set; }
+
+        private List<KeyValuePair<string, string>> parameters;
+        private string body;
+
+        /// <summary>
+        /// Reads a CREATE FUNCTION batch; null when the batch is something else.
+        /// </summary>
+        public static InlineFunction Parse(string batch)
+        {
+            batch = TSqlTranslator.WithoutSchema(batch);
+            var header = Header.Match(batch);
+            if (!header.Success)
+                return null;
+            var open = header.Index + header.Length - 1;
+            var close = Syntax.Closing(batch, open);
+            var returns = Returns.Match(batch.Substring(close + 1));
+            if (!returns.Success)
+                throw new NotSupportedException("Only inline table-valued functions are supported: " + header.Groups[1].Value);
+            var bodyOpen = close + returns.Length;
+            return new InlineFunction
+            {
+                Name = header.Groups[1].Value,
+                parameters = Syntax.SplitArguments(batch.Substring(open + 1, close - open - 1))
+                    .Select(p => Parameter.Match(p))
+                    .Select(m => new KeyValuePair<string, string>(m.Groups[1].Value, m.Groups[2].Success ? m.Groups[2].Value.Trim() : "NULL"))
+                    .ToList(),
+                body = batch.Substring(bodyOpen + 1, Syntax.Closing(batch, bodyOpen) - bodyOpen - 1)
+            };
+        }
+
+        /// <summary>
+        /// Replaces every call of one of the functions in sql by its SELECT.
+        /// </summary>
+        public static string ExpandCalls(string sql, IDictionary<string, InlineFunction> functions)
+        {
+            if (functions.Count == 0)
+                return sql;
+            var call = new Regex(@"(?<![\w@.])\[?(" + String.Join("|", functions.Keys) + @")\]?\s*\(", RegexOptions.IgnoreCase);
+            for (var match = call.Match(sql); match.Success; match = call.Match(sql))
+            {
+                var open = match.Index + match.Length - 1;
+                var close = Syntax.Closing(sql, open);
+                var arguments = Syntax.SplitArguments(sql.Substring(open + 1, close - open - 1));
+                var expanded = functions[match.Groups[1].Value].Expand(arguments);
+                sql = sql.Substring(0, match.Index) + "(" + expanded + ")" + sql.Substring(close + 1);
+            }
+            return sql;
+        }
+
+        private string Expand(IList<string> arguments)
+        {
+            var values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            for (var i = 0; i < parameters.Count; i++)
+            {
+                var argument = i < arguments.Count ? arguments[i].Trim() : "DEFAULT";
+                values[parameters[i].Key] = "(" + (argument.Equals("DEFAULT", StringComparison.OrdinalIgnoreCase) ? parameters[i].Value : argument) + ")";
+            }
+            return Variable.Replace(body, m => values.ContainsKey(m.Groups[1].Value) ? values[m.Groups[1].Value] : m.Value);
+        }
+    }
+
+    /// <summary>
+    /// Brackets and argument lists of SQL text, outside string literals.
+    /// </summary>
+    internal static class Syntax
+    {
+        public static int Closing(string sql, int open)
+        {
+            var depth = 0;
+            for (var i = open; i < sql.Length; i++)
+            {
+                if (sql[i] == '\'')
+                    i = sql.IndexOf('\'', i + 1);
+                else if (sql[i] == '(')
+                    depth++;
+                else if (sql[i] == ')' && --depth == 0)
+                    return i;
+            }
+            throw new FormatException("Unbalanced brackets in: " + sql);
+        }
+
+        public static List<string> SplitArguments(string list)
+        {
+            var result = new List<string>();
+            if (list.Trim().Length == 0)
+                return result;
+            var depth = 0;
+            var current = new StringBuilder();
+            for (var i = 0; i < list.Length; i++)
+            {
+                var c = list[i];
+                if (c == '\'')
+                {
+                    var end = list.IndexOf('\'', i + 1);
+                    current.Append(list, i, end - i + 1);
+                    i = end;
+                    continue;
+                }
+                if (c == '(')
+                    depth++;
+                else if (c == ')')
+                    depth--;
+                else if (c == ',' && depth == 0)
+                {
+                    result.Add(current.ToString());
+                    current.Clear();
+                    continue;
+                }
+                current.Append(c);
+            }
+            result.Add(current.ToString());
+            return result;
+        }
+    }
+}

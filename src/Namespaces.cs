@@ -14,3 +14,7 @@ namespace IS.DaldeNia.Platform.Core.Data.Infrastructure.ParamQuery.Operators { }
 namespace IS.DaldeNia.Core.Data.Infrastructure.ParamQuery.NSI.Register { }
 namespace IS.DaldeNia.Core.Data.Infrastructure.ParamQuery.Register { }
 namespace IS.DaldeNia.Platform.Core.Data.Interface { }
+namespace IS.DaldeNia.Core.Data.Access { }
+namespace IS.DaldeNia.Core.Data.Domain.Operation.Views { }
+namespace IS.DaldeNia.Core.Data.Infrastructure { }
+namespace IS.DaldeNia.Core.Data.Operation { }

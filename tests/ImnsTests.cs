@@ -21,7 +21,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
         public ImnsTests()
         {
             inspector = Store(new Inspector { Inspectorate = Current.Inspectorate });
-            operation = Store(new CarOperation { OperationDate = March, Inspector = inspector });
+            operation = Store(new CarOperation { OperationType_Id = 8, OperationDate = March, Inspector = inspector });
         }
 
         private ImnsExport Export(string file, Guid? document, DateTime? exported = null)

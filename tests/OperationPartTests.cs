@@ -20,7 +20,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
         [Fact]
         public void TempRegistrationLeasing_is_stored_and_read_with_its_operation()
         {
-            var operation = Store(new TempRegistrationOperation { Inspector = inspector, OperationDate = DateTime.Today });
+            var operation = Store(new TempRegistrationOperation { OperationType_Id = 8, Inspector = inspector, OperationDate = DateTime.Today });
             var dao = new TempRegistrationLeasingDAO(Uow);
             var leasing = dao.Create();
             leasing.TempRegistrationOperation = operation;
@@ -32,7 +32,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
         [Fact]
         public void MortgageRemoval_is_read_with_its_operation_and_inspectorate()
         {
-            var pledge = Store(new MortgageOperation { Inspector = inspector });
+            var pledge = Store(new MortgageOperation { OperationType_Id = 8, Inspector = inspector });
             var removal = Store(new MortgageRemoval { MortgageOperation = pledge, Inspectorate = Current.Inspectorate });
 
             var loaded = new MortgageRemovalDAO(new UnitOfWork(false)).GetById(removal.Id);
@@ -44,9 +44,9 @@ namespace IS.DaldeNia.DAL.Registration.Tests
         [Fact]
         public void MortgagedCar_Load_puts_the_pledged_cars_of_one_pledge_into_the_unit_of_work()
         {
-            var pledge = Store(new MortgageOperation { Inspector = inspector });
-            var other = Store(new MortgageOperation { Inspector = inspector });
-            var registration = Store(new CarOperation { Inspector = inspector, Car = Store(new Car()) });
+            var pledge = Store(new MortgageOperation { OperationType_Id = 8, Inspector = inspector });
+            var other = Store(new MortgageOperation { OperationType_Id = 8, Inspector = inspector });
+            var registration = Store(new CarOperation { OperationType_Id = 8, Inspector = inspector, Car = Store(new Car()) });
             Store(new MortgagedCar { MortgageOperation = pledge, CarOperation = registration });
             Store(new MortgagedCar { MortgageOperation = other, CarOperation = registration });
             var unitOfWork = new UnitOfWork(false);

@@ -29,7 +29,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
 
         private CarOperation Registration(DateTime date, Inspector by = null, int? psm = null, int? svr = null)
         {
-            return Store(new CarOperation { OperationDate = date, Inspector = by ?? inspector, Car = car, WorkNumber = "W-1", PsmSerie = "ТС", PsmNumber = psm, SvrSerie = "СВ", SvrNumber = svr });
+            return Store(new CarOperation { OperationType_Id = 8, OperationDate = date, Inspector = by ?? inspector, Car = car, WorkNumber = "W-1", PsmSerie = "ТС", PsmNumber = psm, SvrSerie = "СВ", SvrNumber = svr });
         }
 
         private List<LogSelect> Log()
@@ -82,7 +82,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
         [Fact]
         public void CarDeregistrationOperationView_register_pages_through_the_web_interface()
         {
-            var deregistration = Store(new CarDeregistrationOperation { OperationDate = March, Inspector = inspector, Car = car });
+            var deregistration = Store(new CarDeregistrationOperation { OperationType_Id = 14, OperationDate = March, Inspector = inspector, Car = car });
             IAbstractWebRegisterDAO<CarDeregistrationOperationView> dao = new CarDeregistrationOperationViewWebDAO(Uow);
             int count;
 

@@ -166,10 +166,208 @@ CREATE TABLE [dbo].[PhotocopySet] (
 );
 GO
 
--- Cars (self-propelled machines and trailers); UpdateTimestamp grows with every change of the row.
+-- Types of operations.
+CREATE TABLE [dbo].[OperationTypeSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL
+);
+GO
+
+-- Categories of machines (licence categories).
+CREATE TABLE [dbo].[CategorySet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL
+);
+GO
+
+-- Mover types of marks (wheeled, caterpillar).
+CREATE TABLE [dbo].[MoverTypeSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL
+);
+GO
+
+-- Groups of marks: a hierarchy, GroupLevel 1 at the top, each lower group under its Parent.
+CREATE TABLE [dbo].[MarkGroupSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL,
+    [GroupLevel] int NOT NULL,
+    [Parent_Id] bigint NULL CONSTRAINT [FK_MarkGroup_Parent] REFERENCES [dbo].[MarkGroupSet] ([Id])
+);
+GO
+
+-- Names of car models, each in a mark group.
+CREATE TABLE [dbo].[CarNameSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [MarkGroup_Id] bigint NULL CONSTRAINT [FK_CarName_MarkGroup] REFERENCES [dbo].[MarkGroupSet] ([Id])
+);
+GO
+
+-- Marks (models) of cars, per inspectorate, with the mover type and mass.
+CREATE TABLE [dbo].[MarkSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CarName_Id] bigint NULL CONSTRAINT [FK_Mark_CarName] REFERENCES [dbo].[CarNameSet] ([Id]),
+    [Inspectorate_Id] bigint NULL CONSTRAINT [FK_Mark_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id]),
+    [MoverType_Id] bigint NULL CONSTRAINT [FK_Mark_MoverType] REFERENCES [dbo].[MoverTypeSet] ([Id]),
+    [Mass] decimal(18, 2) NOT NULL
+);
+GO
+
+-- Factories of origin.
+CREATE TABLE [dbo].[OriginFactorySet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY
+);
+GO
+
+-- Factories that made cars of a mark.
+CREATE TABLE [dbo].[MarkOriginFactorySet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Mark_Id] bigint NULL CONSTRAINT [FK_MarkOriginFactory_Mark] REFERENCES [dbo].[MarkSet] ([Id]),
+    [OriginFactory_Id] bigint NULL CONSTRAINT [FK_MarkOriginFactory_OriginFactory] REFERENCES [dbo].[OriginFactorySet] ([Id])
+);
+GO
+
+-- Countries.
+CREATE TABLE [dbo].[CountrySet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY
+);
+GO
+
+-- Engine models of each mark, with their power (kW and hp) and volume.
+CREATE TABLE [dbo].[EngineModelSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Mark_Id] bigint NOT NULL CONSTRAINT [FK_EngineModel_Mark] REFERENCES [dbo].[MarkSet] ([Id]),
+    [Name] nvarchar(255) NULL,
+    [PowerKW] decimal(10, 2) NULL,
+    [PowerLS] decimal(10, 2) NULL,
+    [Volume] decimal(10, 2) NULL
+);
+GO
+
+-- Types of special documents (blank forms): plate, machine passport, registration certificate...
+CREATE TABLE [dbo].[SpecialDocumentTypeSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL
+);
+GO
+
+-- Subtypes of blank forms, each of a special document type.
+CREATE TABLE [dbo].[SubtypeSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL,
+    [SpecialDocumentType_Id] bigint NULL CONSTRAINT [FK_Subtype_SpecialDocumentType] REFERENCES [dbo].[SpecialDocumentTypeSet] ([Id])
+);
+GO
+
+-- Internal subtypes of blank-form blocks: region code and subtype type.
+CREATE TABLE [dbo].[InternalSubtypeSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Code] nvarchar(10) NULL,
+    [SubtypeType] int NULL
+);
+GO
+
+-- Blocks of blank forms, one series each.
+CREATE TABLE [dbo].[SpecialDocumentBlockSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Serie] nvarchar(10) NULL,
+    [InternalSubtype_Id] bigint NULL CONSTRAINT [FK_SpecialDocumentBlock_InternalSubtype] REFERENCES [dbo].[InternalSubtypeSet] ([Id]),
+    [Subtype_Id] bigint NULL CONSTRAINT [FK_SpecialDocumentBlock_Subtype] REFERENCES [dbo].[SubtypeSet] ([Id])
+);
+GO
+
+-- Blank forms (special documents): a number in a block.
+CREATE TABLE [dbo].[SpecialDocumentSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [SpecialDocumentBlock_Id] bigint NULL CONSTRAINT [FK_SpecialDocument_SpecialDocumentBlock] REFERENCES [dbo].[SpecialDocumentBlockSet] ([Id]),
+    [Number] int NULL,
+    [Serie] nvarchar(10) NULL
+);
+GO
+
+-- Purposes of special documents in operations.
+CREATE TABLE [dbo].[OperationSpecialDocumentPurposeSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL
+);
+GO
+
+-- Theft register: stolen cars with their numbers, until returned (DateReturn).
+CREATE TABLE [dbo].[StealingSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [VIN] nvarchar(50) NULL,
+    [WorkNumber] nvarchar(50) NULL,
+    [EngineNumber] nvarchar(50) NULL,
+    [TransmissionNumber] nvarchar(50) NULL,
+    [MainAxleNumber] nvarchar(50) NULL,
+    [OtherAxleNumber] nvarchar(50) NULL,
+    [PsmSerie] nvarchar(10) NULL,
+    [PsmNumber] int NULL,
+    [SvrSerie] nvarchar(10) NULL,
+    [SvrNumber] int NULL,
+    [OwnerName] nvarchar(255) NULL,
+    [GrzNumber] nvarchar(20) NULL,
+    [Mark] nvarchar(255) NULL,
+    [DateReturn] datetime NULL
+);
+GO
+
+-- Stolen blocks of blank forms: series and number range of a subtype, until returned.
+CREATE TABLE [dbo].[StealingSpecialDocumentSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Subtype_Id] bigint NULL CONSTRAINT [FK_StealingSpecialDocument_Subtype] REFERENCES [dbo].[SubtypeSet] ([Id]),
+    [Serie] nvarchar(10) NULL,
+    [StartNumber] int NOT NULL,
+    [EndNumber] int NOT NULL,
+    [DateReturn] datetime NULL
+);
+GO
+
+-- Register of car constraints from outside bodies, until removed (DateRemoval).
+CREATE TABLE [dbo].[CarConstraintRegisterSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [VIN] nvarchar(50) NULL,
+    [PsmSerie] nvarchar(10) NULL,
+    [PsmNumber] int NULL,
+    [SvrSerie] nvarchar(10) NULL,
+    [SvrNumber] int NULL,
+    [OwnerName] nvarchar(255) NULL,
+    [GrzNumber] nvarchar(20) NULL,
+    [Mark] nvarchar(255) NULL,
+    [DateRemoval] datetime NULL
+);
+GO
+
+-- Settings of the region, by number.
+CREATE TABLE [dbo].[RegionOptionSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Value] nvarchar(255) NULL
+);
+GO
+
+-- Cars (self-propelled machines and trailers) with their current numbers; UpdateTimestamp grows with every change of the row. Leasing_Id is the current leasing.
 CREATE TABLE [dbo].[CarSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Number] bigint NULL,
+    [Mark_Id] bigint NULL CONSTRAINT [FK_Car_Mark] REFERENCES [dbo].[MarkSet] ([Id]),
+    [MarkOriginFactory_Id] bigint NULL CONSTRAINT [FK_Car_MarkOriginFactory] REFERENCES [dbo].[MarkOriginFactorySet] ([Id]),
+    [Country_Id] bigint NULL CONSTRAINT [FK_Car_Country] REFERENCES [dbo].[CountrySet] ([Id]),
+    [Leasing_Id] bigint NULL,
+    [LastDateEdit] datetime NULL,
+    [IsGetByGRZ] bit NOT NULL DEFAULT 0,
+    [VIN] nvarchar(50) NULL,
     [IssueYear] int NULL,
+    [Grz] nvarchar(20) NULL,
+    [DiscardGRZ] nvarchar(20) NULL,
+    [Psm] nvarchar(20) NULL,
+    [PsmSerie] nvarchar(10) NULL,
+    [PsmNumber] int NULL,
+    [DiscardPsmSerie] nvarchar(10) NULL,
+    [DiscardPsmNumber] int NULL,
+    [SvrSerie] nvarchar(10) NULL,
+    [SvrNumber] int NULL,
+    [DiscardSvrSerie] nvarchar(10) NULL,
+    [DiscardSvrNumber] int NULL,
     [UpdateTimestamp] rowversion NOT NULL
 );
 GO
@@ -189,9 +387,12 @@ CREATE TABLE [dbo].[CarArrivalSet] (
 );
 GO
 
--- Persons (owners).
+-- Persons (owners); a change of a person is a new row (Version) with the same Number, the active row is the current one.
 CREATE TABLE [dbo].[PersonSet] (
-    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Number] bigint NOT NULL DEFAULT 0,
+    [IsActive] bit NOT NULL DEFAULT 1,
+    [Version] int NOT NULL DEFAULT 0
 );
 GO
 
@@ -239,23 +440,42 @@ CREATE TABLE [dbo].[CarConstraintRemovalSet] (
 );
 GO
 
--- Operations done by inspectors; the data of each kind of operation is in OperationSet_<Kind>, keyed by the same Id.
+-- Operations done by inspectors for persons; the data of each kind of operation is in OperationSet_<Kind>, keyed by the same Id.
 CREATE TABLE [dbo].[OperationSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [OperationDate] datetime NULL,
-    [Inspector_Id] bigint NOT NULL CONSTRAINT [FK_Operation_Inspector] REFERENCES [dbo].[InspectorSet] ([Id])
+    [OperationType_Id] bigint NOT NULL CONSTRAINT [FK_Operation_OperationType] REFERENCES [dbo].[OperationTypeSet] ([Id]),
+    [Inspector_Id] bigint NOT NULL CONSTRAINT [FK_Operation_Inspector] REFERENCES [dbo].[InspectorSet] ([Id]),
+    [Person_Id] bigint NULL CONSTRAINT [FK_Operation_Person] REFERENCES [dbo].[PersonSet] ([Id]),
+    [EPGUStatement_Id] nvarchar(50) NULL
 );
 GO
 
--- Registrations of cars and changes of their data, with the machine passport (PSM) and registration certificate (SVR) issued.
+-- Registrations of cars and changes of their data: unit numbers, engine, and the plate (GRZ), machine passport (PSM) and registration certificate (SVR) issued.
 CREATE TABLE [dbo].[OperationSet_CarOperation] (
-    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_CarOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+[Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_CarOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
     [Car_Id] bigint NULL CONSTRAINT [FK_CarOperation_Car] REFERENCES [dbo].[CarSet] ([Id]),
+    [EngineType_Id] bigint NULL CONSTRAINT [FK_CarOperation_EngineType] REFERENCES [dbo].[EngineTypeSet] ([Id]),
+    [Category_Id] bigint NULL CONSTRAINT [FK_CarOperation_Category] REFERENCES [dbo].[CategorySet] ([Id]),
     [WorkNumber] nvarchar(50) NULL,
+    [EngineNumber] nvarchar(50) NULL,
+    [TransmissionNumber] nvarchar(50) NULL,
+    [MainAxleNumber] nvarchar(50) NULL,
+    [OtherAxleNumbers] nvarchar(255) NULL,
+    [EngineModelName] nvarchar(255) NULL,
+    [EnginePowerKW] decimal(10, 2) NULL,
+    [EnginePowerLS] decimal(10, 2) NULL,
+    [EngineVolume] decimal(10, 2) NULL,
     [PsmSerie] nvarchar(10) NULL,
     [PsmNumber] int NULL,
     [SvrSerie] nvarchar(10) NULL,
-    [SvrNumber] int NULL
+    [SvrNumber] int NULL,
+    [GrzSerie] nvarchar(10) NULL,
+    [GrzNumber] int NULL,
+    [GrzCode] nvarchar(10) NULL,
+    [SubtypeTypeGRZ] int NULL,
+    [GrzIssueDate] datetime NULL,
+    [ReissueGRZ] nvarchar(20) NULL
 );
 GO
 
@@ -275,6 +495,60 @@ GO
 -- Temporary registrations of cars.
 CREATE TABLE [dbo].[OperationSet_TempRegistrationOperation] (
     [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_TempRegistrationOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id])
+);
+GO
+
+-- Checkups (technical inspections) of registered cars, each on a car operation.
+CREATE TABLE [dbo].[OperationSet_CheckupRegisteredCarOperation] (
+[Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_CheckupRegisteredCarOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [CarOperation_Id] bigint NULL CONSTRAINT [FK_CheckupRegisteredCarOperation_CarOperation] REFERENCES [dbo].[OperationSet_CarOperation] ([Id])
+);
+GO
+
+-- Juridical persons (organisations).
+CREATE TABLE [dbo].[PersonSet_JuridicalPerson] (
+[Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_JuridicalPerson_Person] REFERENCES [dbo].[PersonSet] ([Id]),
+    [FullEmpoweredName] nvarchar(255) NULL
+);
+GO
+
+-- Special documents (blank forms) used in operations, with their type and purpose.
+CREATE TABLE [dbo].[OperationSpecialDocumentSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Operation_Id] bigint NULL CONSTRAINT [FK_OperationSpecialDocument_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [SpecialDocument_Id] bigint NULL CONSTRAINT [FK_OperationSpecialDocument_SpecialDocument] REFERENCES [dbo].[SpecialDocumentSet] ([Id]),
+    [SpecialDocumentType_Id] bigint NULL CONSTRAINT [FK_OperationSpecialDocument_SpecialDocumentType] REFERENCES [dbo].[SpecialDocumentTypeSet] ([Id]),
+    [OperationSpecialDocumentPurpose_Id] bigint NULL CONSTRAINT [FK_OperationSpecialDocument_OperationSpecialDocumentPurpose] REFERENCES [dbo].[OperationSpecialDocumentPurposeSet] ([Id])
+);
+GO
+
+-- Paid actions (fees) of operations, each paid by a payment document.
+CREATE TABLE [dbo].[PaidActionSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Operation_Id] bigint NULL CONSTRAINT [FK_PaidAction_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [PaymentDocument_Id] bigint NULL
+);
+GO
+
+-- Documents submitted for operations.
+CREATE TABLE [dbo].[SubmittedDocumentSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Operation_Id] bigint NULL CONSTRAINT [FK_SubmittedDocument_Operation] REFERENCES [dbo].[OperationSet] ([Id])
+);
+GO
+
+-- Links of operations to their charges in the state payment system GIS GMP.
+CREATE TABLE [dbo].[GISGMPChargeReferenceSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Operation_Id] bigint NOT NULL CONSTRAINT [FK_GISGMPChargeReference_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [Charge_Id] bigint NOT NULL
+);
+GO
+
+-- Car registration applications from the public-services portal (EPGU), with the operation made from each.
+CREATE TABLE [dbo].[EPGURegistrationCarSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Operation_Id] bigint NULL CONSTRAINT [FK_EPGURegistrationCar_Operation] REFERENCES [dbo].[OperationSet] ([Id])
 );
 GO
 
@@ -306,7 +580,52 @@ CREATE TABLE [dbo].[LeasingSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Car_Id] bigint NULL CONSTRAINT [FK_Leasing_Car] REFERENCES [dbo].[CarSet] ([Id]),
     [LeasingCompany_Id] bigint NULL CONSTRAINT [FK_Leasing_LeasingCompany] REFERENCES [dbo].[LeasingCompanySet] ([Id]),
-    [StartDate] datetime NOT NULL
+    [StartDate] datetime NOT NULL,
+    [IsMortgagee] bit NOT NULL DEFAULT 0
+);
+GO
+
+-- Removals (ends) of leasings, by inspectorate.
+CREATE TABLE [dbo].[LeasingRemovalSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Leasing_Id] bigint NULL CONSTRAINT [FK_LeasingRemoval_Leasing] REFERENCES [dbo].[LeasingSet] ([Id]),
+    [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_LeasingRemoval_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
+);
+GO
+
+-- Insurance policies (OSAGO) of cars.
+CREATE TABLE [dbo].[OsagoSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Car_Id] bigint NULL CONSTRAINT [FK_Osago_Car] REFERENCES [dbo].[CarSet] ([Id]),
+    [InsuranceCompany_Id] bigint NULL CONSTRAINT [FK_Osago_InsuranceCompany] REFERENCES [dbo].[InsuranceCompanySet] ([Id])
+);
+GO
+
+-- Documents of ownership of cars.
+CREATE TABLE [dbo].[OwnershipDocumentSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Car_Id] bigint NULL CONSTRAINT [FK_OwnershipDocument_Car] REFERENCES [dbo].[CarSet] ([Id])
+);
+GO
+
+-- Admonishments issued about cars.
+CREATE TABLE [dbo].[AdmonishmentObjectViolationSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Car_Id] bigint NULL CONSTRAINT [FK_AdmonishmentObjectViolation_Car] REFERENCES [dbo].[CarSet] ([Id])
+);
+GO
+
+-- Prescriptions issued about cars.
+CREATE TABLE [dbo].[PrescriptionObjectViolationSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Car_Id] bigint NULL CONSTRAINT [FK_PrescriptionObjectViolation_Car] REFERENCES [dbo].[CarSet] ([Id])
+);
+GO
+
+-- Presentments issued about cars.
+CREATE TABLE [dbo].[PresentmentObjectViolationSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Car_Id] bigint NULL CONSTRAINT [FK_PresentmentObjectViolation_Car] REFERENCES [dbo].[CarSet] ([Id])
 );
 GO
 

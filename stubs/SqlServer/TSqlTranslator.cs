@@ -15,6 +15,8 @@ namespace SqlServerStandIn
         private static readonly Regex Dbo = new Regex(@"(\[dbo\]|\bdbo)\.", RegexOptions.IgnoreCase);
         private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex DateLiteral = new Regex(@"'(\d{4}-\d{2}-\d{2})T(\d{2}:\d{2}:\d{2})(?:(\.\d*[1-9])0*|\.0+)?'");
+        private static readonly Regex Unicode = new Regex(@"(?<![\w'])N'");
+        private static readonly Regex IdentityInsert = new Regex(@"\bSET\s+IDENTITY_INSERT\s+\S+\s+(ON|OFF)\s*;?", RegexOptions.IgnoreCase);
         private static readonly Regex Identity = new Regex(@"\b(big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s*NOT\s+NULL\s+PRIMARY\s+KEY", RegexOptions.IgnoreCase);
         private static readonly Regex Text = new Regex(@"\b(n?varchar|n?char|n?text)\b(\s*\(\s*(\d+|max)\s*\))?", RegexOptions.IgnoreCase);
         private static readonly Regex CreateTable = new Regex(@"\bCREATE\s+TABLE\s+\[?(\w+)\]?", RegexOptions.IgnoreCase);
@@ -28,6 +30,9 @@ namespace SqlServerStandIn
             sql = WithoutSchema(sql);
             sql = InlineFunction.ExpandCalls(sql, functions);
             sql = IsNull.Replace(sql, "IFNULL(");
+            sql = Unicode.Replace(sql, "'");
+            // SQLite takes explicit ids in an INSERT without being asked.
+            sql = IdentityInsert.Replace(sql, "");
             // Date literals take the form the provider stores dates in ("yyyy-MM-dd HH:mm:ss" and the
             // fraction without trailing zeros), so that they compare as text.
             return DateLiteral.Replace(sql, "'$1 $2$3'");

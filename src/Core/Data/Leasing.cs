@@ -1,9 +1,10 @@
 using System;
+using System.Collections.Generic;
 
 namespace IS.DaldeNia.Core.Data
 {
     /// <summary>
-    /// Leasing of a car from a leasing company, from StartDate.
+    /// Leasing of a car from a leasing company, from StartDate, with its removals.
     /// </summary>
     public partial class Leasing
     {
@@ -11,5 +12,7 @@ namespace IS.DaldeNia.Core.Data
         public virtual Car Car { get; set; }
         public virtual LeasingCompany LeasingCompany { get; set; }
         public DateTime StartDate { get; set; }
+        public bool IsMortgagee { get; set; }
+        public virtual ICollection<LeasingRemoval> LeasingRemoval { get; set; } = new List<LeasingRemoval>();
     }
 }

@@ -23,6 +23,9 @@ namespace IS.DaldeNia.DAL.Common
                 ? t.ClrType.Name + "Set"
                 : t.ClrType.BaseType.Name + "Set_" + t.ClrType.Name));
             modelBuilder.Entity<CarArrival>().HasOptional(x => x.CarDeparture).WithOptionalDependent(x => x.CarArrival);
+            // The current leasing of a car and the car of a leasing are two links.
+            modelBuilder.Entity<Car>().HasOptional(x => x.Leasing).WithMany();
+            modelBuilder.Entity<Leasing>().HasOptional(x => x.Car).WithMany();
         }
 
         /// <summary>
@@ -42,6 +45,7 @@ namespace IS.DaldeNia.DAL.Common
             }
         }
 
+        public virtual DbSet<AdmonishmentObjectViolation> AdmonishmentObjectViolationSet { get; set; }
         public virtual DbSet<AggregateDocument> AggregateDocumentSet { get; set; }
         public virtual DbSet<AggregateDocumentType> AggregateDocumentTypeSet { get; set; }
         public virtual DbSet<AggregateType> AggregateTypeSet { get; set; }
@@ -49,35 +53,64 @@ namespace IS.DaldeNia.DAL.Common
         public virtual DbSet<CarArrival> CarArrivalSet { get; set; }
         public virtual DbSet<CarChangeReason> CarChangeReasonSet { get; set; }
         public virtual DbSet<CarConstraintCarConstraintType> CarConstraintCarConstraintTypeSet { get; set; }
+        public virtual DbSet<CarConstraintRegister> CarConstraintRegisterSet { get; set; }
         public virtual DbSet<CarConstraintRemoval> CarConstraintRemovalSet { get; set; }
         public virtual DbSet<CarConstraint> CarConstraintSet { get; set; }
         public virtual DbSet<CarConstraintType> CarConstraintTypeSet { get; set; }
         public virtual DbSet<CarDeparture> CarDepartureSet { get; set; }
+        public virtual DbSet<CarName> CarNameSet { get; set; }
         public virtual DbSet<Car> CarSet { get; set; }
         public virtual DbSet<CarTaxRate> CarTaxRateSet { get; set; }
         public virtual DbSet<CarType> CarTypeSet { get; set; }
+        public virtual DbSet<Category> CategorySet { get; set; }
         public virtual DbSet<Certification> CertificationSet { get; set; }
         public virtual DbSet<CheckupResultForNote> CheckupResultForNoteSet { get; set; }
         public virtual DbSet<CheckupResult> CheckupResultSet { get; set; }
+        public virtual DbSet<Country> CountrySet { get; set; }
         public virtual DbSet<DeregistrationReason> DeregistrationReasonSet { get; set; }
+        public virtual DbSet<EPGURegistrationCar> EPGURegistrationCarSet { get; set; }
+        public virtual DbSet<EngineModel> EngineModelSet { get; set; }
         public virtual DbSet<EngineType> EngineTypeSet { get; set; }
         public virtual DbSet<EquipmentType> EquipmentTypeSet { get; set; }
+        public virtual DbSet<GISGMPChargeReference> GISGMPChargeReferenceSet { get; set; }
         public virtual DbSet<ImnsExport> ImnsExportSet { get; set; }
         public virtual DbSet<Inspector> InspectorSet { get; set; }
         public virtual DbSet<Inspectorate> InspectorateSet { get; set; }
         public virtual DbSet<InsuranceCompany> InsuranceCompanySet { get; set; }
+        public virtual DbSet<InternalSubtype> InternalSubtypeSet { get; set; }
         public virtual DbSet<LeasingCompany> LeasingCompanySet { get; set; }
+        public virtual DbSet<LeasingRemoval> LeasingRemovalSet { get; set; }
         public virtual DbSet<Leasing> LeasingSet { get; set; }
         public virtual DbSet<LogSelect> LogSelectSet { get; set; }
+        public virtual DbSet<MarkGroup> MarkGroupSet { get; set; }
+        public virtual DbSet<MarkOriginFactory> MarkOriginFactorySet { get; set; }
+        public virtual DbSet<Mark> MarkSet { get; set; }
         public virtual DbSet<MortgageCompany> MortgageCompanySet { get; set; }
         public virtual DbSet<MortgageRemoval> MortgageRemovalSet { get; set; }
         public virtual DbSet<MortgagedCar> MortgagedCarSet { get; set; }
         public virtual DbSet<Registration.Operation> OperationSet { get; set; }
+        public virtual DbSet<OperationSpecialDocumentPurpose> OperationSpecialDocumentPurposeSet { get; set; }
+        public virtual DbSet<OperationSpecialDocument> OperationSpecialDocumentSet { get; set; }
+        public virtual DbSet<OperationType> OperationTypeSet { get; set; }
+        public virtual DbSet<OriginFactory> OriginFactorySet { get; set; }
         public virtual DbSet<OsagoAttraction> OsagoAttractionSet { get; set; }
+        public virtual DbSet<Osago> OsagoSet { get; set; }
+        public virtual DbSet<OwnershipDocument> OwnershipDocumentSet { get; set; }
         public virtual DbSet<OwnershipDocumentType> OwnershipDocumentTypeSet { get; set; }
+        public virtual DbSet<PaidAction> PaidActionSet { get; set; }
         public virtual DbSet<Person> PersonSet { get; set; }
         public virtual DbSet<Photocopy> PhotocopySet { get; set; }
+        public virtual DbSet<PrescriptionObjectViolation> PrescriptionObjectViolationSet { get; set; }
+        public virtual DbSet<PresentmentObjectViolation> PresentmentObjectViolationSet { get; set; }
+        public virtual DbSet<RegionOption> RegionOptionSet { get; set; }
         public virtual DbSet<SetOfParameters> SetOfParametersSet { get; set; }
+        public virtual DbSet<SpecialDocumentBlock> SpecialDocumentBlockSet { get; set; }
+        public virtual DbSet<SpecialDocument> SpecialDocumentSet { get; set; }
+        public virtual DbSet<SpecialDocumentType> SpecialDocumentTypeSet { get; set; }
+        public virtual DbSet<Stealing> StealingSet { get; set; }
+        public virtual DbSet<StealingSpecialDocument> StealingSpecialDocumentSet { get; set; }
+        public virtual DbSet<SubmittedDocument> SubmittedDocumentSet { get; set; }
+        public virtual DbSet<Subtype> SubtypeSet { get; set; }
         public virtual DbSet<TempRegistrationLeasing> TempRegistrationLeasingSet { get; set; }
         public virtual DbSet<TempRegistrationOwner> TempRegistrationOwnerSet { get; set; }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 
 namespace IS.DaldeNia.Platform.Common
 {
@@ -13,6 +14,14 @@ namespace IS.DaldeNia.Platform.Common
             for (var inner = e.InnerException; inner != null; inner = inner.InnerException)
                 message += Environment.NewLine + inner.Message;
             return message;
+        }
+
+        /// <summary>
+        /// Name of the method that calls this one.
+        /// </summary>
+        public static string GetCurrentMethodName([CallerMemberName] string methodName = null)
+        {
+            return methodName;
         }
     }
 }

@@ -1,0 +1,60 @@
+-- Reference rows that the code needs by id (the ids are those of the constant classes).
+
+-- Operation types (PlatformOperationTypeConsts; 8, 14 and 25 are named in the code).
+SET IDENTITY_INSERT [dbo].[OperationTypeSet] ON;
+INSERT INTO [dbo].[OperationTypeSet] ([Id], [Name]) VALUES
+    (8, N'Регистрация'),
+    (14, N'Снятие с учета'),
+    (25, N'Внесение изменений'),
+    (27, N'Снятие агрегатов без отметки в ПСМ'),
+    (40, N'Технический осмотр');
+SET IDENTITY_INSERT [dbo].[OperationTypeSet] OFF;
+GO
+
+-- Special document types (PlatformSpecialDocumentTypeConsts).
+SET IDENTITY_INSERT [dbo].[SpecialDocumentTypeSet] ON;
+INSERT INTO [dbo].[SpecialDocumentTypeSet] ([Id], [Name]) VALUES
+    (1, N'ГРЗ'),
+    (2, N'ПСМ'),
+    (3, N'СВР'),
+    (4, N'Талон технического осмотра'),
+    (5, N'Акт технического осмотра'),
+    (6, N'Свидетельство совместителя'),
+    (7, N'Транзитный знак');
+SET IDENTITY_INSERT [dbo].[SpecialDocumentTypeSet] OFF;
+GO
+
+-- Machine categories (CategoryConsts).
+SET IDENTITY_INSERT [dbo].[CategorySet] ON;
+INSERT INTO [dbo].[CategorySet] ([Id], [Name]) VALUES
+    (1, N'AI'),
+    (2, N'AIII'),
+    (3, N'B'),
+    (4, N'C'),
+    (5, N'D'),
+    (6, N'E'),
+    (7, N'F');
+SET IDENTITY_INSERT [dbo].[CategorySet] OFF;
+GO
+
+-- Mover types (MoverTypeConsts).
+SET IDENTITY_INSERT [dbo].[MoverTypeSet] ON;
+INSERT INTO [dbo].[MoverTypeSet] ([Id], [Name]) VALUES
+    (1, N'Колесный'),
+    (2, N'Гусеничный');
+SET IDENTITY_INSERT [dbo].[MoverTypeSet] OFF;
+GO
+
+-- Mark groups (MarkGroupConsts): the top-level groups and the subgroups of Other.
+SET IDENTITY_INSERT [dbo].[MarkGroupSet] ON;
+INSERT INTO [dbo].[MarkGroupSet] ([Id], [Name], [GroupLevel], [Parent_Id]) VALUES
+    (1, N'Тракторы', 1, NULL),
+    (2, N'Дорожно-строительные машины', 1, NULL),
+    (3, N'Сельскохозяйственные машины', 1, NULL),
+    (4, N'Прочие', 1, NULL),
+    (5, N'Прицепы', 1, NULL),
+    (41, N'Снегоходы', 2, 4),
+    (42, N'Мотоциклы', 2, 4),
+    (43, N'Квадрициклы', 2, 4);
+SET IDENTITY_INSERT [dbo].[MarkGroupSet] OFF;
+GO

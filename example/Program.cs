@@ -3,9 +3,11 @@ using System.Data.Entity;
 using System.IO;
 using System.Linq;
 using IS.DaldeNia.Core.Data;
+using IS.DaldeNia.Core.Data.Consts;
 using IS.DaldeNia.DAL.Common;
 using IS.DaldeNia.DAL.Registration;
 using IS.DaldeNia.Platform.Core.Data;
+using IS.DaldeNia.Platform.Core.Data.Consts;
 using IS.DaldeNia.Platform.DAL.Common;
 using SqlServerStandIn;
 
@@ -18,7 +20,9 @@ Console.WriteLine("Database: " + file);
 using (var unitOfWork = new UnitOfWork(false))
 {
     Current.Inspectorate = unitOfWork.DbSet<Inspectorate>().Add(new Inspectorate { Code = 45 });
+    var inspector = unitOfWork.DbSet<Inspector>().Add(new Inspector { Inspectorate = Current.Inspectorate });
     unitOfWork.SaveChanges();
+    Current.Inspector_Id = inspector.Id;
 
     // Dictionary rows, stored through the DAOs.
     var aggregateTypes = new AggregateTypeDAO(unitOfWork);
@@ -45,6 +49,20 @@ using (var unitOfWork = new UnitOfWork(false))
     {
         Name = "Тракторы", Note = "по марке", Parameters = "Mark=МТЗ", Inspectorate = Current.Inspectorate
     });
+
+    // The registration of one car, with its machine passport.
+    var mark = unitOfWork.DbSet<Mark>().Add(new Mark { CarName = new CarName { MarkGroup_Id = MarkGroupConsts.Tractor }, MoverType_Id = MoverTypeConsts.Wheeled, Mass = 3500 });
+    var passport = unitOfWork.DbSet<SpecialDocument>().Add(new SpecialDocument { SpecialDocumentBlock = new SpecialDocumentBlock { Serie = "ТС" }, Number = 123456 });
+    unitOfWork.SaveChanges();
+    var registration = new CarOperation
+    {
+        OperationType_Id = 8, OperationDate = DateTime.Today, Car = new Car { Mark_Id = mark.Id, VIN = "X9F12345678901234" },
+        WorkNumber = "808123", EngineModelName = "Д-243", EnginePowerKW = 60.3m
+    };
+    registration.OperationSpecialDocument.Add(new OperationSpecialDocument { SpecialDocumentType_Id = PlatformSpecialDocumentTypeConsts.Psm, SpecialDocument = passport });
+    string error;
+    new CarOperationDAO(unitOfWork).SaveRegistrationOperation(registration, false, out error, 0, null, null, null);
+    Console.WriteLine("Registration saved: " + (error ?? "no errors"));
 }
 
 using (var unitOfWork = new UnitOfWork(false))
@@ -63,6 +81,12 @@ using (var unitOfWork = new UnitOfWork(false))
 
     var templates = new SetOfParametersDAO(unitOfWork);
     var template = templates.GetByNameAndNote("Тракторы", "по марке");
+    var operations = new CarOperationDAO(unitOfWork);
+    var operation = operations.GetById(unitOfWork.DbSet<CarOperation>().Single().Id);
+    Console.WriteLine("Car " + operation.Car.Number + " (VIN " + operation.Car.VIN + ", work number " + operation.WorkNumber + "), registered on "
+        + operation.OperationDate.Value.ToShortDateString() + ", machine passport " + operation.PsmSerie + " " + operation.PsmNumber
+        + ", category " + operations.GetCategory(operation));
+
     Console.WriteLine("Template '" + template.Name + "': " + template.Parameters + ", inspectorate " + template.Inspectorate.Code
         + ", duplicate: " + templates.CheckExists("Тракторы", "по марке"));
 }

@@ -31,7 +31,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             UnitOfWork.ConnectionString = SqlServerDatabase.Create(path);
             Uow = new UnitOfWork(false);
             Current.Inspectorate = Store(new Inspectorate { Code = 45 });
-            Current.Inspector_Id = 0;
+            Current.Inspector_Id = Store(new Inspector { Inspectorate = Current.Inspectorate }).Id;
         }
 
         protected T Store<T>(T entity) where T : class

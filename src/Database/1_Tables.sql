@@ -1,5 +1,5 @@
 -- Tables of the registration database (SQL Server). Each entity set is a table named <Entity>Set; a link to
--- another table is the column <Navigation>_Id.
+-- another table is the column <Navigation>_Id. The documents of a car or an operation go with it (ON DELETE CASCADE).
 
 -- Inspectorates (regional offices); code 0 stands for all inspectorates.
 CREATE TABLE [dbo].[InspectorateSet] (
@@ -515,7 +515,7 @@ GO
 -- Special documents (blank forms) used in operations, with their type and purpose.
 CREATE TABLE [dbo].[OperationSpecialDocumentSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Operation_Id] bigint NULL CONSTRAINT [FK_OperationSpecialDocument_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [Operation_Id] bigint NULL CONSTRAINT [FK_OperationSpecialDocument_Operation] REFERENCES [dbo].[OperationSet] ([Id]) ON DELETE CASCADE,
     [SpecialDocument_Id] bigint NULL CONSTRAINT [FK_OperationSpecialDocument_SpecialDocument] REFERENCES [dbo].[SpecialDocumentSet] ([Id]),
     [SpecialDocumentType_Id] bigint NULL CONSTRAINT [FK_OperationSpecialDocument_SpecialDocumentType] REFERENCES [dbo].[SpecialDocumentTypeSet] ([Id]),
     [OperationSpecialDocumentPurpose_Id] bigint NULL CONSTRAINT [FK_OperationSpecialDocument_OperationSpecialDocumentPurpose] REFERENCES [dbo].[OperationSpecialDocumentPurposeSet] ([Id])
@@ -525,7 +525,7 @@ GO
 -- Paid actions (fees) of operations, each paid by a payment document.
 CREATE TABLE [dbo].[PaidActionSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Operation_Id] bigint NULL CONSTRAINT [FK_PaidAction_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [Operation_Id] bigint NULL CONSTRAINT [FK_PaidAction_Operation] REFERENCES [dbo].[OperationSet] ([Id]) ON DELETE CASCADE,
     [PaymentDocument_Id] bigint NULL
 );
 GO
@@ -533,14 +533,14 @@ GO
 -- Documents submitted for operations.
 CREATE TABLE [dbo].[SubmittedDocumentSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Operation_Id] bigint NULL CONSTRAINT [FK_SubmittedDocument_Operation] REFERENCES [dbo].[OperationSet] ([Id])
+    [Operation_Id] bigint NULL CONSTRAINT [FK_SubmittedDocument_Operation] REFERENCES [dbo].[OperationSet] ([Id]) ON DELETE CASCADE
 );
 GO
 
 -- Links of operations to their charges in the state payment system GIS GMP.
 CREATE TABLE [dbo].[GISGMPChargeReferenceSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Operation_Id] bigint NOT NULL CONSTRAINT [FK_GISGMPChargeReference_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [Operation_Id] bigint NOT NULL CONSTRAINT [FK_GISGMPChargeReference_Operation] REFERENCES [dbo].[OperationSet] ([Id]) ON DELETE CASCADE,
     [Charge_Id] bigint NOT NULL
 );
 GO
@@ -578,7 +578,7 @@ GO
 -- Leasings of cars from leasing companies.
 CREATE TABLE [dbo].[LeasingSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Car_Id] bigint NULL CONSTRAINT [FK_Leasing_Car] REFERENCES [dbo].[CarSet] ([Id]),
+    [Car_Id] bigint NULL CONSTRAINT [FK_Leasing_Car] REFERENCES [dbo].[CarSet] ([Id]) ON DELETE CASCADE,
     [LeasingCompany_Id] bigint NULL CONSTRAINT [FK_Leasing_LeasingCompany] REFERENCES [dbo].[LeasingCompanySet] ([Id]),
     [StartDate] datetime NOT NULL,
     [IsMortgagee] bit NOT NULL DEFAULT 0
@@ -588,7 +588,7 @@ GO
 -- Removals (ends) of leasings, by inspectorate.
 CREATE TABLE [dbo].[LeasingRemovalSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Leasing_Id] bigint NULL CONSTRAINT [FK_LeasingRemoval_Leasing] REFERENCES [dbo].[LeasingSet] ([Id]),
+    [Leasing_Id] bigint NULL CONSTRAINT [FK_LeasingRemoval_Leasing] REFERENCES [dbo].[LeasingSet] ([Id]) ON DELETE CASCADE,
     [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_LeasingRemoval_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
 );
 GO
@@ -596,7 +596,7 @@ GO
 -- Insurance policies (OSAGO) of cars.
 CREATE TABLE [dbo].[OsagoSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Car_Id] bigint NULL CONSTRAINT [FK_Osago_Car] REFERENCES [dbo].[CarSet] ([Id]),
+    [Car_Id] bigint NULL CONSTRAINT [FK_Osago_Car] REFERENCES [dbo].[CarSet] ([Id]) ON DELETE CASCADE,
     [InsuranceCompany_Id] bigint NULL CONSTRAINT [FK_Osago_InsuranceCompany] REFERENCES [dbo].[InsuranceCompanySet] ([Id])
 );
 GO
@@ -604,7 +604,7 @@ GO
 -- Documents of ownership of cars.
 CREATE TABLE [dbo].[OwnershipDocumentSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Car_Id] bigint NULL CONSTRAINT [FK_OwnershipDocument_Car] REFERENCES [dbo].[CarSet] ([Id])
+    [Car_Id] bigint NULL CONSTRAINT [FK_OwnershipDocument_Car] REFERENCES [dbo].[CarSet] ([Id]) ON DELETE CASCADE
 );
 GO
 
@@ -632,7 +632,7 @@ GO
 -- Documents of car aggregates (units) in car operations: issued, or shown by the owner (IsShown).
 CREATE TABLE [dbo].[AggregateDocumentSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [CarOperation_Id] bigint NULL CONSTRAINT [FK_AggregateDocument_CarOperation] REFERENCES [dbo].[OperationSet_CarOperation] ([Id]),
+    [CarOperation_Id] bigint NULL CONSTRAINT [FK_AggregateDocument_CarOperation] REFERENCES [dbo].[OperationSet_CarOperation] ([Id]) ON DELETE CASCADE,
     [AggregateType_Id] bigint NULL CONSTRAINT [FK_AggregateDocument_AggregateType] REFERENCES [dbo].[AggregateTypeSet] ([Id]),
     [IsShown] bit NOT NULL
 );

@@ -7,6 +7,6 @@ namespace IS.DaldeNia.Core.Data
     {
         public long Id { get; set; }
         public virtual MarkGroup MarkGroup { get; set; }
-        public long MarkGroup_Id { get; set; }
+        public long? MarkGroup_Id { get; set; }
     }
 }

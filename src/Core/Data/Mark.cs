@@ -7,9 +7,9 @@ namespace IS.DaldeNia.Core.Data
     {
         public long Id { get; set; }
         public virtual CarName CarName { get; set; }
-        public long CarName_Id { get; set; }
-        public long Inspectorate_Id { get; set; }
-        public long MoverType_Id { get; set; }
+        public long? CarName_Id { get; set; }
+        public long? Inspectorate_Id { get; set; }
+        public long? MoverType_Id { get; set; }
         public decimal Mass { get; set; }
     }
 }

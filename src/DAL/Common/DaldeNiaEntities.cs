@@ -25,7 +25,16 @@ namespace IS.DaldeNia.DAL.Common
             modelBuilder.Entity<CarArrival>().HasOptional(x => x.CarDeparture).WithOptionalDependent(x => x.CarArrival);
             // The current leasing of a car and the car of a leasing are two links.
             modelBuilder.Entity<Car>().HasOptional(x => x.Leasing).WithMany();
-            modelBuilder.Entity<Leasing>().HasOptional(x => x.Car).WithMany();
+            // The documents of a car or an operation are deleted with it, as in the database.
+            modelBuilder.Entity<Leasing>().HasOptional(x => x.Car).WithMany().WillCascadeOnDelete();
+            modelBuilder.Entity<Car>().HasMany(x => x.Osago).WithOptional(x => x.Car).HasForeignKey(x => x.Car_Id).WillCascadeOnDelete();
+            modelBuilder.Entity<OwnershipDocument>().HasOptional(x => x.Car).WithMany().WillCascadeOnDelete();
+            modelBuilder.Entity<AggregateDocument>().HasOptional(x => x.CarOperation).WithMany().WillCascadeOnDelete();
+            modelBuilder.Entity<Leasing>().HasMany(x => x.LeasingRemoval).WithOptional().HasForeignKey(x => x.Leasing_Id).WillCascadeOnDelete();
+            modelBuilder.Entity<Registration.Operation>().HasMany(x => x.OperationSpecialDocument).WithOptional(x => x.Operation).WillCascadeOnDelete();
+            modelBuilder.Entity<Registration.Operation>().HasMany(x => x.PaidAction).WithOptional(x => x.Operation).WillCascadeOnDelete();
+            modelBuilder.Entity<SubmittedDocument>().HasOptional(x => x.Operation).WithMany().WillCascadeOnDelete();
+            modelBuilder.Entity<GISGMPChargeReference>().HasRequired(x => x.Operation).WithMany().HasForeignKey(x => x.Operation_Id).WillCascadeOnDelete();
         }
 
         /// <summary>

@@ -199,6 +199,7 @@ GO
 -- Names of car models, each in a mark group.
 CREATE TABLE [dbo].[CarNameSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL,
     [MarkGroup_Id] bigint NULL CONSTRAINT [FK_CarName_MarkGroup] REFERENCES [dbo].[MarkGroupSet] ([Id])
 );
 GO
@@ -206,6 +207,7 @@ GO
 -- Marks (models) of cars, per inspectorate, with the mover type and mass.
 CREATE TABLE [dbo].[MarkSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL,
     [CarName_Id] bigint NULL CONSTRAINT [FK_Mark_CarName] REFERENCES [dbo].[CarNameSet] ([Id]),
     [Inspectorate_Id] bigint NULL CONSTRAINT [FK_Mark_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id]),
     [MoverType_Id] bigint NULL CONSTRAINT [FK_Mark_MoverType] REFERENCES [dbo].[MoverTypeSet] ([Id]),
@@ -391,6 +393,11 @@ GO
 CREATE TABLE [dbo].[PersonSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Number] bigint NOT NULL DEFAULT 0,
+    [Name] nvarchar(500) NULL,
+    [Address] nvarchar(1000) NULL,
+    [Inn] nvarchar(12) NULL,
+    [Kpp] nvarchar(9) NULL,
+    [PersonGroup_Id] bigint NULL,
     [IsActive] bit NOT NULL DEFAULT 1,
     [Version] int NOT NULL DEFAULT 0
 );

@@ -98,6 +98,27 @@ namespace SqlServerStandIn
             throw new FormatException("Unbalanced brackets in: " + sql);
         }
 
+        /// <summary>
+        /// Where the statement that starts at start ends: at the bracket that closes the one it
+        /// stands in, at a semicolon outside brackets, or at the end of the text.
+        /// </summary>
+        public static int EndOfScope(string sql, int start)
+        {
+            var depth = 0;
+            for (var i = start; i < sql.Length; i++)
+            {
+                if (sql[i] == '\'')
+                    i = sql.IndexOf('\'', i + 1);
+                else if (sql[i] == '(')
+                    depth++;
+                else if (sql[i] == ')' && depth-- == 0)
+                    return i;
+                else if (sql[i] == ';' && depth == 0)
+                    return i;
+            }
+            return sql.Length;
+        }
+
         public static List<string> SplitArguments(string list)
         {
             var result = new List<string>();

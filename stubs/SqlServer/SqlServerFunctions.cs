@@ -2,11 +2,14 @@
 using System;
 using System.Data.SQLite;
 using System.Globalization;
+using System.Linq;
 
 namespace SqlServerStandIn
 {
     public static class SqlServerFunctions
     {
+        public const string RightName = "TSQL_RIGHT";
+
         private static bool registered;
 
         public static void Register()
@@ -14,6 +17,9 @@ namespace SqlServerStandIn
             if (registered)
                 return;
             SQLiteFunction.RegisterFunction(typeof(CaseInsensitiveCollation));
+            SQLiteFunction.RegisterFunction(typeof(Concat));
+            SQLiteFunction.RegisterFunction(typeof(Right));
+            SQLiteFunction.RegisterFunction(typeof(Year));
             registered = true;
         }
 
@@ -27,6 +33,56 @@ namespace SqlServerStandIn
             {
                 return String.Compare(param1, param2, CultureInfo.InvariantCulture, CompareOptions.IgnoreCase);
             }
+        }
+
+        /// <summary>
+        /// CONCAT(a, b, ...): the values as text, NULL as empty text.
+        /// </summary>
+        [SQLiteFunction(Name = "CONCAT", Arguments = -1, FuncType = FunctionType.Scalar)]
+        private class Concat : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                return String.Concat(args.Select(Text));
+            }
+        }
+
+        /// <summary>
+        /// RIGHT(text, n): the last n characters.
+        /// </summary>
+        [SQLiteFunction(Name = RightName, Arguments = 2, FuncType = FunctionType.Scalar)]
+        private class Right : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (args[0] is DBNull)
+                    return DBNull.Value;
+                var text = Text(args[0]);
+                var length = Math.Min(Convert.ToInt32(args[1]), text.Length);
+                return text.Substring(text.Length - length);
+            }
+        }
+
+        /// <summary>
+        /// YEAR(date).
+        /// </summary>
+        [SQLiteFunction(Name = "YEAR", Arguments = 1, FuncType = FunctionType.Scalar)]
+        private class Year : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                return args[0] is DBNull ? (object)DBNull.Value : Date(args[0]).Year;
+            }
+        }
+
+        private static string Text(object value)
+        {
+            return value is DBNull || value == null ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        private static DateTime Date(object value)
+        {
+            return value is DateTime ? (DateTime)value : DateTime.Parse(Text(value), CultureInfo.InvariantCulture);
         }
     }
 }

@@ -14,7 +14,9 @@ namespace SqlServerStandIn
 
         private static readonly Regex Dbo = new Regex(@"(\[dbo\]|\bdbo)\.", RegexOptions.IgnoreCase);
         private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex Right = new Regex(@"\bRIGHT\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex DateLiteral = new Regex(@"'(\d{4}-\d{2}-\d{2})T(\d{2}:\d{2}:\d{2})(?:(\.\d*[1-9])0*|\.0+)?'");
+        private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*([^)]+?)\s*\)|(\d+))", RegexOptions.IgnoreCase);
         private static readonly Regex Unicode = new Regex(@"(?<![\w'])N'");
         private static readonly Regex IdentityInsert = new Regex(@"\bSET\s+IDENTITY_INSERT\s+\S+\s+(ON|OFF)\s*;?", RegexOptions.IgnoreCase);
         private static readonly Regex Identity = new Regex(@"\b(big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s*NOT\s+NULL\s+PRIMARY\s+KEY", RegexOptions.IgnoreCase);
@@ -30,12 +32,31 @@ namespace SqlServerStandIn
             sql = WithoutSchema(sql);
             sql = InlineFunction.ExpandCalls(sql, functions);
             sql = IsNull.Replace(sql, "IFNULL(");
+            // RIGHT is a keyword in SQLite (RIGHT JOIN), so the function goes by another name.
+            sql = Right.Replace(sql, SqlServerFunctions.RightName + "(");
             sql = Unicode.Replace(sql, "'");
+            sql = WithLimits(sql);
             // SQLite takes explicit ids in an INSERT without being asked.
             sql = IdentityInsert.Replace(sql, "");
             // Date literals take the form the provider stores dates in ("yyyy-MM-dd HH:mm:ss" and the
             // fraction without trailing zeros), so that they compare as text.
             return DateLiteral.Replace(sql, "'$1 $2$3'");
+        }
+
+        /// <summary>
+        /// SELECT TOP(n) ... becomes SELECT ... LIMIT n, the LIMIT at the end of the SELECT's own
+        /// brackets (or of the statement).
+        /// </summary>
+        private static string WithLimits(string sql)
+        {
+            for (var match = Top.Match(sql); match.Success; match = Top.Match(sql))
+            {
+                var end = Syntax.EndOfScope(sql, match.Index);
+                var limit = match.Groups[2].Success ? match.Groups[2].Value : match.Groups[3].Value;
+                sql = sql.Substring(0, match.Index) + "SELECT" + match.Groups[1].Value + sql.Substring(match.Index + match.Length, end - match.Index - match.Length).TrimEnd()
+                    + " LIMIT " + limit + " " + sql.Substring(end);
+            }
+            return sql;
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ namespace IS.DaldeNia.Core.Data
     public partial class CarName
     {
         public long Id { get; set; }
+        public string Name { get; set; }
         public virtual MarkGroup MarkGroup { get; set; }
         public long? MarkGroup_Id { get; set; }
     }

@@ -6,6 +6,7 @@ namespace IS.DaldeNia.Core.Data
     public partial class Mark
     {
         public long Id { get; set; }
+        public string Name { get; set; }
         public virtual CarName CarName { get; set; }
         public long? CarName_Id { get; set; }
         public long? Inspectorate_Id { get; set; }

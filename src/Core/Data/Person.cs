@@ -8,6 +8,11 @@ namespace IS.DaldeNia.Core.Data
     {
         public long Id { get; set; }
         public long Number { get; set; }
+        public string Name { get; set; }
+        public string Address { get; set; }
+        public string Inn { get; set; }
+        public string Kpp { get; set; }
+        public long? PersonGroup_Id { get; set; }
         public bool IsActive { get; set; }
         public int Version { get; set; }
     }

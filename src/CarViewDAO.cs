@@ -492,7 +492,7 @@ namespace IS.DaldeNia.DAL.Registration
             {
                 if (startDate != null)
                 {
-                    var str = "SELECT * FROM fnGetCar({0}, {1}, 1) WHERE Inspectorate_Id = {0} AND {2} IS NOT NULL AND (RegistrationDate>={2} OR DeregistrationDate >={2} OR ChangeDate >={2})" + search;
+                    var str = "SELECT * FROM fnGetCar({0}, {1}, 1, DEFAULT) WHERE Inspectorate_Id = {0} AND {2} IS NOT NULL AND (RegistrationDate>={2} OR DeregistrationDate >={2} OR ChangeDate >={2})" + search;
                     count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + str + ") t", inspectorateId, endDate, startDate).First();
                     return _unitOfWork.ExecuteQuery<CarView>(GetPaging(str, start, limit, sort),
                         inspectorateId, endDate, startDate).ToList();
@@ -500,7 +500,7 @@ namespace IS.DaldeNia.DAL.Registration
                 else
                 {
                     startDate = DateHelper.StartOfDay(startDate);
-                    var str = "SELECT * FROM fnGetCar({0}, {1}, 1) WHERE Inspectorate_Id = {0} ";
+                    var str = "SELECT * FROM fnGetCar({0}, {1}, 1, DEFAULT) WHERE Inspectorate_Id = {0} ";
                     if (!string.IsNullOrWhiteSpace(search))
                         str += " AND (1 = 1)" + search;
                     count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + str + ") t", inspectorateId, endDate).First();
@@ -512,14 +512,14 @@ namespace IS.DaldeNia.DAL.Registration
             {
                 if (startDate != null)
                 {
-                    var str = "SELECT * FROM fnGetCarWithChanges({0}, {1}, {3}) WHERE Inspectorate_Id = {0} AND {2} IS NOT NULL AND (RegistrationDate>={2} OR DeregistrationDate >={2} OR ChangeDate >={2})" + search;
+                    var str = "SELECT * FROM fnGetCarWithChanges({0}, {1}, {3}, DEFAULT) WHERE Inspectorate_Id = {0} AND {2} IS NOT NULL AND (RegistrationDate>={2} OR DeregistrationDate >={2} OR ChangeDate >={2})" + search;
                     count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + str + ") t", inspectorateId, endDate, startDate, onlyGrzChange).First();
                     return _unitOfWork.ExecuteQuery<CarView>(GetPaging(str, start, limit, sort),
                         inspectorateId, endDate, startDate, onlyGrzChange).ToList();
                 }
                 else
                 {
-                    var str = "SELECT * FROM fnGetCarWithChanges({0}, {1}, {2}) WHERE Inspectorate_Id = {0}";
+                    var str = "SELECT * FROM fnGetCarWithChanges({0}, {1}, {2}, DEFAULT) WHERE Inspectorate_Id = {0}";
                     if (!string.IsNullOrWhiteSpace(search))
                         str += " AND (1 = 1)" + search;
                     count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + str + ") t", inspectorateId, endDate, onlyGrzChange).First();

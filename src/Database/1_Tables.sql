@@ -347,7 +347,8 @@ CREATE TABLE [dbo].[RegionOptionSet] (
 );
 GO
 
--- Cars (self-propelled machines and trailers) with their current numbers; UpdateTimestamp grows with every change of the row. Leasing_Id is the current leasing.
+-- Cars (self-propelled machines and trailers) with their current numbers; UpdateTimestamp grows with every change of the row. Leasing_Id is the current leasing, and the Leasing* columns
+-- keep a copy of its data (fnGetCar computes them; LeasingDAO.UpdateCacheCar copies them here).
 CREATE TABLE [dbo].[CarSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Number] bigint NULL,
@@ -370,6 +371,15 @@ CREATE TABLE [dbo].[CarSet] (
     [SvrNumber] int NULL,
     [DiscardSvrSerie] nvarchar(10) NULL,
     [DiscardSvrNumber] int NULL,
+    [Color] nvarchar(100) NULL,
+    [LeasingCompany] nvarchar(500) NULL,
+    [LeasingIsMortgagee] bit NULL,
+    [LeasingContractNumber] nvarchar(100) NULL,
+    [LeasingStartDate] datetime NULL,
+    [LeasingEndDate] datetime NULL,
+    [LeasingNote] nvarchar(max) NULL,
+    [LeasingRemovalDate] datetime NULL,
+    [LeasingRemovalReason] nvarchar(max) NULL,
     [UpdateTimestamp] rowversion NOT NULL
 );
 GO
@@ -512,6 +522,21 @@ CREATE TABLE [dbo].[OperationSet_CheckupRegisteredCarOperation] (
 );
 GO
 
+-- Types of identity documents.
+CREATE TABLE [dbo].[IdentityDocumentTypeSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL
+);
+GO
+
+-- Natural persons, with their identity document.
+CREATE TABLE [dbo].[PersonSet_PhysicalPerson] (
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_PhysicalPerson_Person] REFERENCES [dbo].[PersonSet] ([Id]),
+    [IdentityDocumentType_Id] bigint NOT NULL CONSTRAINT [FK_PhysicalPerson_IdentityDocumentType] REFERENCES [dbo].[IdentityDocumentTypeSet] ([Id]),
+    [IdentityDocumentNumber] nvarchar(50) NULL
+);
+GO
+
 -- Juridical persons (organisations).
 CREATE TABLE [dbo].[PersonSet_JuridicalPerson] (
 [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_JuridicalPerson_Person] REFERENCES [dbo].[PersonSet] ([Id]),
@@ -587,7 +612,10 @@ CREATE TABLE [dbo].[LeasingSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Car_Id] bigint NULL CONSTRAINT [FK_Leasing_Car] REFERENCES [dbo].[CarSet] ([Id]) ON DELETE CASCADE,
     [LeasingCompany_Id] bigint NULL CONSTRAINT [FK_Leasing_LeasingCompany] REFERENCES [dbo].[LeasingCompanySet] ([Id]),
+    [ContractNumber] nvarchar(100) NULL,
     [StartDate] datetime NOT NULL,
+    [EndDate] datetime NULL,
+    [Note] nvarchar(max) NULL,
     [IsMortgagee] bit NOT NULL DEFAULT 0
 );
 GO
@@ -596,7 +624,9 @@ GO
 CREATE TABLE [dbo].[LeasingRemovalSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Leasing_Id] bigint NULL CONSTRAINT [FK_LeasingRemoval_Leasing] REFERENCES [dbo].[LeasingSet] ([Id]) ON DELETE CASCADE,
-    [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_LeasingRemoval_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
+    [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_LeasingRemoval_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id]),
+    [RemovalDate] datetime NULL,
+    [RemovalReason] nvarchar(max) NULL
 );
 GO
 

@@ -119,6 +119,57 @@ namespace SqlServerStandIn
             return sql.Length;
         }
 
+        private static readonly Regex TextCall = new Regex(@"\b(SUBSTRING|CONCAT|REPLACE|LEFT|TSQL_RIGHT|UPPER|LOWER|LTRIM|RTRIM|CAST\s*\(.*\bAS\s+N?VARCHAR)\b", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        /// <summary>
+        /// A + next to a string literal or a call that gives text concatenates: it becomes ||.
+        /// </summary>
+        public static string StringConcatenation(string sql)
+        {
+            var result = new StringBuilder(sql);
+            for (var i = sql.Length - 1; i >= 0; i--)
+            {
+                if (sql[i] != '+' || InLiteral(sql, i))
+                    continue;
+                var before = sql.Substring(0, i).TrimEnd();
+                var after = sql.Substring(i + 1).TrimStart();
+                if (before.EndsWith("'") || after.StartsWith("'") || EndsWithTextCall(before) || TextCall.Match(after).Index == 0 && TextCall.IsMatch(after))
+                {
+                    result.Remove(i, 1);
+                    result.Insert(i, "||");
+                }
+            }
+            return result.ToString();
+        }
+
+        private static bool EndsWithTextCall(string before)
+        {
+            if (!before.EndsWith(")"))
+                return false;
+            var depth = 0;
+            for (var i = before.Length - 1; i >= 0; i--)
+            {
+                if (before[i] == ')')
+                    depth++;
+                else if (before[i] == '(' && --depth == 0)
+                {
+                    var call = before.Substring(0, i).TrimEnd();
+                    var name = Regex.Match(call, @"(\w+)$").Value;
+                    return TextCall.IsMatch(name + "(" + before.Substring(i + 1));
+                }
+            }
+            return false;
+        }
+
+        private static bool InLiteral(string sql, int position)
+        {
+            var quotes = 0;
+            for (var i = 0; i < position; i++)
+                if (sql[i] == '\'')
+                    quotes++;
+            return quotes % 2 == 1;
+        }
+
         public static List<string> SplitArguments(string list)
         {
             var result = new List<string>();

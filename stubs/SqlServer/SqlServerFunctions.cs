@@ -20,6 +20,8 @@ namespace SqlServerStandIn
             SQLiteFunction.RegisterFunction(typeof(Concat));
             SQLiteFunction.RegisterFunction(typeof(Right));
             SQLiteFunction.RegisterFunction(typeof(Year));
+            SQLiteFunction.RegisterFunction(typeof(GetDate));
+            SQLiteFunction.RegisterFunction(typeof(Len));
             registered = true;
         }
 
@@ -72,6 +74,30 @@ namespace SqlServerStandIn
             public override object Invoke(object[] args)
             {
                 return args[0] is DBNull ? (object)DBNull.Value : Date(args[0]).Year;
+            }
+        }
+
+        /// <summary>
+        /// GETDATE(): now, in the form the provider stores dates in.
+        /// </summary>
+        [SQLiteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
+        private class GetDate : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture).TrimEnd('.');
+            }
+        }
+
+        /// <summary>
+        /// LEN(text): the length without trailing spaces.
+        /// </summary>
+        [SQLiteFunction(Name = "LEN", Arguments = 1, FuncType = FunctionType.Scalar)]
+        private class Len : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                return args[0] is DBNull ? (object)DBNull.Value : Text(args[0]).TrimEnd(' ').Length;
             }
         }
 

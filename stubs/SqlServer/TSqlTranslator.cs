@@ -17,6 +17,7 @@ namespace SqlServerStandIn
         private static readonly Regex Right = new Regex(@"\bRIGHT\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex DateLiteral = new Regex(@"'(\d{4}-\d{2}-\d{2})T(\d{2}:\d{2}:\d{2})(?:(\.\d*[1-9])0*|\.0+)?'");
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*([^)]+?)\s*\)|(\d+))", RegexOptions.IgnoreCase);
+        private static readonly Regex UpdateFrom = new Regex(@"^\s*UPDATE\s+(\w+)\s+SET\s+(.*?)\s+FROM\s+(\w+)\s+(\w+)\s+JOIN\s+(.*?)\s+ON\s+(.*?)\s+WHERE\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex Unicode = new Regex(@"(?<![\w'])N'");
         private static readonly Regex IdentityInsert = new Regex(@"\bSET\s+IDENTITY_INSERT\s+\S+\s+(ON|OFF)\s*;?", RegexOptions.IgnoreCase);
         private static readonly Regex Identity = new Regex(@"\b(big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s*NOT\s+NULL\s+PRIMARY\s+KEY", RegexOptions.IgnoreCase);
@@ -30,12 +31,18 @@ namespace SqlServerStandIn
         public static string Translate(string sql, IDictionary<string, InlineFunction> functions)
         {
             sql = WithoutSchema(sql);
+            // UPDATE alias SET ... FROM table alias JOIN source ON ... WHERE ... takes SQLite's form.
+            var update = UpdateFrom.Match(sql);
+            if (update.Success && update.Groups[1].Value == update.Groups[4].Value)
+                sql = "UPDATE " + update.Groups[3].Value + " AS " + update.Groups[1].Value + " SET " + update.Groups[2].Value + " FROM " + update.Groups[5].Value
+                    + " WHERE (" + update.Groups[6].Value + ") AND (" + update.Groups[7].Value + ")";
             sql = InlineFunction.ExpandCalls(sql, functions);
             sql = IsNull.Replace(sql, "IFNULL(");
             // RIGHT is a keyword in SQLite (RIGHT JOIN), so the function goes by another name.
             sql = Right.Replace(sql, SqlServerFunctions.RightName + "(");
             sql = Unicode.Replace(sql, "'");
             sql = WithLimits(sql);
+            sql = Syntax.StringConcatenation(sql);
             // SQLite takes explicit ids in an INSERT without being asked.
             sql = IdentityInsert.Replace(sql, "");
             // Date literals take the form the provider stores dates in ("yyyy-MM-dd HH:mm:ss" and the

@@ -27,6 +27,7 @@ namespace IS.DaldeNia.Core.Data
         public bool IsGetByGRZ { get; set; }
         public string VIN { get; set; }
         public int? IssueYear { get; set; }
+        public string Color { get; set; }
         public string Grz { get; set; }
         public string DiscardGRZ { get; set; }
         public string Psm { get; set; }

@@ -1,3 +1,5 @@
+using System;
+
 namespace IS.DaldeNia.Core.Data
 {
     /// <summary>
@@ -7,6 +9,8 @@ namespace IS.DaldeNia.Core.Data
     {
         public long Id { get; set; }
         public long? Leasing_Id { get; set; }
+        public DateTime? RemovalDate { get; set; }
+        public string RemovalReason { get; set; }
         public long Inspectorate_Id { get; set; }
     }
 }

@@ -85,6 +85,7 @@ namespace IS.DaldeNia.DAL.Common
         public virtual DbSet<ImnsExport> ImnsExportSet { get; set; }
         public virtual DbSet<Inspector> InspectorSet { get; set; }
         public virtual DbSet<Inspectorate> InspectorateSet { get; set; }
+        public virtual DbSet<IdentityDocumentType> IdentityDocumentTypeSet { get; set; }
         public virtual DbSet<InsuranceCompany> InsuranceCompanySet { get; set; }
         public virtual DbSet<InternalSubtype> InternalSubtypeSet { get; set; }
         public virtual DbSet<LeasingCompany> LeasingCompanySet { get; set; }

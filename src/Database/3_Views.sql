@@ -1,0 +1,109 @@
+-- Views of the registration database (SQL Server).
+
+-- Car types: one row per row of CarTypeSet.
+CREATE VIEW [dbo].[vwCarType] AS
+SELECT [Id] FROM [dbo].[CarTypeSet];
+GO
+
+-- Departures of cars, each with its arrival when the car has arrived.
+CREATE VIEW [dbo].[vwCarDepartureArrival] AS
+SELECT d.[Id], d.[Car_Id], a.[Id] AS [CarArrival_Id]
+FROM [dbo].[CarDepartureSet] d
+LEFT JOIN [dbo].[CarArrivalSet] a ON a.[CarDeparture_Id] = d.[Id];
+GO
+
+-- Register of certifications, with the code of the inspectorate that created each.
+CREATE VIEW [dbo].[vwCertification] AS
+SELECT c.[Id], c.[Inspectorate_Id], i.[Code] AS [InspectorateCode], c.[CreationDate]
+FROM [dbo].[CertificationSet] c
+LEFT JOIN [dbo].[InspectorateSet] i ON i.[Id] = c.[Inspectorate_Id];
+GO
+
+-- Register of car operations (registrations and changes), by the inspectorate of the inspector.
+CREATE VIEW [dbo].[vwCarOperation] AS
+SELECT o.[Id], i.[Inspectorate_Id], o.[OperationDate], x.[Car_Id]
+FROM [dbo].[OperationSet_CarOperation] x
+JOIN [dbo].[OperationSet] o ON o.[Id] = x.[Id]
+JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id];
+GO
+
+-- Register of deregistrations, by the inspectorate of the inspector.
+CREATE VIEW [dbo].[vwCarDeregistrationOperation] AS
+SELECT o.[Id], i.[Inspectorate_Id], o.[OperationDate], x.[Car_Id]
+FROM [dbo].[OperationSet_CarDeregistrationOperation] x
+JOIN [dbo].[OperationSet] o ON o.[Id] = x.[Id]
+JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id];
+GO
+
+-- Register of machine passports (PSM) issued in car operations.
+CREATE VIEW [dbo].[vwPsmRegister] AS
+SELECT o.[Id], i.[Inspectorate_Id], o.[OperationDate], x.[Car_Id], x.[PsmSerie], x.[PsmNumber]
+FROM [dbo].[OperationSet_CarOperation] x
+JOIN [dbo].[OperationSet] o ON o.[Id] = x.[Id]
+JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+WHERE x.[PsmNumber] IS NOT NULL;
+GO
+
+-- Register of registration certificates (SVR) issued in car operations.
+CREATE VIEW [dbo].[vwSvrRegister] AS
+SELECT o.[Id], i.[Inspectorate_Id], o.[OperationDate], x.[Car_Id], x.[SvrSerie], x.[SvrNumber]
+FROM [dbo].[OperationSet_CarOperation] x
+JOIN [dbo].[OperationSet] o ON o.[Id] = x.[Id]
+JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+WHERE x.[SvrNumber] IS NOT NULL;
+GO
+
+-- Register of aggregate documents issued in car operations.
+CREATE VIEW [dbo].[vwAggregateDocumentRegister] AS
+SELECT d.[Id], i.[Inspectorate_Id], o.[OperationDate], co.[Car_Id], d.[AggregateType_Id]
+FROM [dbo].[AggregateDocumentSet] d
+JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = d.[CarOperation_Id]
+JOIN [dbo].[OperationSet] o ON o.[Id] = co.[Id]
+JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+WHERE d.[IsShown] = 0;
+GO
+
+-- Register of aggregate documents shown by owners in car operations.
+CREATE VIEW [dbo].[vwShownAggregateDocumentRegister] AS
+SELECT d.[Id], i.[Inspectorate_Id], o.[OperationDate], co.[Car_Id], d.[AggregateType_Id]
+FROM [dbo].[AggregateDocumentSet] d
+JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = d.[CarOperation_Id]
+JOIN [dbo].[OperationSet] o ON o.[Id] = co.[Id]
+JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+WHERE d.[IsShown] = 1;
+GO
+
+-- Register of leasings: the inspectorate of the leasing company; the leasing takes effect (OperationDate) on its start.
+CREATE VIEW [dbo].[vwLeasing] AS
+SELECT l.[Id], c.[Inspectorate_Id], l.[StartDate] AS [OperationDate], l.[StartDate], l.[Car_Id], l.[LeasingCompany_Id]
+FROM [dbo].[LeasingSet] l
+JOIN [dbo].[LeasingCompanySet] c ON c.[Id] = l.[LeasingCompany_Id];
+GO
+
+-- Export feed of cars: each car with the stamp of its last change.
+CREATE VIEW [dbo].[vwCarExport] AS
+SELECT c.[Id], CAST(c.[UpdateTimestamp] AS bigint) AS [UpdateTimestamp], c.[IssueYear]
+FROM [dbo].[CarSet] c;
+GO
+
+-- Records sent to the tax service (IMNS), by the inspectorate of the inspector who sent them.
+CREATE VIEW [dbo].[vwSendItemImns] AS
+SELECT e.[Id], i.[Inspectorate_Id], e.[ImnsExportDate], e.[FileName], e.[CarOperation_Id]
+FROM [dbo].[ImnsExportSet] e
+JOIN [dbo].[InspectorSet] i ON i.[Id] = e.[Inspector_Id];
+GO
+
+-- Car register: one row per car (Id = Car_Id) as it stands now, with the latest change date (fnGetCar).
+CREATE VIEW [dbo].[vwCar] AS
+SELECT * FROM [dbo].[fnGetCar](NULL, NULL, 0, 0);
+GO
+
+-- Cars on the register (not archived), with their current unit numbers.
+CREATE VIEW [dbo].[vwCarActual] AS
+SELECT * FROM [dbo].[vwCar] WHERE [IsArchive] = 0;
+GO
+
+-- Cars whose plate was issued through the "by plate" register (IsGetByGRZ), as they stand now.
+CREATE VIEW [dbo].[vwGetByGRZ] AS
+SELECT * FROM [dbo].[vwCar] WHERE [IsGetByGRZ] = 1;
+GO

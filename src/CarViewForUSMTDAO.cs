@@ -20,7 +20,7 @@ namespace IS.DaldeNia.DAL.Registration
         /// </summary>
         public List<CarView> GetCarByWorkNumberAndSvr(string workNumber, string certificateSeries, string certificateNumber, DateTime? inspectionDate = null)
         {
-            return _unitOfWork.ExecuteQuery<CarView>("SELECT * FROM vwCar WHERE WorkNumber = {0} AND SvrSerie = {1} AND SvrNumber = {2}" + OnDate,
+            return _unitOfWork.ExecuteQuery<CarView>("SELECT * FROM vwCar WHERE WorkNumber = {0} AND SvrSerie = {1} AND CAST(SvrNumber AS nvarchar(10)) = {2}" + OnDate,
                 workNumber, certificateSeries, certificateNumber, inspectionDate).ToList();
         }
 
@@ -29,7 +29,7 @@ namespace IS.DaldeNia.DAL.Registration
         /// </summary>
         public List<CarView> GetCarByWorkNumberOrSvr(string workNumber, string certificateSeries, string certificateNumber, DateTime inspectionDate)
         {
-            return _unitOfWork.ExecuteQuery<CarView>("SELECT * FROM vwCar WHERE (WorkNumber = {0} OR (SvrSerie = {1} AND SvrNumber = {2}))" + OnDate,
+            return _unitOfWork.ExecuteQuery<CarView>("SELECT * FROM vwCar WHERE (WorkNumber = {0} OR (SvrSerie = {1} AND CAST(SvrNumber AS nvarchar(10)) = {2}))" + OnDate,
                 workNumber, certificateSeries, certificateNumber, inspectionDate).ToList();
         }
     }

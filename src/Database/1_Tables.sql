@@ -57,9 +57,10 @@ CREATE TABLE [dbo].[CarTaxRateSet] (
 );
 GO
 
--- Checkup results.
+-- Checkup results (1: passed).
 CREATE TABLE [dbo].[CheckupResultSet] (
-    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL
 );
 GO
 
@@ -388,14 +389,23 @@ GO
 CREATE TABLE [dbo].[CarDepartureSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Car_Id] bigint NULL CONSTRAINT [FK_CarDeparture_Car] REFERENCES [dbo].[CarSet] ([Id]),
-    [Inspector_Id] bigint NULL CONSTRAINT [FK_CarDeparture_Inspector] REFERENCES [dbo].[InspectorSet] ([Id])
+    [Inspector_Id] bigint NULL CONSTRAINT [FK_CarDeparture_Inspector] REFERENCES [dbo].[InspectorSet] ([Id]),
+    [DepartureDate] datetime NULL
 );
 GO
 
 -- Arrivals of cars, each after its departure.
 CREATE TABLE [dbo].[CarArrivalSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [CarDeparture_Id] bigint NULL CONSTRAINT [FK_CarArrival_CarDeparture] REFERENCES [dbo].[CarDepartureSet] ([Id])
+    [CarDeparture_Id] bigint NULL CONSTRAINT [FK_CarArrival_CarDeparture] REFERENCES [dbo].[CarDepartureSet] ([Id]),
+    [ArrivalDate] datetime NULL
+);
+GO
+
+-- Groups of persons (natural person, legal entity, sole trader...).
+CREATE TABLE [dbo].[PersonGroupSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL
 );
 GO
 
@@ -407,7 +417,11 @@ CREATE TABLE [dbo].[PersonSet] (
     [Address] nvarchar(1000) NULL,
     [Inn] nvarchar(12) NULL,
     [Kpp] nvarchar(9) NULL,
-    [PersonGroup_Id] bigint NULL,
+    [Ogrn] nvarchar(15) NULL,
+    [OkatoCode] nvarchar(11) NULL,
+    [District] nvarchar(255) NULL,
+    [PersonGroup_Id] bigint NULL CONSTRAINT [FK_Person_PersonGroup] REFERENCES [dbo].[PersonGroupSet] ([Id]),
+    [ActivityType_Id] bigint NULL,
     [IsActive] bit NOT NULL DEFAULT 1,
     [Version] int NOT NULL DEFAULT 0
 );
@@ -492,7 +506,8 @@ CREATE TABLE [dbo].[OperationSet_CarOperation] (
     [GrzCode] nvarchar(10) NULL,
     [SubtypeTypeGRZ] int NULL,
     [GrzIssueDate] datetime NULL,
-    [ReissueGRZ] nvarchar(20) NULL
+    [ReissueGRZ] nvarchar(20) NULL,
+    [RegistrationEndDate] datetime NULL
 );
 GO
 
@@ -518,7 +533,8 @@ GO
 -- Checkups (technical inspections) of registered cars, each on a car operation.
 CREATE TABLE [dbo].[OperationSet_CheckupRegisteredCarOperation] (
 [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_CheckupRegisteredCarOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
-    [CarOperation_Id] bigint NULL CONSTRAINT [FK_CheckupRegisteredCarOperation_CarOperation] REFERENCES [dbo].[OperationSet_CarOperation] ([Id])
+    [CarOperation_Id] bigint NULL CONSTRAINT [FK_CheckupRegisteredCarOperation_CarOperation] REFERENCES [dbo].[OperationSet_CarOperation] ([Id]),
+    [CheckupResult_Id] bigint NULL CONSTRAINT [FK_CheckupRegisteredCarOperation_CheckupResult] REFERENCES [dbo].[CheckupResultSet] ([Id])
 );
 GO
 
@@ -533,7 +549,11 @@ GO
 CREATE TABLE [dbo].[PersonSet_PhysicalPerson] (
     [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_PhysicalPerson_Person] REFERENCES [dbo].[PersonSet] ([Id]),
     [IdentityDocumentType_Id] bigint NOT NULL CONSTRAINT [FK_PhysicalPerson_IdentityDocumentType] REFERENCES [dbo].[IdentityDocumentTypeSet] ([Id]),
-    [IdentityDocumentNumber] nvarchar(50) NULL
+    [IdentityDocumentNumber] nvarchar(50) NULL,
+    [Surname] nvarchar(255) NULL,
+    [Firstname] nvarchar(255) NULL,
+    [Middlename] nvarchar(255) NULL,
+    [BirthDate] datetime NULL
 );
 GO
 

@@ -49,17 +49,21 @@ GO
 -- State of every car as of @date (NULL: with every operation): its registration and deregistration (IsArchive) on or
 -- before the date, the owner and unit numbers of its latest car operation, the plate (IssuedGrz "0077 AB 50"), PSM
 -- (CurrentPsm "AB 000123") and SVR of the latest operations that issued one, whether it is stolen or under
--- constraint, and its current leasing. One row per car (Car_Id); the register functions below add the row Id.
+-- constraint (the register's OperationDate is the registration date), its latest checkup and the next one due (a year after the latest passed checkup), and its current
+-- leasing. One row per car (Car_Id); the register functions below add the row Id.
 CREATE FUNCTION [dbo].[fnGetCarState] (@date datetime)
 RETURNS TABLE
 AS
 RETURN (
     SELECT c.[Id] AS [Car_Id], c.[Number], c.[Mark_Id], m.[Name] AS [Mark], cn.[Name] AS [CarName], c.[IssueYear], c.[VIN], c.[Color], c.[IsGetByGRZ],
-        reg.[OperationDate] AS [RegistrationDate], ri.[Inspectorate_Id] AS [RegisteredInspectorate_Id],
+        reg.[OperationDate] AS [RegistrationDate], reg.[OperationDate], ri.[Inspectorate_Id] AS [RegisteredInspectorate_Id],
         dereg.[OperationDate] AS [DeregistrationDate], CAST(CASE WHEN dereg.[Id] IS NULL THEN 0 ELSE 1 END AS bit) AS [IsArchive],
         li.[Inspectorate_Id], p.[Id] AS [Person_Id], p.[Number] AS [PersonNumber], p.[Name] AS [PersonName], p.[Address] AS [PersonAddress],
-        p.[Inn] AS [INN], p.[Kpp] AS [KPP], p.[PersonGroup_Id],
+        p.[Inn] AS [INN], p.[Kpp] AS [KPP], p.[Ogrn], p.[OkatoCode], p.[District], p.[PersonGroup_Id], pg.[Name] AS [PersonGroupName], p.[ActivityType_Id],
         last.[WorkNumber], last.[EngineNumber], last.[TransmissionNumber], last.[MainAxleNumber], last.[OtherAxleNumbers],
+        last.[EngineModelName], last.[EnginePowerKW], last.[EnginePowerLS], last.[RegistrationEndDate],
+        svr.[OperationDate] AS [SvrDate], chk.[OperationDate] AS [CheckupDate], chk.[CheckupResult_Id] AS [CheckupResultId],
+        DATEADD(year, 1, passed.[OperationDate]) AS [NextCheckupDate],
         grz.[GrzSerie], grz.[GrzNumber], CAST(grz.[GrzCode] AS int) AS [GrzRegion],
         CASE WHEN grz.[Id] IS NULL THEN NULL ELSE CONCAT(RIGHT(CONCAT('0000', grz.[GrzNumber]), 4), ' ', grz.[GrzSerie], ' ', grz.[GrzCode]) END AS [IssuedGrz],
         psm.[PsmSerie], psm.[PsmNumber], CASE WHEN psm.[Id] IS NULL THEN NULL ELSE CONCAT(psm.[PsmSerie], ' ', RIGHT(CONCAT('000000', psm.[PsmNumber]), 6)) END AS [CurrentPsm],
@@ -82,18 +86,28 @@ RETURN (
     LEFT JOIN (SELECT d.[Id], d.[Car_Id], o.[OperationDate], ROW_NUMBER() OVER (PARTITION BY d.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
         FROM [dbo].[OperationSet_CarDeregistrationOperation] d JOIN [dbo].[OperationSet] o ON o.[Id] = d.[Id]
         WHERE o.[OperationDate] <= ISNULL(@date, o.[OperationDate])) dereg ON dereg.[Car_Id] = c.[Id] AND dereg.[Row] = 1
-    LEFT JOIN (SELECT co.[Id], co.[Car_Id], co.[WorkNumber], co.[EngineNumber], co.[TransmissionNumber], co.[MainAxleNumber], co.[OtherAxleNumbers], o.[Person_Id], o.[Inspector_Id], ROW_NUMBER() OVER (PARTITION BY co.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
+    LEFT JOIN (SELECT co.[Id], co.[Car_Id], co.[WorkNumber], co.[EngineNumber], co.[TransmissionNumber], co.[MainAxleNumber], co.[OtherAxleNumbers], co.[EngineModelName], co.[EnginePowerKW], co.[EnginePowerLS], co.[RegistrationEndDate], o.[Person_Id], o.[Inspector_Id], ROW_NUMBER() OVER (PARTITION BY co.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
         FROM [dbo].[OperationSet_CarOperation] co JOIN [dbo].[OperationSet] o ON o.[Id] = co.[Id]
         WHERE o.[OperationDate] <= ISNULL(@date, o.[OperationDate])) last ON last.[Car_Id] = c.[Id] AND last.[Row] = 1
     LEFT JOIN [dbo].[InspectorSet] li ON li.[Id] = last.[Inspector_Id]
     LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = last.[Person_Id]
+    LEFT JOIN [dbo].[PersonGroupSet] pg ON pg.[Id] = p.[PersonGroup_Id]
+    LEFT JOIN (SELECT co.[Car_Id], o.[OperationDate], ch.[CheckupResult_Id], ROW_NUMBER() OVER (PARTITION BY co.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
+        FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] ch JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
+        JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = ch.[CarOperation_Id]
+        WHERE o.[OperationDate] <= ISNULL(@date, o.[OperationDate])) chk ON chk.[Car_Id] = c.[Id] AND chk.[Row] = 1
+    LEFT JOIN (SELECT co.[Car_Id], MAX(o.[OperationDate]) AS [OperationDate]
+        FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] ch JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
+        JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = ch.[CarOperation_Id]
+        WHERE ch.[CheckupResult_Id] = 1 AND o.[OperationDate] <= ISNULL(@date, o.[OperationDate])
+        GROUP BY co.[Car_Id]) passed ON passed.[Car_Id] = c.[Id]
     LEFT JOIN (SELECT co.[Id], co.[Car_Id], co.[GrzSerie], co.[GrzNumber], co.[GrzCode], ROW_NUMBER() OVER (PARTITION BY co.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
         FROM [dbo].[OperationSet_CarOperation] co JOIN [dbo].[OperationSet] o ON o.[Id] = co.[Id]
         WHERE co.[GrzNumber] IS NOT NULL AND o.[OperationDate] <= ISNULL(@date, o.[OperationDate])) grz ON grz.[Car_Id] = c.[Id] AND grz.[Row] = 1
     LEFT JOIN (SELECT co.[Id], co.[Car_Id], co.[PsmSerie], co.[PsmNumber], ROW_NUMBER() OVER (PARTITION BY co.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
         FROM [dbo].[OperationSet_CarOperation] co JOIN [dbo].[OperationSet] o ON o.[Id] = co.[Id]
         WHERE co.[PsmNumber] IS NOT NULL AND o.[OperationDate] <= ISNULL(@date, o.[OperationDate])) psm ON psm.[Car_Id] = c.[Id] AND psm.[Row] = 1
-    LEFT JOIN (SELECT co.[Id], co.[Car_Id], co.[SvrSerie], co.[SvrNumber], ROW_NUMBER() OVER (PARTITION BY co.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
+    LEFT JOIN (SELECT co.[Id], co.[Car_Id], co.[SvrSerie], co.[SvrNumber], o.[OperationDate], ROW_NUMBER() OVER (PARTITION BY co.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
         FROM [dbo].[OperationSet_CarOperation] co JOIN [dbo].[OperationSet] o ON o.[Id] = co.[Id]
         WHERE co.[SvrNumber] IS NOT NULL AND o.[OperationDate] <= ISNULL(@date, o.[OperationDate])) svr ON svr.[Car_Id] = c.[Id] AND svr.[Row] = 1
     LEFT JOIN [dbo].[LeasingSet] l ON l.[Id] = c.[Leasing_Id]
@@ -172,4 +186,109 @@ RETURN (
         AND (ISNULL(@onlyGrzChange, 0) = 0 OR op.[OperationType_Id] IN (8, 14) OR op.[GrzNumber] IS NOT NULL OR op.[ReissueGRZ] IS NOT NULL)
         AND (@inspectorate_Id IS NULL OR @operationInspectorate = 1 OR car.[Inspectorate_Id] = @inspectorate_Id)
 );
+GO
+
+-- Cars of a person (by number; every person when null) with a car operation in the period (no bound when null).
+CREATE FUNCTION [dbo].[fnGetCarWithOperationsReport] (@personNumber bigint, @dateFrom datetime, @dateTo datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT * FROM [dbo].[fnGetCar](NULL, NULL, 0, 0) c
+    WHERE (@personNumber IS NULL OR c.[PersonNumber] = @personNumber)
+        AND EXISTS (SELECT 1 FROM [dbo].[OperationSet_CarOperation] co JOIN [dbo].[OperationSet] o ON o.[Id] = co.[Id]
+            WHERE co.[Car_Id] = c.[Car_Id] AND o.[OperationDate] >= ISNULL(@dateFrom, o.[OperationDate]) AND o.[OperationDate] <= ISNULL(@dateTo, o.[OperationDate]))
+);
+GO
+
+-- Car register as of @informationDate (NULL: now) with the name and birth date of natural-person owners.
+CREATE FUNCTION [dbo].[fnGetCarForSearch] (@informationDate datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT c.*, pp.[Surname], pp.[Firstname], pp.[Middlename], pp.[BirthDate]
+    FROM [dbo].[fnGetCar](NULL, @informationDate, 0, 0) c
+    LEFT JOIN [dbo].[PersonSet_PhysicalPerson] pp ON pp.[Id] = c.[Person_Id]
+);
+GO
+
+-- Theft register: every stolen car, returned (DateReturn) or not (IsInStealing), with its numbers, owner and mark.
+CREATE FUNCTION [dbo].[fnGetStealingregisterCar] ()
+RETURNS TABLE
+AS
+RETURN (
+    SELECT s.[Id], s.[VIN], s.[WorkNumber], s.[EngineNumber], s.[TransmissionNumber], s.[MainAxleNumber], s.[OtherAxleNumber] AS [OtherAxleNumbers],
+        s.[GrzNumber] AS [IssuedGrz], s.[OwnerName] AS [PersonName], s.[Mark], s.[DateReturn],
+        CAST(CASE WHEN s.[DateReturn] IS NULL THEN 1 ELSE 0 END AS bit) AS [IsInStealing]
+    FROM [dbo].[StealingSet] s
+);
+GO
+
+-- Theft register with the registered cars whose machine passport or registration certificate was discarded (lost).
+CREATE FUNCTION [dbo].[fnGetStealingRegisterDiscardPsmSvrCar] ()
+RETURNS TABLE
+AS
+RETURN (
+    SELECT * FROM [dbo].[fnGetStealingregisterCar]()
+    UNION ALL
+    SELECT c.[Id], c.[VIN], c.[WorkNumber], c.[EngineNumber], c.[TransmissionNumber], c.[MainAxleNumber], c.[OtherAxleNumbers],
+        c.[IssuedGrz], c.[PersonName], c.[Mark], NULL, c.[IsInStealing]
+    FROM [dbo].[fnGetCar](NULL, NULL, 0, 0) c
+    WHERE c.[IsArchive] = 0 AND (c.[DiscardPsm] IS NOT NULL OR c.[DiscardSvr] IS NOT NULL)
+);
+GO
+
+-- Universal search of the car register as of @reportDate (NULL: now): each argument that is null or empty does not
+-- filter; @selectType 0 every car, 1 the registered ones, 2 the archived ones; at most @selectTop rows.
+CREATE FUNCTION [dbo].[fnGetCarNowForUnivSearch] (@inspectorate_Id bigint, @reportDate datetime, @markName nvarchar(255), @selectType int,
+    @registrationDateFrom datetime, @registrationDateTo datetime, @deregistrationDateFrom datetime, @deregistrationDateTo datetime,
+    @svrDateFrom datetime, @svrDateTo datetime, @checkupDateFrom datetime, @checkupDateTo datetime,
+    @grz nvarchar(20), @svr nvarchar(20), @psm nvarchar(20), @color nvarchar(100), @engineModel nvarchar(255), @VIN nvarchar(50),
+    @engineNumber nvarchar(50), @workNumber nvarchar(50), @transmissionNumber nvarchar(50), @mainAxleNumber nvarchar(50),
+    @personName nvarchar(500), @personNumber nvarchar(20), @inn nvarchar(12), @ogrn nvarchar(15),
+    @enginePowerFrom int, @enginePowerTo int, @issueYearFrom int, @issueYearTo int, @kpp nvarchar(9), @okatoCode nvarchar(11), @selectTop int = 1000000)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT TOP (@selectTop) * FROM [dbo].[fnGetCar](@inspectorate_Id, @reportDate, 0, 0) c
+    WHERE (ISNULL(@selectType, 0) = 0 OR (@selectType = 1 AND c.[IsArchive] = 0) OR (@selectType = 2 AND c.[IsArchive] = 1))
+        AND (ISNULL(@markName, '') = '' OR c.[Mark] LIKE '%' + @markName + '%')
+        AND c.[RegistrationDate] >= ISNULL(@registrationDateFrom, c.[RegistrationDate]) AND c.[RegistrationDate] <= ISNULL(@registrationDateTo, c.[RegistrationDate])
+        AND (@deregistrationDateFrom IS NULL OR c.[DeregistrationDate] >= @deregistrationDateFrom) AND (@deregistrationDateTo IS NULL OR c.[DeregistrationDate] <= @deregistrationDateTo)
+        AND (@svrDateFrom IS NULL OR c.[SvrDate] >= @svrDateFrom) AND (@svrDateTo IS NULL OR c.[SvrDate] <= @svrDateTo)
+        AND (@checkupDateFrom IS NULL OR c.[CheckupDate] >= @checkupDateFrom) AND (@checkupDateTo IS NULL OR c.[CheckupDate] <= @checkupDateTo)
+        AND (ISNULL(@grz, '') = '' OR c.[IssuedGrz] = @grz) AND (ISNULL(@svr, '') = '' OR c.[IssuedSvr] = @svr) AND (ISNULL(@psm, '') = '' OR c.[CurrentPsm] = @psm) AND (ISNULL(@color, '') = '' OR c.[Color] = @color)
+        AND (ISNULL(@engineModel, '') = '' OR c.[EngineModelName] = @engineModel) AND (ISNULL(@VIN, '') = '' OR c.[VIN] = @VIN) AND (ISNULL(@engineNumber, '') = '' OR c.[EngineNumber] = @engineNumber) AND (ISNULL(@workNumber, '') = '' OR c.[WorkNumber] = @workNumber)
+        AND (ISNULL(@transmissionNumber, '') = '' OR c.[TransmissionNumber] = @transmissionNumber) AND (ISNULL(@mainAxleNumber, '') = '' OR c.[MainAxleNumber] = @mainAxleNumber)
+        AND (ISNULL(@personName, '') = '' OR c.[PersonName] LIKE '%' + @personName + '%')
+        AND (ISNULL(@personNumber, '') = '' OR CAST(c.[PersonNumber] AS nvarchar(20)) = @personNumber)
+        AND (ISNULL(@inn, '') = '' OR c.[INN] = @inn) AND (ISNULL(@ogrn, '') = '' OR c.[Ogrn] = @ogrn) AND (ISNULL(@kpp, '') = '' OR c.[KPP] = @kpp)
+        AND (ISNULL(@okatoCode, '') = '' OR c.[OkatoCode] LIKE @okatoCode + '%')
+        AND (@enginePowerFrom IS NULL OR c.[EnginePowerLS] >= @enginePowerFrom) AND (@enginePowerTo IS NULL OR c.[EnginePowerLS] <= @enginePowerTo)
+        AND (@issueYearFrom IS NULL OR c.[IssueYear] >= @issueYearFrom) AND (@issueYearTo IS NULL OR c.[IssueYear] <= @issueYearTo)
+);
+GO
+
+-- Universal search of the car register (UnitOfWork.spSearchCar): the filters of fnGetCarNowForUnivSearch as of
+-- @searchOnDate (else @reportDate), and the lists of marks, owners, activity types and person groups as comma-separated
+-- ids; archived cars are kept only with @loadFullArchive or when only archived cars are asked for.
+CREATE PROCEDURE [dbo].[spSearchCar] @inspectorate_Id bigint, @reportDate datetime, @markName nvarchar(255), @markList nvarchar(max),
+    @personList nvarchar(max), @actionTypeList nvarchar(max), @personGroupList nvarchar(max), @selectType int,
+    @registrationDateFrom datetime, @registrationDateTo datetime, @deregistrationDateFrom datetime, @deregistrationDateTo datetime,
+    @svrDateFrom datetime, @svrDateTo datetime, @checkupDateFrom datetime, @checkupDateTo datetime,
+    @grz nvarchar(20), @svr nvarchar(20), @psm nvarchar(20), @color nvarchar(100), @engineModel nvarchar(255), @VIN nvarchar(50),
+    @engineNumber nvarchar(50), @workNumber nvarchar(50), @transmissionNumber nvarchar(50), @mainAxleNumber nvarchar(50),
+    @personName nvarchar(500), @personNumber nvarchar(20), @inn nvarchar(12), @ogrn nvarchar(15),
+    @enginePowerFrom int, @enginePowerTo int, @issueYearFrom int, @issueYearTo int, @loadFullArchive bit, @kpp nvarchar(9),
+    @okatoCode nvarchar(11), @district nvarchar(255), @searchOnDate datetime, @selectTop int
+AS
+SELECT TOP (@selectTop) * FROM [dbo].[fnGetCarNowForUnivSearch](@inspectorate_Id, ISNULL(@searchOnDate, @reportDate), @markName, @selectType,
+    @registrationDateFrom, @registrationDateTo, @deregistrationDateFrom, @deregistrationDateTo, @svrDateFrom, @svrDateTo, @checkupDateFrom, @checkupDateTo,
+    @grz, @svr, @psm, @color, @engineModel, @VIN, @engineNumber, @workNumber, @transmissionNumber, @mainAxleNumber,
+    @personName, @personNumber, @inn, @ogrn, @enginePowerFrom, @enginePowerTo, @issueYearFrom, @issueYearTo, @kpp, @okatoCode, DEFAULT) c
+WHERE (@markList IS NULL OR ',' + @markList + ',' LIKE '%,' + CAST(c.[Mark_Id] AS nvarchar(20)) + ',%')
+    AND (@personList IS NULL OR ',' + @personList + ',' LIKE '%,' + CAST(c.[Person_Id] AS nvarchar(20)) + ',%')
+    AND (@actionTypeList IS NULL OR ',' + @actionTypeList + ',' LIKE '%,' + CAST(c.[ActivityType_Id] AS nvarchar(20)) + ',%')
+    AND (@personGroupList IS NULL OR ',' + @personGroupList + ',' LIKE '%,' + CAST(c.[PersonGroup_Id] AS nvarchar(20)) + ',%')
+    AND (ISNULL(@district, '') = '' OR c.[District] = @district)
+    AND (c.[IsArchive] = 0 OR @loadFullArchive = 1 OR @selectType = 2);
 GO

@@ -107,3 +107,18 @@ GO
 CREATE VIEW [dbo].[vwGetByGRZ] AS
 SELECT * FROM [dbo].[vwCar] WHERE [IsGetByGRZ] = 1;
 GO
+
+-- Car register now with the name and birth date of natural-person owners, for the searches of outside services.
+CREATE VIEW [dbo].[vwCarForSearch] AS
+SELECT * FROM [dbo].[fnGetCarForSearch](NULL);
+GO
+
+-- Registered cars with the next checkup due and their latest departure and its arrival.
+CREATE VIEW [dbo].[vwCarForEisOati] AS
+SELECT c.*, d.[DepartureDate], a.[ArrivalDate]
+FROM [dbo].[vwCar] c
+LEFT JOIN (SELECT dd.[Id], dd.[Car_Id], dd.[DepartureDate], ROW_NUMBER() OVER (PARTITION BY dd.[Car_Id] ORDER BY dd.[DepartureDate] DESC, dd.[Id] DESC) AS [Row]
+    FROM [dbo].[CarDepartureSet] dd) d ON d.[Car_Id] = c.[Car_Id] AND d.[Row] = 1
+LEFT JOIN [dbo].[CarArrivalSet] a ON a.[CarDeparture_Id] = d.[Id]
+WHERE c.[IsArchive] = 0;
+GO

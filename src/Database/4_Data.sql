@@ -58,3 +58,29 @@ INSERT INTO [dbo].[MarkGroupSet] ([Id], [Name], [GroupLevel], [Parent_Id]) VALUE
     (43, N'Квадрициклы', 2, 4);
 SET IDENTITY_INSERT [dbo].[MarkGroupSet] OFF;
 GO
+
+-- Checkup results (1 is named in the code as passed).
+SET IDENTITY_INSERT [dbo].[CheckupResultSet] ON;
+INSERT INTO [dbo].[CheckupResultSet] ([Id], [Name]) VALUES
+    (1, N'Прошел'),
+    (2, N'Не прошел');
+SET IDENTITY_INSERT [dbo].[CheckupResultSet] OFF;
+GO
+
+-- Person groups (2, legal entity, is named in the code).
+SET IDENTITY_INSERT [dbo].[PersonGroupSet] ON;
+INSERT INTO [dbo].[PersonGroupSet] ([Id], [Name]) VALUES
+    (1, N'ФЛ'),
+    (2, N'ЮЛ'),
+    (3, N'ИП'),
+    (4, N'КФХ (ЮЛ)'),
+    (5, N'КФХ (ФЛ)');
+SET IDENTITY_INSERT [dbo].[PersonGroupSet] OFF;
+GO
+
+-- Region settings named in the code: 308, the months back in which an expired checkup is reported.
+SET IDENTITY_INSERT [dbo].[RegionOptionSet] ON;
+INSERT INTO [dbo].[RegionOptionSet] ([Id], [Value]) VALUES
+    (308, N'12');
+SET IDENTITY_INSERT [dbo].[RegionOptionSet] OFF;
+GO

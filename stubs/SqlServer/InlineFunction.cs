@@ -1,6 +1,7 @@
 // SQL Server stand-in: an inline table-valued function of the schema (CREATE FUNCTION ... RETURNS TABLE AS RETURN
-// (SELECT ...)). SQLite has no such functions, so a call is expanded in place into its SELECT with the arguments put
-// in for the parameters, DEFAULT arguments included: what SQL Server itself does with an inline function.
+// (SELECT ...)), or a procedure that is one SELECT (CREATE PROCEDURE ... AS SELECT ...). SQLite has neither, so a
+// call (EXEC for a procedure) is expanded in place into the SELECT with the arguments put in for the parameters,
+// DEFAULT arguments included: what SQL Server itself does with an inline function.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +16,13 @@ namespace SqlServerStandIn
         private static readonly Regex Returns = new Regex(@"^\s*RETURNS\s+TABLE\s+AS\s+RETURN\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex Parameter = new Regex(@"^\s*@(\w+)\s+[^=]+?(?:=\s*(.+))?$", RegexOptions.Singleline);
         private static readonly Regex Variable = new Regex(@"@(\w+)");
+        private static readonly Regex Procedure = new Regex(@"\bCREATE\s+PROC(?:EDURE)?\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?\s+(.*?)\bAS\s+(SELECT\b.*?);?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex Exec = new Regex(@"^\s*EXEC(?:UTE)?\s+\[?(\w+)\]?\s*(.*?);?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        /// <summary>
+        /// True for a procedure, called with EXEC.
+        /// </summary>
+        public bool IsProcedure { get; private set; }
 
         public string Name { get; private set; }
 
@@ -27,6 +35,15 @@ namespace SqlServerStandIn
         public static InlineFunction Parse(string batch)
         {
             batch = TSqlTranslator.WithoutSchema(batch);
+            var procedure = Procedure.Match(batch);
+            if (procedure.Success)
+                return new InlineFunction
+                {
+                    Name = procedure.Groups[1].Value,
+                    IsProcedure = true,
+                    parameters = Parameters(procedure.Groups[2].Value),
+                    body = procedure.Groups[3].Value
+                };
             var header = Header.Match(batch);
             if (!header.Success)
                 return null;
@@ -39,22 +56,31 @@ namespace SqlServerStandIn
             return new InlineFunction
             {
                 Name = header.Groups[1].Value,
-                parameters = Syntax.SplitArguments(batch.Substring(open + 1, close - open - 1))
-                    .Select(p => Parameter.Match(p))
-                    .Select(m => new KeyValuePair<string, string>(m.Groups[1].Value, m.Groups[2].Success ? m.Groups[2].Value.Trim() : "NULL"))
-                    .ToList(),
+                parameters = Parameters(batch.Substring(open + 1, close - open - 1)),
                 body = batch.Substring(bodyOpen + 1, Syntax.Closing(batch, bodyOpen) - bodyOpen - 1)
             };
         }
 
+        private static List<KeyValuePair<string, string>> Parameters(string list)
+        {
+            return Syntax.SplitArguments(list)
+                .Select(p => Parameter.Match(p))
+                .Select(m => new KeyValuePair<string, string>(m.Groups[1].Value, m.Groups[2].Success ? m.Groups[2].Value.Trim() : "NULL"))
+                .ToList();
+        }
+
         /// <summary>
-        /// Replaces every call of one of the functions in sql by its SELECT.
+        /// Replaces an EXEC of one of the procedures, and every call of one of the functions in sql, by its SELECT.
         /// </summary>
         public static string ExpandCalls(string sql, IDictionary<string, InlineFunction> functions)
         {
             if (functions.Count == 0)
                 return sql;
-            var call = new Regex(@"(?<![\w@.])\[?(" + String.Join("|", functions.Keys) + @")\]?\s*\(", RegexOptions.IgnoreCase);
+            var exec = Exec.Match(sql);
+            InlineFunction procedure;
+            if (exec.Success && functions.TryGetValue(exec.Groups[1].Value, out procedure) && procedure.IsProcedure)
+                sql = procedure.Expand(Syntax.SplitArguments(exec.Groups[2].Value));
+            var call = new Regex(@"(?<![\w@.])\[?(" + String.Join("|", functions.Values.Where(f => !f.IsProcedure).Select(f => f.Name)) + @")\]?\s*\(", RegexOptions.IgnoreCase);
             for (var match = call.Match(sql); match.Success; match = call.Match(sql))
             {
                 var open = match.Index + match.Length - 1;

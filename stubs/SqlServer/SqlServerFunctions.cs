@@ -22,6 +22,7 @@ namespace SqlServerStandIn
             SQLiteFunction.RegisterFunction(typeof(Year));
             SQLiteFunction.RegisterFunction(typeof(GetDate));
             SQLiteFunction.RegisterFunction(typeof(Len));
+            SQLiteFunction.RegisterFunction(typeof(DateAdd));
             registered = true;
         }
 
@@ -85,7 +86,7 @@ namespace SqlServerStandIn
         {
             public override object Invoke(object[] args)
             {
-                return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture).TrimEnd('.');
+                return Stored(DateTime.Now);
             }
         }
 
@@ -99,6 +100,33 @@ namespace SqlServerStandIn
             {
                 return args[0] is DBNull ? (object)DBNull.Value : Text(args[0]).TrimEnd(' ').Length;
             }
+        }
+
+        /// <summary>
+        /// DATEADD('year' | 'month' | 'day', n, date).
+        /// </summary>
+        [SQLiteFunction(Name = "DATEADD", Arguments = 3, FuncType = FunctionType.Scalar)]
+        private class DateAdd : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (args[2] is DBNull)
+                    return DBNull.Value;
+                var date = Date(args[2]);
+                var n = Convert.ToInt32(args[1]);
+                switch (Text(args[0]).ToLowerInvariant())
+                {
+                    case "year": case "yy": case "yyyy": date = date.AddYears(n); break;
+                    case "month": case "mm": case "m": date = date.AddMonths(n); break;
+                    default: date = date.AddDays(n); break;
+                }
+                return Stored(date);
+            }
+        }
+
+        private static string Stored(DateTime date)
+        {
+            return date.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture).TrimEnd('.');
         }
 
         private static string Text(object value)

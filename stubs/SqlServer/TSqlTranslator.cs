@@ -16,8 +16,10 @@ namespace SqlServerStandIn
         private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex Right = new Regex(@"\bRIGHT\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex DateLiteral = new Regex(@"'(\d{4}-\d{2}-\d{2})T(\d{2}:\d{2}:\d{2})(?:(\.\d*[1-9])0*|\.0+)?'");
-        private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*([^)]+?)\s*\)|(\d+))", RegexOptions.IgnoreCase);
+        private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(\(|\d+)", RegexOptions.IgnoreCase);
+        private static readonly Regex DateAdd = new Regex(@"\bDATEADD\s*\(\s*(\w+)\s*,", RegexOptions.IgnoreCase);
         private static readonly Regex UpdateFrom = new Regex(@"^\s*UPDATE\s+(\w+)\s+SET\s+(.*?)\s+FROM\s+(\w+)\s+(\w+)\s+JOIN\s+(.*?)\s+ON\s+(.*?)\s+WHERE\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex NumberBeforeKeyword = new Regex(@"(?<![\w.@])(\d+)(AND|OR)\b", RegexOptions.IgnoreCase);
         private static readonly Regex Unicode = new Regex(@"(?<![\w'])N'");
         private static readonly Regex IdentityInsert = new Regex(@"\bSET\s+IDENTITY_INSERT\s+\S+\s+(ON|OFF)\s*;?", RegexOptions.IgnoreCase);
         private static readonly Regex Identity = new Regex(@"\b(big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s*NOT\s+NULL\s+PRIMARY\s+KEY", RegexOptions.IgnoreCase);
@@ -38,9 +40,13 @@ namespace SqlServerStandIn
                     + " WHERE (" + update.Groups[6].Value + ") AND (" + update.Groups[7].Value + ")";
             sql = InlineFunction.ExpandCalls(sql, functions);
             sql = IsNull.Replace(sql, "IFNULL(");
+            // The date part of DATEADD is a word in T-SQL and a text for the function that stands in for it.
+            sql = DateAdd.Replace(sql, "DATEADD('$1',");
             // RIGHT is a keyword in SQLite (RIGHT JOIN), so the function goes by another name.
             sql = Right.Replace(sql, SqlServerFunctions.RightName + "(");
             sql = Unicode.Replace(sql, "'");
+            // T-SQL reads "1=1AND" as "1=1 AND"; SQLite needs the space.
+            sql = NumberBeforeKeyword.Replace(sql, "$1 $2");
             sql = WithLimits(sql);
             sql = Syntax.StringConcatenation(sql);
             // SQLite takes explicit ids in an INSERT without being asked.
@@ -59,8 +65,15 @@ namespace SqlServerStandIn
             for (var match = Top.Match(sql); match.Success; match = Top.Match(sql))
             {
                 var end = Syntax.EndOfScope(sql, match.Index);
-                var limit = match.Groups[2].Success ? match.Groups[2].Value : match.Groups[3].Value;
-                sql = sql.Substring(0, match.Index) + "SELECT" + match.Groups[1].Value + sql.Substring(match.Index + match.Length, end - match.Index - match.Length).TrimEnd()
+                var limit = match.Groups[2].Value;
+                var rest = match.Index + match.Length;
+                if (limit == "(")
+                {
+                    var close = Syntax.Closing(sql, rest - 1);
+                    limit = sql.Substring(rest - 1, close - rest + 2);
+                    rest = close + 1;
+                }
+                sql = sql.Substring(0, match.Index) + "SELECT" + match.Groups[1].Value + " " + sql.Substring(rest, end - rest).TrimEnd()
                     + " LIMIT " + limit + " " + sql.Substring(end);
             }
             return sql;

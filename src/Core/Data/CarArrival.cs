@@ -1,3 +1,5 @@
+using System;
+
 namespace IS.DaldeNia.Core.Data
 {
     /// <summary>
@@ -7,5 +9,6 @@ namespace IS.DaldeNia.Core.Data
     {
         public long Id { get; set; }
         public virtual CarDeparture CarDeparture { get; set; }
+        public DateTime? ArrivalDate { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using IS.DaldeNia.Platform.Core.Data;
 
 namespace IS.DaldeNia.Core.Data
@@ -11,5 +12,6 @@ namespace IS.DaldeNia.Core.Data
         public virtual Car Car { get; set; }
         public virtual Inspector Inspector { get; set; }
         public virtual CarArrival CarArrival { get; set; }
+        public DateTime? DepartureDate { get; set; }
     }
 }

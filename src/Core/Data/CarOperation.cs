@@ -32,6 +32,7 @@ namespace IS.DaldeNia.Core.Data
         public int? SubtypeTypeGRZ { get; set; }
         public DateTime? GrzIssueDate { get; set; }
         public string ReissueGRZ { get; set; }
+        public DateTime? RegistrationEndDate { get; set; }
 
         /// <summary>
         /// Engine power in kW rounded to two decimals, as the category rules compare it.

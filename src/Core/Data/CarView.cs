@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace IS.DaldeNia.Core.Data
 {
@@ -58,12 +59,16 @@ namespace IS.DaldeNia.Core.Data
         public string Color { get; set; }
         public string WorkNumber { get; set; }
         public string OtherAxleNumbers { get; set; }
-        public string WorkNumberText { get; set; }
-        public string EngineNumberText { get; set; }
-        public string TransmissionNumberText { get; set; }
-        public string MainAxleNumberText { get; set; }
-        public string AllAxleNumbersText { get; set; }
         public string AggregateDocument { get; set; }
+
+        /// <summary>
+        /// The unit numbers as shown in lists; the axle text joins the main and the other axles.
+        /// </summary>
+        public string WorkNumberText { get { return WorkNumber; } }
+        public string EngineNumberText { get { return EngineNumber; } }
+        public string TransmissionNumberText { get { return TransmissionNumber; } }
+        public string MainAxleNumberText { get { return MainAxleNumber; } }
+        public string AllAxleNumbersText { get { return String.Join(", ", new[] { MainAxleNumber, OtherAxleNumbers }.Where(x => !String.IsNullOrEmpty(x))); } }
         public string OwnershipDocument { get; set; }
         public string Note { get; set; }
     }

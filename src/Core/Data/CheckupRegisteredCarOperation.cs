@@ -6,5 +6,6 @@ namespace IS.DaldeNia.Core.Data
     public partial class CheckupRegisteredCarOperation : DAL.Registration.Operation
     {
         public long? CarOperation_Id { get; set; }
+        public virtual CheckupResult CheckupResult { get; set; }
     }
 }

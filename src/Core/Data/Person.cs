@@ -12,7 +12,11 @@ namespace IS.DaldeNia.Core.Data
         public string Address { get; set; }
         public string Inn { get; set; }
         public string Kpp { get; set; }
+        public string Ogrn { get; set; }
+        public string OkatoCode { get; set; }
+        public string District { get; set; }
         public long? PersonGroup_Id { get; set; }
+        public long? ActivityType_Id { get; set; }
         public bool IsActive { get; set; }
         public int Version { get; set; }
     }

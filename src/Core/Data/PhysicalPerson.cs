@@ -1,3 +1,5 @@
+using System;
+
 namespace IS.DaldeNia.Core.Data
 {
     /// <summary>
@@ -7,5 +9,9 @@ namespace IS.DaldeNia.Core.Data
     {
         public long IdentityDocumentType_Id { get; set; }
         public string IdentityDocumentNumber { get; set; }
+        public string Surname { get; set; }
+        public string Firstname { get; set; }
+        public string Middlename { get; set; }
+        public DateTime? BirthDate { get; set; }
     }
 }

@@ -514,7 +514,22 @@ GO
 -- Deregistrations of cars.
 CREATE TABLE [dbo].[OperationSet_CarDeregistrationOperation] (
     [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_CarDeregistrationOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
-    [Car_Id] bigint NULL CONSTRAINT [FK_CarDeregistrationOperation_Car] REFERENCES [dbo].[CarSet] ([Id])
+    [Car_Id] bigint NULL CONSTRAINT [FK_CarDeregistrationOperation_Car] REFERENCES [dbo].[CarSet] ([Id]),
+    [DeregistrationReason_Id] bigint NULL CONSTRAINT [FK_CarDeregistrationOperation_DeregistrationReason] REFERENCES [dbo].[DeregistrationReasonSet] ([Id]),
+    [OwnershipDocument_Id] bigint NULL
+);
+GO
+
+-- Issuances of transit plates for deregistered cars, with the plate's series, number and code.
+CREATE TABLE [dbo].[OperationSet_TransitIssuance] (
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_TransitIssuance_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [CarDeregistrationOperation_Id] bigint NOT NULL CONSTRAINT [FK_TransitIssuance_CarDeregistrationOperation] REFERENCES [dbo].[OperationSet_CarDeregistrationOperation] ([Id]),
+    [MarkOriginFactory_Id] bigint NULL CONSTRAINT [FK_TransitIssuance_MarkOriginFactory] REFERENCES [dbo].[MarkOriginFactorySet] ([Id]),
+    [PsmSerie] nvarchar(10) NULL,
+    [PsmNumber] int NULL,
+    [TransitSerie] nvarchar(10) NULL,
+    [TransitNumber] int NULL,
+    [TransitCode] nvarchar(10) NULL
 );
 GO
 

@@ -122,3 +122,17 @@ LEFT JOIN (SELECT dd.[Id], dd.[Car_Id], dd.[DepartureDate], ROW_NUMBER() OVER (P
 LEFT JOIN [dbo].[CarArrivalSet] a ON a.[CarDeparture_Id] = d.[Id]
 WHERE c.[IsArchive] = 0;
 GO
+
+-- Transit register: each transit plate issuance with the owner's number, the deregistered car's work number, the PSM
+-- ("AB 000123") and the plate's series, number and code.
+CREATE VIEW [dbo].[vwTransitIssuance] AS
+SELECT o.[Id], i.[Inspectorate_Id], o.[OperationDate], p.[Number] AS [PersonNumber], car.[WorkNumber], t.[CarDeregistrationOperation_Id],
+    CASE WHEN t.[PsmNumber] IS NULL THEN NULL ELSE CONCAT(t.[PsmSerie], ' ', RIGHT(CONCAT('000000', t.[PsmNumber]), 6)) END AS [Psm],
+    t.[TransitSerie] AS [SpecialDocumentSerie], t.[TransitNumber] AS [SpecialDocumentNumber], CAST(t.[TransitCode] AS int) AS [SpecialDocumentCode]
+FROM [dbo].[OperationSet_TransitIssuance] t
+JOIN [dbo].[OperationSet] o ON o.[Id] = t.[Id]
+JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id]
+LEFT JOIN [dbo].[OperationSet_CarDeregistrationOperation] d ON d.[Id] = t.[CarDeregistrationOperation_Id]
+LEFT JOIN [dbo].[vwCar] car ON car.[Car_Id] = d.[Car_Id];
+GO

@@ -1,13 +1,17 @@
 -- Reference rows that the code needs by id (the ids are those of the constant classes).
 
--- Operation types (PlatformOperationTypeConsts; 8, 14 and 25 are named in the code).
+-- Operation types (PlatformOperationTypeConsts; 8, 14 and 25 are named in the code; 70-72 are the kinds of
+-- operations that have their own tables).
 SET IDENTITY_INSERT [dbo].[OperationTypeSet] ON;
 INSERT INTO [dbo].[OperationTypeSet] ([Id], [Name]) VALUES
     (8, N'Регистрация'),
     (14, N'Снятие с учета'),
     (25, N'Внесение изменений'),
     (27, N'Снятие агрегатов без отметки в ПСМ'),
-    (40, N'Технический осмотр');
+    (40, N'Технический осмотр'),
+    (70, N'Регистрация залога'),
+    (71, N'Временная регистрация'),
+    (72, N'Выдача транзитного знака');
 SET IDENTITY_INSERT [dbo].[OperationTypeSet] OFF;
 GO
 

@@ -19,6 +19,7 @@ namespace SqlServerStandIn
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(\(|\d+)", RegexOptions.IgnoreCase);
         private static readonly Regex DateAdd = new Regex(@"\bDATEADD\s*\(\s*(\w+)\s*,", RegexOptions.IgnoreCase);
         private static readonly Regex UpdateFrom = new Regex(@"^\s*UPDATE\s+(\w+)\s+SET\s+(.*?)\s+FROM\s+(\w+)\s+(\w+)\s+JOIN\s+(.*?)\s+ON\s+(.*?)\s+WHERE\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex NoLock = new Regex(@"(\bWITH\s*)?\(\s*NOLOCK\s*\)", RegexOptions.IgnoreCase);
         private static readonly Regex NumberBeforeKeyword = new Regex(@"(?<![\w.@])(\d+)(AND|OR)\b", RegexOptions.IgnoreCase);
         private static readonly Regex Unicode = new Regex(@"(?<![\w'])N'");
         private static readonly Regex IdentityInsert = new Regex(@"\bSET\s+IDENTITY_INSERT\s+\S+\s+(ON|OFF)\s*;?", RegexOptions.IgnoreCase);
@@ -45,6 +46,7 @@ namespace SqlServerStandIn
             // RIGHT is a keyword in SQLite (RIGHT JOIN), so the function goes by another name.
             sql = Right.Replace(sql, SqlServerFunctions.RightName + "(");
             sql = Unicode.Replace(sql, "'");
+            sql = NoLock.Replace(sql, "");
             // T-SQL reads "1=1AND" as "1=1 AND"; SQLite needs the space.
             sql = NumberBeforeKeyword.Replace(sql, "$1 $2");
             sql = WithLimits(sql);

@@ -6,5 +6,7 @@ namespace IS.DaldeNia.Core.Data
     public partial class CarDeregistrationOperation : DAL.Registration.Operation
     {
         public virtual Car Car { get; set; }
+        public virtual DeregistrationReason DeregistrationReason { get; set; }
+        public virtual OwnershipDocument OwnershipDocument { get; set; }
     }
 }

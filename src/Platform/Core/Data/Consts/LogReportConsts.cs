@@ -13,5 +13,6 @@ namespace IS.DaldeNia.Platform.Core.Data.Consts
         public const string RegisterPsm = "RegisterPsm";
         public const string RegisterShownAggregateDocument = "RegisterShownAggregateDocument";
         public const string RegisterSvr = "RegisterSvr";
+        public const string RegisterTransit = "RegisterTransit";
     }
 }

@@ -192,7 +192,7 @@ namespace IS.DaldeNia.DAL.Registration
             // {2} work number, {3} statement id.
             parameters = new object[] { grz, grzFromOperation, workNumber, pguId };
             // Spaces are stripped on both sides, so "AB 1234" matches "AB1234".
-            return @"SELECT tempop.Id FROM OperationSet_TempRegistrationOperation tempop JOIN OperationSet oper ON oper.Id = tempop.Id WHERE ((Replace({0},' ','')=Replace(tempop.GRZNumber,' ',''))OR(Replace({1},' ','')=Replace(tempop.GRZNumber,' ',''))) OR(tempop.WorkNumber = {2}) AND oper.EPGUStatement_Id = {3}";
+            return @"SELECT tempop.Id FROM OperationSet_TempRegistrationOperation tempop JOIN OperationSet oper ON oper.Id = tempop.Id WHERE (((Replace({0},' ','')=Replace(tempop.GRZNumber,' ',''))OR(Replace({1},' ','')=Replace(tempop.GRZNumber,' ',''))) OR(tempop.WorkNumber = {2})) AND oper.EPGUStatement_Id = {3}";
         }
 
         public long? GetByPguIdAndGrz(string grz, string grzFromOperation, string workNumber, string pguId)

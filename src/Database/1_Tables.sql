@@ -541,15 +541,57 @@ GO
 
 -- Temporary registrations of cars.
 CREATE TABLE [dbo].[OperationSet_TempRegistrationOperation] (
-    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_TempRegistrationOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id])
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_TempRegistrationOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [IsCheckup] bit NOT NULL,
+    [StartDate] datetime NULL,
+    [DeregistrationDate] datetime NULL,
+    [TempRegistrationOwner_Id] bigint NULL CONSTRAINT [FK_TempRegistrationOperation_TempRegistrationOwner] REFERENCES [dbo].[TempRegistrationOwnerSet] ([Id]),
+    [InsuranceCompany_Id] bigint NULL CONSTRAINT [FK_TempRegistrationOperation_InsuranceCompany] REFERENCES [dbo].[InsuranceCompanySet] ([Id]),
+    [Category_Id] bigint NULL CONSTRAINT [FK_TempRegistrationOperation_Category] REFERENCES [dbo].[CategorySet] ([Id]),
+    [MarkGroup_Id] bigint NULL CONSTRAINT [FK_TempRegistrationOperation_MarkGroup] REFERENCES [dbo].[MarkGroupSet] ([Id]),
+    [Mark] nvarchar(255) NULL,
+    [CarName] nvarchar(255) NULL,
+    [GRZNumber] nvarchar(20) NULL,
+    [WorkNumber] nvarchar(50) NULL,
+    [EngineNumber] nvarchar(50) NULL,
+    [TransmissionNumber] nvarchar(50) NULL,
+    [MainAxleNumber] nvarchar(50) NULL,
+    [OtherAxleNumber] nvarchar(255) NULL,
+    [Color] nvarchar(100) NULL,
+    [DiscardSvrSerie] nvarchar(10) NULL,
+    [DiscardSvrNumber] int NULL,
+    [DiscardSvrIssueDate] datetime NULL,
+    [DiscardSvrIssued] nvarchar(255) NULL,
+    [Note] nvarchar(max) NULL,
+    [Person_Id_Cache] bigint NULL,
+    [EPGUStatement_Id_Cache] nvarchar(50) NULL
 );
+GO
+
+-- Checkups of temporarily registered cars.
+CREATE TABLE [dbo].[OperationSet_CheckupTempRegistrationCarOperation] (
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_CheckupTempRegistrationCarOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [TempRegistrationOperation_Id] bigint NOT NULL CONSTRAINT [FK_CheckupTempRegistrationCarOperation_TempRegistrationOperation] REFERENCES [dbo].[OperationSet_TempRegistrationOperation] ([Id]),
+    [CheckupResult_Id] bigint NULL CONSTRAINT [FK_CheckupTempRegistrationCarOperation_CheckupResult] REFERENCES [dbo].[CheckupResultSet] ([Id]),
+    [CheckupSerie] nvarchar(10) NULL,
+    [CheckupNumber] int NULL,
+    [CheckupResultNote] nvarchar(max) NULL,
+    [NumberOfAct] nvarchar(50) NULL
+);
+GO
 GO
 
 -- Checkups (technical inspections) of registered cars, each on a car operation.
 CREATE TABLE [dbo].[OperationSet_CheckupRegisteredCarOperation] (
 [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_CheckupRegisteredCarOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
     [CarOperation_Id] bigint NULL CONSTRAINT [FK_CheckupRegisteredCarOperation_CarOperation] REFERENCES [dbo].[OperationSet_CarOperation] ([Id]),
-    [CheckupResult_Id] bigint NULL CONSTRAINT [FK_CheckupRegisteredCarOperation_CheckupResult] REFERENCES [dbo].[CheckupResultSet] ([Id])
+    [CheckupResult_Id] bigint NULL CONSTRAINT [FK_CheckupRegisteredCarOperation_CheckupResult] REFERENCES [dbo].[CheckupResultSet] ([Id]),
+    [CheckupSerie] nvarchar(10) NULL,
+    [CheckupNumber] int NULL,
+    [CheckupResultNote] nvarchar(max) NULL,
+    [NumberOfAct] nvarchar(50) NULL,
+    [Person_Id_Cache] bigint NULL,
+    [EPGUStatement_Id_Cache] nvarchar(50) NULL
 );
 GO
 
@@ -734,4 +776,22 @@ CREATE TABLE [dbo].[LogSelectSet] (
     [Date] datetime NOT NULL,
     [Inspector_Id] bigint NOT NULL
 );
+GO
+
+-- The person and portal statement of a checkup or temporary registration are kept beside it for the statement
+-- searches, refreshed whenever its row is written.
+CREATE TRIGGER [dbo].[trCheckupRegisteredCarOperationCache] ON [dbo].[OperationSet_CheckupRegisteredCarOperation] AFTER INSERT, UPDATE
+AS
+UPDATE [dbo].[OperationSet_CheckupRegisteredCarOperation]
+SET [Person_Id_Cache] = (SELECT o.[Person_Id] FROM [dbo].[OperationSet] o WHERE o.[Id] = [OperationSet_CheckupRegisteredCarOperation].[Id]),
+    [EPGUStatement_Id_Cache] = (SELECT o.[EPGUStatement_Id] FROM [dbo].[OperationSet] o WHERE o.[Id] = [OperationSet_CheckupRegisteredCarOperation].[Id])
+WHERE [Id] IN (SELECT [Id] FROM inserted);
+GO
+
+CREATE TRIGGER [dbo].[trTempRegistrationOperationCache] ON [dbo].[OperationSet_TempRegistrationOperation] AFTER INSERT, UPDATE
+AS
+UPDATE [dbo].[OperationSet_TempRegistrationOperation]
+SET [Person_Id_Cache] = (SELECT o.[Person_Id] FROM [dbo].[OperationSet] o WHERE o.[Id] = [OperationSet_TempRegistrationOperation].[Id]),
+    [EPGUStatement_Id_Cache] = (SELECT o.[EPGUStatement_Id] FROM [dbo].[OperationSet] o WHERE o.[Id] = [OperationSet_TempRegistrationOperation].[Id])
+WHERE [Id] IN (SELECT [Id] FROM inserted);
 GO

@@ -292,3 +292,31 @@ WHERE (@markList IS NULL OR ',' + @markList + ',' LIKE '%,' + CAST(c.[Mark_Id] A
     AND (ISNULL(@district, '') = '' OR c.[District] = @district)
     AND (c.[IsArchive] = 0 OR @loadFullArchive = 1 OR @selectType = 2);
 GO
+
+-- Plate text of a special document: the number padded to four digits, the series and the region code ("0077 AB 50").
+CREATE FUNCTION [dbo].[fnGetSpecialDocumentGrzString] (@serie nvarchar(10), @number int, @code nvarchar(10))
+RETURNS nvarchar(30)
+AS
+BEGIN
+    RETURN (CONCAT(RIGHT(CONCAT('0000', @number), 4), ' ', @serie, ' ', @code))
+END;
+GO
+
+-- The plate (GRZ) special document that a car had on a car operation: the latest one issued to the car up to that
+-- operation (series, number and region code).
+CREATE FUNCTION [dbo].[fnGetSpecialDocumentGrz] (@car_Id bigint, @carOperation_Id bigint)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT TOP(1) b.[Serie], d.[Number], s.[Code]
+    FROM [dbo].[OperationSpecialDocumentSet] osd
+    JOIN [dbo].[SpecialDocumentSet] d ON d.[Id] = osd.[SpecialDocument_Id]
+    JOIN [dbo].[SpecialDocumentBlockSet] b ON b.[Id] = d.[SpecialDocumentBlock_Id]
+    LEFT JOIN [dbo].[InternalSubtypeSet] s ON s.[Id] = b.[InternalSubtype_Id]
+    JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = osd.[Operation_Id]
+    JOIN [dbo].[OperationSet] o ON o.[Id] = co.[Id]
+    WHERE osd.[SpecialDocumentType_Id] = 1 AND co.[Car_Id] = @car_Id
+        AND o.[OperationDate] <= (SELECT op.[OperationDate] FROM [dbo].[OperationSet] op WHERE op.[Id] = @carOperation_Id)
+    ORDER BY o.[OperationDate] DESC, o.[Id] DESC
+);
+GO

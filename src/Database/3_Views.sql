@@ -136,3 +136,21 @@ LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id]
 LEFT JOIN [dbo].[OperationSet_CarDeregistrationOperation] d ON d.[Id] = t.[CarDeregistrationOperation_Id]
 LEFT JOIN [dbo].[vwCar] car ON car.[Car_Id] = d.[Car_Id];
 GO
+
+-- Persons by id with their number.
+CREATE VIEW [dbo].[vwPersonLight] AS
+SELECT p.[Id], p.[Number] FROM [dbo].[PersonSet] p;
+GO
+
+-- Temporary registrations (IsCheckup = 0) and records of checkups for other inspectorates (IsCheckup = 1), with the
+-- owner's number, the inspectorate of the inspector and the checkup made for the registration.
+CREATE VIEW [dbo].[vwTempRegistration] AS
+SELECT o.[Id], o.[OperationDate], i.[Inspectorate_Id], p.[Number] AS [PersonNumber], t.[IsCheckup], t.[StartDate], t.[DeregistrationDate],
+    (SELECT MAX(c.[Id]) FROM [dbo].[OperationSet_CheckupTempRegistrationCarOperation] c WHERE c.[TempRegistrationOperation_Id] = t.[Id]) AS [CheckupTempRegistration_Id],
+    t.[GRZNumber], t.[Mark], t.[CarName], t.[WorkNumber], t.[EngineNumber], t.[TransmissionNumber], t.[MainAxleNumber], t.[OtherAxleNumber], t.[Color],
+    t.[DiscardSvrSerie], t.[DiscardSvrNumber], t.[DiscardSvrIssueDate], t.[DiscardSvrIssued], t.[Note]
+FROM [dbo].[OperationSet_TempRegistrationOperation] t
+JOIN [dbo].[OperationSet] o ON o.[Id] = t.[Id]
+JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id];
+GO

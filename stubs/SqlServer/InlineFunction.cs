@@ -14,6 +14,8 @@ namespace SqlServerStandIn
     {
         private static readonly Regex Header = new Regex(@"\bCREATE\s+FUNCTION\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex Returns = new Regex(@"^\s*RETURNS\s+TABLE\s+AS\s+RETURN\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex Scalar = new Regex(@"^\s*RETURNS\s+\w+\s*(\([^)]*\))?\s+AS\s+BEGIN\s+RETURN\s*(.*?);?\s*END\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex OuterApply = new Regex(@"\bOUTER\s+APPLY\s+\[?(\w+)\]?\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex Parameter = new Regex(@"^\s*@(\w+)\s+[^=]+?(?:=\s*(.+))?$", RegexOptions.Singleline);
         private static readonly Regex Variable = new Regex(@"@(\w+)");
         private static readonly Regex Procedure = new Regex(@"\bCREATE\s+PROC(?:EDURE)?\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?\s+(.*?)\bAS\s+(SELECT\b.*?);?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -23,6 +25,11 @@ namespace SqlServerStandIn
         /// True for a procedure, called with EXEC.
         /// </summary>
         public bool IsProcedure { get; private set; }
+
+        /// <summary>
+        /// True for a scalar function: a call stands for its one value.
+        /// </summary>
+        public bool IsScalar { get; private set; }
 
         public string Name { get; private set; }
 
@@ -50,8 +57,17 @@ namespace SqlServerStandIn
             var open = header.Index + header.Length - 1;
             var close = Syntax.Closing(batch, open);
             var returns = Returns.Match(batch.Substring(close + 1));
+            var scalar = Scalar.Match(batch.Substring(close + 1));
+            if (scalar.Success)
+                return new InlineFunction
+                {
+                    Name = header.Groups[1].Value,
+                    IsScalar = true,
+                    parameters = Parameters(batch.Substring(open + 1, close - open - 1)),
+                    body = scalar.Groups[2].Value
+                };
             if (!returns.Success)
-                throw new NotSupportedException("Only inline table-valued functions are supported: " + header.Groups[1].Value);
+                throw new NotSupportedException("Only inline table-valued and one-expression scalar functions are supported: " + header.Groups[1].Value);
             var bodyOpen = close + returns.Length;
             return new InlineFunction
             {
@@ -80,6 +96,17 @@ namespace SqlServerStandIn
             InlineFunction procedure;
             if (exec.Success && functions.TryGetValue(exec.Groups[1].Value, out procedure) && procedure.IsProcedure)
                 sql = procedure.Expand(Syntax.SplitArguments(exec.Groups[2].Value));
+            // OUTER APPLY f(...) alias: each alias.Column becomes a subquery of one row of f, which may
+            // refer to the outer row (SQLite has no lateral joins).
+            for (var apply = OuterApply.Match(sql); apply.Success && functions.ContainsKey(apply.Groups[1].Value); apply = OuterApply.Match(sql))
+            {
+                var close = Syntax.Closing(sql, apply.Index + apply.Length - 1);
+                var text = apply.Groups[1].Value + sql.Substring(apply.Index + apply.Length - 1, close - (apply.Index + apply.Length - 1) + 1);
+                var alias = Regex.Match(sql.Substring(close + 1), @"^\s+(?:AS\s+)?\[?(\w+)\]?");
+                var name = alias.Groups[1].Value;
+                sql = sql.Substring(0, apply.Index) + sql.Substring(close + 1 + alias.Length);
+                sql = Regex.Replace(sql, @"\b" + name + @"\.\[?(\w+)\]?", m => "(SELECT q.[" + m.Groups[1].Value + "] FROM " + text + " q LIMIT 1)");
+            }
             var call = new Regex(@"(?<![\w@.])\[?(" + String.Join("|", functions.Values.Where(f => !f.IsProcedure).Select(f => f.Name)) + @")\]?\s*\(", RegexOptions.IgnoreCase);
             for (var match = call.Match(sql); match.Success; match = call.Match(sql))
             {
@@ -87,6 +114,8 @@ namespace SqlServerStandIn
                 var close = Syntax.Closing(sql, open);
                 var arguments = Syntax.SplitArguments(sql.Substring(open + 1, close - open - 1));
                 var expanded = functions[match.Groups[1].Value].Expand(arguments);
+                if (functions[match.Groups[1].Value].IsScalar)
+                    expanded = "SELECT " + expanded;
                 sql = sql.Substring(0, match.Index) + "(" + expanded + ")" + sql.Substring(close + 1);
             }
             return sql;

@@ -3,6 +3,8 @@ using System;
 using System.Data.SQLite;
 using System.Globalization;
 using System.Linq;
+using System.Collections.Concurrent;
+using System.Text.RegularExpressions;
 
 namespace SqlServerStandIn
 {
@@ -23,6 +25,8 @@ namespace SqlServerStandIn
             SQLiteFunction.RegisterFunction(typeof(GetDate));
             SQLiteFunction.RegisterFunction(typeof(Len));
             SQLiteFunction.RegisterFunction(typeof(DateAdd));
+            SQLiteFunction.RegisterFunction(typeof(IsNumeric));
+            SQLiteFunction.RegisterFunction(typeof(Like));
             registered = true;
         }
 
@@ -121,6 +125,39 @@ namespace SqlServerStandIn
                     default: date = date.AddDays(n); break;
                 }
                 return Stored(date);
+            }
+        }
+
+        /// <summary>
+        /// ISNUMERIC(text): 1 when the text is a number.
+        /// </summary>
+        [SQLiteFunction(Name = "ISNUMERIC", Arguments = 1, FuncType = FunctionType.Scalar)]
+        private class IsNumeric : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                decimal number;
+                return !(args[0] is DBNull) && Decimal.TryParse(Text(args[0]), NumberStyles.Any, CultureInfo.InvariantCulture, out number) ? 1 : 0;
+            }
+        }
+
+        /// <summary>
+        /// text LIKE pattern as SQL Server reads it: % and _, the classes [abc], [a-z] and [^abc], and case
+        /// ignored, Cyrillic included.
+        /// </summary>
+        [SQLiteFunction(Name = "LIKE", Arguments = 2, FuncType = FunctionType.Scalar)]
+        private class Like : SQLiteFunction
+        {
+            private static readonly ConcurrentDictionary<string, Regex> patterns = new ConcurrentDictionary<string, Regex>();
+
+            public override object Invoke(object[] args)
+            {
+                if (args[0] is DBNull || args[1] is DBNull)
+                    return DBNull.Value;
+                var regex = patterns.GetOrAdd(Text(args[0]), pattern => new Regex("^" + Regex.Replace(pattern, @"\[\^?[^\]]*\]|%|_|[^%_\[]+|\[",
+                    m => m.Value == "%" ? ".*" : m.Value == "_" ? "." : m.Value.StartsWith("[") && m.Value.Length > 1 ? m.Value : Regex.Escape(m.Value)) + "$",
+                    RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.CultureInvariant));
+                return regex.IsMatch(Text(args[1])) ? 1 : 0;
             }
         }
 

@@ -1,6 +1,7 @@
 // SQL Server stand-in: turns the T-SQL that the project's code and schema use into SQLite. It covers only the
 // constructs that SQL uses; the text EF generates for SQLite passes through unchanged.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace SqlServerStandIn
@@ -20,12 +21,14 @@ namespace SqlServerStandIn
         private static readonly Regex DateAdd = new Regex(@"\bDATEADD\s*\(\s*(\w+)\s*,", RegexOptions.IgnoreCase);
         private static readonly Regex UpdateFrom = new Regex(@"^\s*UPDATE\s+(\w+)\s+SET\s+(.*?)\s+FROM\s+(\w+)\s+(\w+)\s+JOIN\s+(.*?)\s+ON\s+(.*?)\s+WHERE\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex NoLock = new Regex(@"(\bWITH\s*)?\(\s*NOLOCK\s*\)", RegexOptions.IgnoreCase);
-        private static readonly Regex NumberBeforeKeyword = new Regex(@"(?<![\w.@])(\d+)(AND|OR)\b", RegexOptions.IgnoreCase);
+        private static readonly Regex NumberBeforeKeyword = new Regex(@"(?<![\w.@])(\d+)(AND|OR|ORDER)\b", RegexOptions.IgnoreCase);
         private static readonly Regex Unicode = new Regex(@"(?<![\w'])N'");
         private static readonly Regex IdentityInsert = new Regex(@"\bSET\s+IDENTITY_INSERT\s+\S+\s+(ON|OFF)\s*;?", RegexOptions.IgnoreCase);
         private static readonly Regex Identity = new Regex(@"\b(big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s*NOT\s+NULL\s+PRIMARY\s+KEY", RegexOptions.IgnoreCase);
         private static readonly Regex Text = new Regex(@"\b(n?varchar|n?char|n?text)\b(\s*\(\s*(\d+|max)\s*\))?", RegexOptions.IgnoreCase);
         private static readonly Regex CreateTable = new Regex(@"\bCREATE\s+TABLE\s+\[?(\w+)\]?", RegexOptions.IgnoreCase);
+        private static readonly Regex Trigger = new Regex(@"\bCREATE\s+TRIGGER\s+\[?(\w+)\]?\s+ON\s+\[?(\w+)\]?\s+AFTER\s+([\w\s,]+?)\s+AS\s+(.*?);?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex Inserted = new Regex(@"\(\s*SELECT\s+\[?Id\]?\s+FROM\s+inserted\s*\)", RegexOptions.IgnoreCase);
         private static readonly Regex RowVersion = new Regex(@"\[?(\w+)\]?\s+rowversion\s+NOT\s+NULL", RegexOptions.IgnoreCase);
 
         /// <summary>
@@ -47,7 +50,7 @@ namespace SqlServerStandIn
             sql = Right.Replace(sql, SqlServerFunctions.RightName + "(");
             sql = Unicode.Replace(sql, "'");
             sql = NoLock.Replace(sql, "");
-            // T-SQL reads "1=1AND" as "1=1 AND"; SQLite needs the space.
+            // T-SQL reads "1=1AND" as "1=1 AND" (also OR, ORDER); SQLite needs the space.
             sql = NumberBeforeKeyword.Replace(sql, "$1 $2");
             sql = WithLimits(sql);
             sql = Syntax.StringConcatenation(sql);
@@ -95,6 +98,14 @@ namespace SqlServerStandIn
         public static string TranslateBatch(string batch, IDictionary<string, InlineFunction> functions)
         {
             batch = Translate(batch, functions);
+            var trigger = Trigger.Match(batch);
+            if (trigger.Success)
+            {
+                // A trigger over the rows in inserted: one SQLite trigger for each event, row by row.
+                var statement = Inserted.Replace(trigger.Groups[4].Value, "(NEW.[Id])");
+                return string.Concat(trigger.Groups[3].Value.Split(',').Select(e => e.Trim()).Select(e => string.Format(
+                    "CREATE TRIGGER [{0}_{1}] AFTER {1} ON [{2}] FOR EACH ROW BEGIN {3}; END;\n", trigger.Groups[1].Value, e.ToUpperInvariant(), trigger.Groups[2].Value, statement)));
+            }
             var table = CreateTable.Match(batch);
             if (!table.Success)
                 return batch;

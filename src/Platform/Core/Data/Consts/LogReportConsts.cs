@@ -13,6 +13,7 @@ namespace IS.DaldeNia.Platform.Core.Data.Consts
         public const string RegisterPsm = "RegisterPsm";
         public const string RegisterShownAggregateDocument = "RegisterShownAggregateDocument";
         public const string RegisterSvr = "RegisterSvr";
+        public const string RegisterTempRegistration = "RegisterTempRegistration";
         public const string RegisterTransit = "RegisterTransit";
     }
 }

@@ -54,8 +54,8 @@ namespace IS.DaldeNia.DAL.Registration
             registartionDate = registartionDate.StartOfDay();
             return _unitOfWork.ExecuteQuery<CheckupOperationView>(
                     @"SELECT Id, Operation_Id, OperationType_Id, Inspectorate_Id, SpecialDocumentSerie, SpecialDocumentNumber, ActSerieNumber, OperationDate, NextCheckupDate, Note, Car_Id,IsCheckupForOtherInsp, IsTempRegistration, SpecialMarks, ResultName,CheckupResultId,InspectorName, CheckupPerformedInspectorName,InspectorateCode,TempRegistration_Id,NumberOfAct, CarOperation_Id, WorkNumber
-                FROM " + viewName + " WHERE ((Car_Id IS NOT NULL AND Car_Id = @p0) AND OperationDate >= @p4) " +
-                          @"OR ((Car_Id IS NULL AND grz = @p1) AND OperationDate >= @p4 AND (@p5 IS NULL OR OperationDate < @p5)) " +
+                FROM " + viewName + " WHERE ((Car_Id IS NOT NULL AND Car_Id = @p0) AND OperationDate >= ISNULL(@p4, OperationDate)) " +
+                          @"OR ((Car_Id IS NULL AND grz = @p1) AND OperationDate >= ISNULL(@p4, OperationDate) AND (@p5 IS NULL OR OperationDate < @p5)) " +
                           @"OR ((Grz IS NULL AND WorkNumber = @p2 AND PersonNumber = @p3) AND (@p5 IS NULL OR OperationDate < @p5)) " +@"ORDER BY " + orderBy,
                     new object[] { Car_Id, grz, workNumber, personNumber, registartionDate, deregistrationDate })
                 .ToList();

@@ -214,5 +214,142 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Null(dao.GetByCheckupTempRegistrationId(null));
             Assert.Equal(LogReportConsts.RegisterTempRegistration, new UnitOfWork(false).DbSet<LogSelect>().First().RegisterName);
         }
+
+        [Fact]
+        public void Checkup_journal_is_read_by_inspectorate_kind_and_selection_and_lists_an_owners_certificates()
+        {
+            var first = Checkup(March.AddDays(1), "12");
+            var second = Checkup(March.AddDays(2), "13", withCertificate: false);
+            var own = TempRegistration(false, 1).CheckupTempRegistrationOperation.Single();
+            var other = TempRegistration(true, 1).CheckupTempRegistrationOperation.Single();
+            var dao = new CheckupOperationRegisterViewWebDAO(new UnitOfWork(false));
+            var elsewhere = Store(new Inspectorate { Code = 46 });
+            int count;
+
+            Assert.Equal(new[] { other.Id, own.Id, first.Id }, dao.Get(Current.Inspectorate, null, null, false).Select(x => x.Id).OrderByDescending(x => x));
+            Assert.Equal(4, dao.Get(new Inspectorate { Id = elsewhere.Id, Code = 0 }, null, null, true).Count);
+            Assert.Empty(dao.Get(elsewhere, null, null, true));
+            Assert.Equal(new[] { first.Id }, dao.GetWithPaging(null, March, March.AddDays(1), 0, 5, "OperationDate", " AND NumberOfAct = '12'", null, out count).Select(x => x.Id));
+            Assert.Equal(2, dao.GetWithPaging(Current.Inspectorate_Id, null, null, 1, 2, "OperationDate", null, true, out count).Count);
+            Assert.Equal(4, count);
+            var rows = dao.GetWithPaging(Current.Inspectorate, null, null, true, true, out count, null, "OperationDate", null, null, 0, 5, new List<long> { second.Id });
+            Assert.Equal(new[] { false, true }, rows.Select(x => x.IsSelected));
+            Assert.Equal(2, count);
+            dao.GetWithPaging(null, null, null, false, null, out count, " AND NumberOfAct = '12'", "Id", null, null, 0, 5, null);
+            Assert.Equal(1, count);
+            Assert.Equal(LogReportConsts.RegisterCheckup, new UnitOfWork(false).DbSet<LogSelect>().First().RegisterName);
+
+            Assert.Equal(new[] { own.Id, other.Id, first.Id }, dao.GetAllSpecialDocumentByPersonNumber(null, 77, null, null).Select(x => x.Id));
+            Assert.Empty(dao.GetAllSpecialDocumentByPersonNumber(null, 78, null, null));
+        }
+
+        [Fact]
+        public void Journal_deletes_a_checkup_according_to_its_kind()
+        {
+            var registered = Checkup(March, "1");
+            var own = TempRegistration(false, 1);
+            var other = TempRegistration(true, 1);
+            var orphan = TempRegistration(true, 1).CheckupTempRegistrationOperation.Single();
+            var views = new CheckupOperationViewDAO(Uow).GetAll().ToDictionary(x => x.Id);
+            var dao = new CheckupOperationRegisterViewDAO(new UnitOfWork(false));
+
+            dao.DeleteAndCommitByType(views[registered.Id]);
+            dao.DeleteAndCommitByType(views[own.CheckupTempRegistrationOperation.Single().Id]);
+            dao.DeleteAndCommitByType(views[other.CheckupTempRegistrationOperation.Single().Id]);
+            Assert.Throws<InvalidOperationException>(() => dao.DeleteAndCommitByType(new CheckupOperationView { Id = orphan.Id, IsCheckupForOtherInsp = true }));
+
+            var check = new UnitOfWork(false);
+            Assert.Empty(check.DbSet<CheckupRegisteredCarOperation>());
+            Assert.Empty(check.DbSet<CheckupTempRegistrationCarOperation>());
+            Assert.Equal(new[] { own.Id, orphan.TempRegistrationOperation_Id }, check.DbSet<TempRegistrationOperation>().Select(x => x.Id).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void Car_checkups_are_found_by_car_plate_or_work_number_and_the_last_one_brings_its_documents()
+        {
+            var early = Checkup(March.AddDays(-5), "1");
+            var late = Checkup(March.AddDays(2), "2");
+            Store(new OperationSpecialDocument { Operation = late, SpecialDocumentType_Id = PlatformSpecialDocumentTypeConsts.CertificatePartTimeWorker });
+            var byPlate = TempRegistration(true, 2).CheckupTempRegistrationOperation.OrderBy(x => x.OperationDate).ToList();
+            var unplated = TempRegistration(false, 0);
+            unplated.GRZNumber = null;
+            unplated.WorkNumber = "T-2";
+            var byWorkNumber = new CheckupTempRegistrationCarOperation { OperationType_Id = PlatformOperationTypeConsts.CheckupOperation, OperationDate = March, TempRegistrationOperation = unplated };
+            string error;
+            new CheckupTempRegistrationCarOperationDAO(Uow).Save(byWorkNumber, Current.Inspector_Id, false, out error, 77, null, null, null);
+            var dao = new CheckupOperationViewWebDAO(new UnitOfWork(false));
+
+            Assert.Equal(new[] { late.Id }, dao.GetByCarIdOrGRZ(car.Id, null, null, null, March, null).Select(x => x.Id));
+            Assert.Equal(new[] { early.Id, late.Id }, dao.GetByCarIdOrGRZ(car.Id, null, null, null, null, null).Select(x => x.Id));
+            Assert.Equal(new[] { byPlate[0].Id }, dao.GetByCarIdOrGRZ(-1, "0011 ХХ 50", null, null, March, March.AddDays(1)).Select(x => x.Id));
+            Assert.Equal(new[] { byWorkNumber.Id }, dao.GetByCarIdOrGRZ(-1, null, "T-2", 77, null, null).Select(x => x.Id));
+            Assert.Equal(new[] { byPlate[1].Id }, dao.GetByCarIdOrGRZ(-1, "0011 ХХ 50", null, null, March, null, "OperationDate", "OperationDate",
+                new Dictionary<string, SearchItem> { { "CheckupNumberOfAct", new SearchItem { Value = "31" } } }, null).Select(x => x.Id));
+
+            var last = dao.GetLastCheckup(car.Id, null, null, null, March.AddDays(3));
+            Assert.Equal(late.Id, last.Id);
+            Assert.Equal(5, last.LastCertificate.SpecialDocument.Number);
+            Assert.Equal(PlatformSpecialDocumentTypeConsts.CertificatePartTimeWorker, last.LastAct.SpecialDocumentType_Id);
+            Assert.Null(dao.GetLastCheckup(car.Id, null, null, null, March.AddDays(-6)));
+            Assert.Null(dao.GetLastCheckup(car.Id, null, null, null, null));
+        }
+
+        [Fact]
+        public void Portal_checkup_request_gets_the_latest_documents_and_a_delete_drops_the_charge_reference()
+        {
+            car.Grz = "0077 АВ 50";
+            Uow.SaveChanges();
+            Checkup(March, "1", "E-1");
+            var latest = Checkup(March.AddDays(1), "2", "E-1");
+            Store(new GISGMPChargeReference { Operation_Id = latest.Id, Charge_Id = 5 });
+            Uow.ExecuteCommand("INSERT INTO EPGUCheckupCarSet (Grz) VALUES ({0})", car.Grz);
+            var request = Uow.ExecuteQuery<long>("SELECT MAX(Id) FROM EPGUCheckupCarSet").Single();
+            var dao = new CheckupOperationViewDAO(new UnitOfWork(false));
+
+            var documents = dao.GetEPGUCheckupDocument("E-1", request);
+            Assert.Equal(new object[] { "ТО", 5, March.AddDays(1) }, new object[] { documents.SpecialDocumentSerie, documents.SpecialDocumentNumber, documents.OperationDate });
+            Assert.Null(dao.GetEPGUCheckupDocument("E-2", request).OperationDate);
+
+            dao.DeleteAndCommitByType(dao.GetById(latest.Id));
+            dao.DeleteAndCommitByType(new CheckupOperationView { Id = TempRegistration(false, 1).CheckupTempRegistrationOperation.Single().Id, IsTempRegistration = true });
+            var check = new UnitOfWork(false);
+            Assert.Empty(check.DbSet<GISGMPChargeReference>());
+            Assert.Single(check.DbSet<CheckupRegisteredCarOperation>());
+            Assert.Empty(check.DbSet<CheckupTempRegistrationCarOperation>());
+        }
+
+        [Fact]
+        public void Other_inspectorate_checkups_are_listed_found_and_guarded_on_delete()
+        {
+            var other = TempRegistration(true, 2);
+            var plain = TempRegistration(false, 1);
+            var empty = TempRegistration(true, 0);
+            empty.DeregistrationDate = March;
+            Uow.SaveChanges();
+            var dao = new CheckupOtherInspectorateViewWebDAO(new UnitOfWork(false));
+            var ids = new List<long>();
+            ITotalCounter total;
+            int count;
+
+            Assert.Equal(new[] { other.Id, empty.Id }, dao.Get(null, null, null).Select(x => x.Id));
+            Assert.Single(dao.GetWithPaging(Current.Inspectorate_Id, null, null, 1, 5, "Id", null, null, out count));
+            Assert.Equal(2, count);
+            Assert.Equal(new[] { other.Id }, dao.GetByPersonNumber(77, false, March.AddDays(1)).Select(x => x.Id));
+            Assert.Equal(new[] { empty.Id }, dao.GetByPersonNumber(77, true, March.AddDays(1)).Select(x => x.Id));
+            Assert.Equal(2, dao.GetByPersonNumber(77).Count);
+            Assert.True(dao.GetOtherInspectorateCheckups(77, false, March, 0, 5, "Id", null, new List<long> { other.Id }, ref ids, out total).Single().IsChecked);
+            Assert.Empty(dao.GetOtherInspectorateCheckups(78, false, March, 0, 5, "Id", null, null, ref ids, out total));
+            Assert.Throws<Exception>(() => dao.GetOtherInspectorateCheckups(77, false, March, 0, 5, "Id", " AND Nothing = 1", null, ref ids, out total));
+
+            var newest = other.CheckupTempRegistrationOperation.Max(x => x.Id);
+            Assert.Equal(newest, dao.GetCheckupOperationViewByGrz("0011 ХХ 50", null).Id);
+            Assert.Equal(newest, dao.GetCheckupOperationViewByGrz(null, "T-1").Id);
+            Assert.Equal(plain.CheckupTempRegistrationOperation.Single().Id, dao.GetCheckupOperationViewByTempRegistrationId(plain.Id).Id);
+            Assert.Null(dao.GetCheckupOperationViewByTempRegistrationId(-1));
+
+            Assert.Throws<ApplicationException>(() => dao.DeleteAndCommit(other.Id));
+            dao.DeleteAndCommit(empty.Id);
+            Assert.Equal(2, new UnitOfWork(false).DbSet<TempRegistrationOperation>().Count());
+        }
     }
 }

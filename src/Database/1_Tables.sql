@@ -12,6 +12,7 @@ GO
 -- Inspectors (officials) of an inspectorate.
 CREATE TABLE [dbo].[InspectorSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL,
     [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_Inspector_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
 );
 GO
@@ -576,7 +577,8 @@ CREATE TABLE [dbo].[OperationSet_CheckupTempRegistrationCarOperation] (
     [CheckupSerie] nvarchar(10) NULL,
     [CheckupNumber] int NULL,
     [CheckupResultNote] nvarchar(max) NULL,
-    [NumberOfAct] nvarchar(50) NULL
+    [NumberOfAct] nvarchar(50) NULL,
+    [SpecialMarks] nvarchar(max) NULL
 );
 GO
 GO
@@ -590,6 +592,7 @@ CREATE TABLE [dbo].[OperationSet_CheckupRegisteredCarOperation] (
     [CheckupNumber] int NULL,
     [CheckupResultNote] nvarchar(max) NULL,
     [NumberOfAct] nvarchar(50) NULL,
+    [SpecialMarks] nvarchar(max) NULL,
     [Person_Id_Cache] bigint NULL,
     [EPGUStatement_Id_Cache] nvarchar(50) NULL
 );
@@ -775,6 +778,13 @@ CREATE TABLE [dbo].[LogSelectSet] (
     [Message] nvarchar(max) NULL,
     [Date] datetime NOT NULL,
     [Inspector_Id] bigint NOT NULL
+);
+GO
+
+-- Checkup applications from the public-services portal (EPGU), by plate.
+CREATE TABLE [dbo].[EPGUCheckupCarSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Grz] nvarchar(20) NULL
 );
 GO
 

@@ -154,3 +154,58 @@ JOIN [dbo].[OperationSet] o ON o.[Id] = t.[Id]
 JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
 LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id];
 GO
+
+-- Checkups of registered cars and of temporary registrations (IsTempRegistration; IsCheckupForOtherInsp for the
+-- records of checkups made for other inspectorates), with the result, the certificate (SpecialDocument*), the act
+-- (ActSerieNumber), the next checkup due a year after a passed one, and the plate and work number of the car.
+CREATE VIEW [dbo].[vwCheckupOperation] AS
+SELECT c.*, (SELECT MAX(CONCAT(b.[Serie], ' ', d.[Number])) FROM [dbo].[OperationSpecialDocumentSet] osd
+        JOIN [dbo].[SpecialDocumentSet] d ON d.[Id] = osd.[SpecialDocument_Id]
+        JOIN [dbo].[SpecialDocumentBlockSet] b ON b.[Id] = d.[SpecialDocumentBlock_Id]
+        WHERE osd.[Operation_Id] = c.[Id] AND osd.[SpecialDocumentType_Id] IN (5, 6)) AS [ActSerieNumber]
+FROM (
+    SELECT o.[Id], o.[Id] AS [Operation_Id], o.[OperationType_Id], ot.[Name] AS [OperationTypeName], o.[OperationDate], i.[Inspectorate_Id], ins.[Code] AS [InspectorateCode],
+        i.[Name] AS [InspectorName], i.[Name] AS [CheckupPerformedInspectorName], p.[Number] AS [PersonNumber],
+        ch.[CheckupResult_Id] AS [CheckupResultId], r.[Name] AS [ResultName], ch.[CheckupResultNote] AS [Note], ch.[SpecialMarks],
+        ch.[CheckupSerie], ch.[CheckupNumber], ch.[CheckupSerie] AS [SpecialDocumentSerie], ch.[CheckupNumber] AS [SpecialDocumentNumber], ch.[NumberOfAct],
+        CASE WHEN ch.[CheckupResult_Id] = 1 THEN DATEADD(year, 1, o.[OperationDate]) END AS [NextCheckupDate],
+        co.[Car_Id], ch.[CarOperation_Id], CAST(NULL AS bigint) AS [TempRegistration_Id],
+        CAST(0 AS bit) AS [IsTempRegistration], CAST(0 AS bit) AS [IsCheckupForOtherInsp],
+        CASE WHEN co.[GrzNumber] IS NULL THEN NULL ELSE CONCAT(RIGHT(CONCAT('0000', co.[GrzNumber]), 4), ' ', co.[GrzSerie], ' ', co.[GrzCode]) END AS [Grz], co.[WorkNumber]
+    FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] ch
+    JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = ch.[CarOperation_Id]
+    JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
+    JOIN [dbo].[OperationTypeSet] ot ON ot.[Id] = o.[OperationType_Id]
+    JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+    JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = i.[Inspectorate_Id]
+    LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id]
+    LEFT JOIN [dbo].[CheckupResultSet] r ON r.[Id] = ch.[CheckupResult_Id]
+    UNION ALL
+    SELECT o.[Id], o.[Id], o.[OperationType_Id], ot.[Name], o.[OperationDate], i.[Inspectorate_Id], ins.[Code],
+        i.[Name], i.[Name], p.[Number],
+        ch.[CheckupResult_Id], r.[Name], ch.[CheckupResultNote], ch.[SpecialMarks],
+        ch.[CheckupSerie], ch.[CheckupNumber], ch.[CheckupSerie], ch.[CheckupNumber], ch.[NumberOfAct],
+        CASE WHEN ch.[CheckupResult_Id] = 1 THEN DATEADD(year, 1, o.[OperationDate]) END,
+        NULL, NULL, t.[Id],
+        CAST(CASE WHEN t.[IsCheckup] = 1 THEN 0 ELSE 1 END AS bit), t.[IsCheckup],
+        t.[GRZNumber], t.[WorkNumber]
+    FROM [dbo].[OperationSet_CheckupTempRegistrationCarOperation] ch
+    JOIN [dbo].[OperationSet_TempRegistrationOperation] t ON t.[Id] = ch.[TempRegistrationOperation_Id]
+    JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
+    JOIN [dbo].[OperationTypeSet] ot ON ot.[Id] = o.[OperationType_Id]
+    JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+    JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = i.[Inspectorate_Id]
+    LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id]
+    LEFT JOIN [dbo].[CheckupResultSet] r ON r.[Id] = ch.[CheckupResult_Id]
+) c;
+GO
+
+-- Checkup journal: every checkup of vwCheckupOperation.
+CREATE VIEW [dbo].[vwCheckupOperationRegister] AS
+SELECT * FROM [dbo].[vwCheckupOperation];
+GO
+
+-- Checkups of temporary registrations, for this inspectorate's or for other inspectorates.
+CREATE VIEW [dbo].[vwCheckupOperationTemp] AS
+SELECT * FROM [dbo].[vwCheckupOperation] WHERE [TempRegistration_Id] IS NOT NULL;
+GO

@@ -14,6 +14,7 @@ namespace IS.DaldeNia.Core.Data
         public int? CheckupNumber { get; set; }
         public string CheckupResultNote { get; set; }
         public string NumberOfAct { get; set; }
+        public string SpecialMarks { get; set; }
         public long? Person_Id_Cache { get; set; }
         public string EPGUStatement_Id_Cache { get; set; }
     }

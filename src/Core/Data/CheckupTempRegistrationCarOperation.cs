@@ -14,6 +14,7 @@ namespace IS.DaldeNia.Core.Data
         public int? CheckupNumber { get; set; }
         public string CheckupResultNote { get; set; }
         public string NumberOfAct { get; set; }
+        public string SpecialMarks { get; set; }
 
         /// <summary>
         /// The checkup certificate and the act of the checkup, when they are read with it.

@@ -6,6 +6,7 @@ namespace IS.DaldeNia.Platform.Core.Data
     public partial class Inspector
     {
         public long Id { get; set; }
+        public string Name { get; set; }
         public long Inspectorate_Id { get; set; }
         public virtual Inspectorate Inspectorate { get; set; }
     }

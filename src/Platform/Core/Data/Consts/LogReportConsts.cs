@@ -9,6 +9,8 @@ namespace IS.DaldeNia.Platform.Core.Data.Consts
         public const string RegisterCar = "RegisterCar";
         public const string RegisterCarDeregistrationOperation = "RegisterCarDeregistrationOperation";
         public const string RegisterCarOperation = "RegisterCarOperation";
+        public const string RegisterCheckup = "RegisterCheckup";
+        public const string RegisterCheckupOtherInspectorate = "RegisterCheckupOtherInspectorate";
         public const string RegisterLeasing = "RegisterLeasing";
         public const string RegisterPsm = "RegisterPsm";
         public const string RegisterShownAggregateDocument = "RegisterShownAggregateDocument";

@@ -534,9 +534,23 @@ CREATE TABLE [dbo].[OperationSet_TransitIssuance] (
 );
 GO
 
+-- Types of identity documents.
+CREATE TABLE [dbo].[IdentityDocumentTypeSet] (
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL
+);
+GO
+
 -- Pledges of cars.
 CREATE TABLE [dbo].[OperationSet_MortgageOperation] (
-    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_MortgageOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id])
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_MortgageOperation_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [Mortgagee_Id] bigint NULL CONSTRAINT [FK_MortgageOperation_Mortgagee] REFERENCES [dbo].[MortgageCompanySet] ([Id]),
+    [MortgageeEmpoweredIdentityDocumentType_Id] bigint NULL CONSTRAINT [FK_MortgageOperation_MortgageeIdentityDocumentType] REFERENCES [dbo].[IdentityDocumentTypeSet] ([Id]),
+    [DepositorEmpoweredIdentityDocumentType_Id] bigint NULL CONSTRAINT [FK_MortgageOperation_DepositorIdentityDocumentType] REFERENCES [dbo].[IdentityDocumentTypeSet] ([Id]),
+    [MortgageeSerie] nvarchar(10) NULL,
+    [MortgageeNumber] int NULL,
+    [DepositorSerie] nvarchar(10) NULL,
+    [DepositorNumber] int NULL
 );
 GO
 
@@ -595,13 +609,6 @@ CREATE TABLE [dbo].[OperationSet_CheckupRegisteredCarOperation] (
     [SpecialMarks] nvarchar(max) NULL,
     [Person_Id_Cache] bigint NULL,
     [EPGUStatement_Id_Cache] nvarchar(50) NULL
-);
-GO
-
--- Types of identity documents.
-CREATE TABLE [dbo].[IdentityDocumentTypeSet] (
-    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Name] nvarchar(255) NULL
 );
 GO
 
@@ -667,7 +674,7 @@ GO
 -- Removals of pledges, by inspectorate.
 CREATE TABLE [dbo].[MortgageRemovalSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [MortgageOperation_Id] bigint NULL CONSTRAINT [FK_MortgageRemoval_MortgageOperation] REFERENCES [dbo].[OperationSet_MortgageOperation] ([Id]),
+    [MortgageOperation_Id] bigint NULL CONSTRAINT [FK_MortgageRemoval_MortgageOperation] REFERENCES [dbo].[OperationSet_MortgageOperation] ([Id]) ON DELETE CASCADE,
     [Inspectorate_Id] bigint NOT NULL CONSTRAINT [FK_MortgageRemoval_Inspectorate] REFERENCES [dbo].[InspectorateSet] ([Id])
 );
 GO
@@ -676,7 +683,7 @@ GO
 CREATE TABLE [dbo].[MortgagedCarSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [CarOperation_Id] bigint NULL CONSTRAINT [FK_MortgagedCar_CarOperation] REFERENCES [dbo].[OperationSet_CarOperation] ([Id]),
-    [MortgageOperation_Id] bigint NULL CONSTRAINT [FK_MortgagedCar_MortgageOperation] REFERENCES [dbo].[OperationSet_MortgageOperation] ([Id])
+    [MortgageOperation_Id] bigint NULL CONSTRAINT [FK_MortgagedCar_MortgageOperation] REFERENCES [dbo].[OperationSet_MortgageOperation] ([Id]) ON DELETE CASCADE
 );
 GO
 

@@ -209,3 +209,17 @@ GO
 CREATE VIEW [dbo].[vwCheckupOperationTemp] AS
 SELECT * FROM [dbo].[vwCheckupOperation] WHERE [TempRegistration_Id] IS NOT NULL;
 GO
+
+-- Pledge register: pledges with the owner's number, the inspectorate of the inspector, the mortgage company, the
+-- certificates, the number of pledged cars and whether the pledge has been removed.
+CREATE VIEW [dbo].[vwMortgageOperation] AS
+SELECT o.[Id], o.[OperationDate], i.[Inspectorate_Id], p.[Number] AS [PersonNumber], mc.[Name] AS [Mortgagee],
+    m.[MortgageeSerie], m.[MortgageeNumber], m.[DepositorSerie], m.[DepositorNumber],
+    (SELECT COUNT(*) FROM [dbo].[MortgagedCarSet] c WHERE c.[MortgageOperation_Id] = m.[Id]) AS [CarCount],
+    CAST(CASE WHEN EXISTS (SELECT 1 FROM [dbo].[MortgageRemovalSet] r WHERE r.[MortgageOperation_Id] = m.[Id]) THEN 1 ELSE 0 END AS bit) AS [IsRemoved]
+FROM [dbo].[OperationSet_MortgageOperation] m
+JOIN [dbo].[OperationSet] o ON o.[Id] = m.[Id]
+JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id]
+LEFT JOIN [dbo].[MortgageCompanySet] mc ON mc.[Id] = m.[Mortgagee_Id];
+GO

@@ -41,6 +41,14 @@ INSERT INTO [dbo].[CategorySet] ([Id], [Name]) VALUES
 SET IDENTITY_INSERT [dbo].[CategorySet] OFF;
 GO
 
+-- Purposes of special documents in operations (OperationSpecialDocumentPurposeConsts).
+SET IDENTITY_INSERT [dbo].[OperationSpecialDocumentPurposeSet] ON;
+INSERT INTO [dbo].[OperationSpecialDocumentPurposeSet] ([Id], [Name]) VALUES
+    (1, N'Залогодержатель'),
+    (2, N'Залогодатель');
+SET IDENTITY_INSERT [dbo].[OperationSpecialDocumentPurposeSet] OFF;
+GO
+
 -- Mover types (MoverTypeConsts).
 SET IDENTITY_INSERT [dbo].[MoverTypeSet] ON;
 INSERT INTO [dbo].[MoverTypeSet] ([Id], [Name]) VALUES

@@ -34,6 +34,8 @@ namespace IS.DaldeNia.DAL.Common
             modelBuilder.Entity<Registration.Operation>().HasMany(x => x.OperationSpecialDocument).WithOptional(x => x.Operation).WillCascadeOnDelete();
             modelBuilder.Entity<Registration.Operation>().HasMany(x => x.PaidAction).WithOptional(x => x.Operation).WillCascadeOnDelete();
             modelBuilder.Entity<SubmittedDocument>().HasOptional(x => x.Operation).WithMany().WillCascadeOnDelete();
+            modelBuilder.Entity<MortgageOperation>().HasMany(x => x.MortgagedCar).WithOptional(x => x.MortgageOperation).WillCascadeOnDelete();
+            modelBuilder.Entity<MortgageOperation>().HasMany(x => x.MortgageRemoval).WithOptional(x => x.MortgageOperation).WillCascadeOnDelete();
             modelBuilder.Entity<GISGMPChargeReference>().HasRequired(x => x.Operation).WithMany().HasForeignKey(x => x.Operation_Id).WillCascadeOnDelete();
         }
 
@@ -43,6 +45,8 @@ namespace IS.DaldeNia.DAL.Common
         /// </summary>
         private class UnderscoreIdForeignKeyConvention : ForeignKeyDiscoveryConvention
         {
+            protected override bool SupportsMultipleAssociations { get { return true; } }
+
             protected override bool MatchDependentKeyProperty(AssociationType associationType, AssociationEndMember dependentAssociationEnd,
                 EdmProperty dependentProperty, EntityType principalEntityType, EdmProperty principalKeyProperty)
             {

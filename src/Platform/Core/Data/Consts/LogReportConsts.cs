@@ -12,6 +12,7 @@ namespace IS.DaldeNia.Platform.Core.Data.Consts
         public const string RegisterCheckup = "RegisterCheckup";
         public const string RegisterCheckupOtherInspectorate = "RegisterCheckupOtherInspectorate";
         public const string RegisterLeasing = "RegisterLeasing";
+        public const string RegisterMortgage = "RegisterMortgage";
         public const string RegisterPsm = "RegisterPsm";
         public const string RegisterShownAggregateDocument = "RegisterShownAggregateDocument";
         public const string RegisterSvr = "RegisterSvr";

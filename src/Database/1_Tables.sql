@@ -5,7 +5,8 @@
 CREATE TABLE [dbo].[InspectorateSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Code] int NOT NULL,
-    [RegionCode] int NOT NULL
+    [RegionCode] int NOT NULL,
+    [Name] nvarchar(255) NULL
 );
 GO
 
@@ -54,7 +55,8 @@ GO
 CREATE TABLE [dbo].[CarTaxRateSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [CarType_Id] bigint NOT NULL CONSTRAINT [FK_CarTaxRate_CarType] REFERENCES [dbo].[CarTypeSet] ([Id]),
-    [Low] decimal(18, 2) NOT NULL
+    [Low] decimal(18, 2) NOT NULL,
+    [Rate] decimal(18, 2) NOT NULL DEFAULT 0
 );
 GO
 
@@ -194,7 +196,8 @@ CREATE TABLE [dbo].[MarkGroupSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Name] nvarchar(255) NULL,
     [GroupLevel] int NOT NULL,
-    [Parent_Id] bigint NULL CONSTRAINT [FK_MarkGroup_Parent] REFERENCES [dbo].[MarkGroupSet] ([Id])
+    [Parent_Id] bigint NULL CONSTRAINT [FK_MarkGroup_Parent] REFERENCES [dbo].[MarkGroupSet] ([Id]),
+    [CarType_Id] bigint NULL CONSTRAINT [FK_MarkGroup_CarType] REFERENCES [dbo].[CarTypeSet] ([Id])
 );
 GO
 
@@ -424,7 +427,13 @@ CREATE TABLE [dbo].[PersonSet] (
     [PersonGroup_Id] bigint NULL CONSTRAINT [FK_Person_PersonGroup] REFERENCES [dbo].[PersonGroupSet] ([Id]),
     [ActivityType_Id] bigint NULL,
     [IsActive] bit NOT NULL DEFAULT 1,
-    [Version] int NOT NULL DEFAULT 0
+    [Version] int NOT NULL DEFAULT 0,
+    [RegistrationDate] datetime NULL,
+    [RegistrationPlace] nvarchar(1000) NULL,
+    [FactualAddress] nvarchar(1000) NULL,
+    [Email] nvarchar(255) NULL,
+    [PhoneNumber] nvarchar(50) NULL,
+    [LastDateEdit] datetime NULL
 );
 GO
 
@@ -620,7 +629,11 @@ CREATE TABLE [dbo].[PersonSet_PhysicalPerson] (
     [Surname] nvarchar(255) NULL,
     [Firstname] nvarchar(255) NULL,
     [Middlename] nvarchar(255) NULL,
-    [BirthDate] datetime NULL
+    [BirthDate] datetime NULL,
+    [Sex] nvarchar(10) NULL,
+    [BirthPlace] nvarchar(1000) NULL,
+    [Snils] nvarchar(14) NULL,
+    [Citizenship] nvarchar(255) NULL
 );
 GO
 

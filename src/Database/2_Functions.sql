@@ -320,3 +320,198 @@ RETURN (
     ORDER BY o.[OperationDate] DESC, o.[Id] DESC
 );
 GO
+
+-- Machines on the register on @date (of @inspectorate_Id; NULL: all) with their inspectorate and owner, and a flag (1 or
+-- 0) for each kind the car reports count: the top mark group (Tractor, RoadBuilding, Agricultural, Other, Trailer;
+-- without a group: Other), the subgroups and, for tractors, the mover type. CarCount counts the self-propelled ones.
+CREATE FUNCTION [dbo].[fnReportCarKind] (@inspectorate_Id bigint, @date datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.*, CASE WHEN k.[Kind] = 5 THEN 1 ELSE 0 END AS [TrailerCount], CASE WHEN k.[Kind] = 5 THEN 0 ELSE 1 END AS [CarCount],
+        CASE WHEN k.[Kind] = 1 THEN 1 ELSE 0 END AS [TractorCount], CASE WHEN k.[Kind] = 2 THEN 1 ELSE 0 END AS [RoadBuildingCount],
+        CASE WHEN k.[Kind] = 3 THEN 1 ELSE 0 END AS [AgriculturalCount], CASE WHEN k.[Kind] = 4 THEN 1 ELSE 0 END AS [OtherCount], 1 AS [TotalCount],
+        CASE WHEN k.[Kind] = 1 AND k.[SubKind] = 0 AND ISNULL(k.[MoverType_Id], 1) = 1 THEN 1 ELSE 0 END AS [TractorTractorWheeledCount],
+        CASE WHEN k.[Kind] = 1 AND k.[SubKind] = 0 AND k.[MoverType_Id] = 2 THEN 1 ELSE 0 END AS [TractorTractorCaterpillarCount],
+        CASE WHEN k.[SubKind] = 11 THEN 1 ELSE 0 END AS [TractorMiniTractorCount],
+        CASE WHEN k.[Kind] = 2 AND k.[SubKind] <> 21 THEN 1 ELSE 0 END AS [RoadBuildingRoadBuildingCount],
+        CASE WHEN k.[SubKind] = 21 THEN 1 ELSE 0 END AS [RoadBuildingIndustrialCount],
+        CASE WHEN k.[SubKind] = 31 THEN 1 ELSE 0 END AS [AgriculturalGrainCombineCount],
+        CASE WHEN k.[SubKind] = 32 THEN 1 ELSE 0 END AS [AgriculturalFoodCombineCount],
+        CASE WHEN k.[SubKind] = 33 THEN 1 ELSE 0 END AS [AgriculturalOtherCombineCount],
+        CASE WHEN k.[SubKind] = 34 THEN 1 ELSE 0 END AS [AgriculturalMowCount],
+        CASE WHEN k.[SubKind] = 44 THEN 1 ELSE 0 END AS [OtherAutoloaderCount],
+        CASE WHEN k.[SubKind] = 43 THEN 1 ELSE 0 END AS [OtherKvadroCount],
+        CASE WHEN k.[SubKind] = 42 THEN 1 ELSE 0 END AS [OtherMotoCount],
+        CASE WHEN k.[SubKind] = 41 THEN 1 ELSE 0 END AS [OtherSnowmobileCount],
+        CASE WHEN k.[SubKind] = 45 THEN 1 ELSE 0 END AS [OtherSelfmadeCount],
+        CASE WHEN k.[Kind] = 4 AND k.[SubKind] NOT IN (41, 42, 43, 44, 45) THEN 1 ELSE 0 END AS [OtherOtherCount]
+    FROM (SELECT c.[Car_Id], c.[Inspectorate_Id], ins.[Code] AS [InspectorateCode], ins.[Name] AS [InspectorateName],
+            c.[Person_Id], c.[PersonName], c.[PersonGroup_Id], c.[PersonGroupName], c.[District], c.[INN], c.[NextCheckupDate], c.[EnginePowerLS],
+            c.[Mark], c.[IssuedGrz], ISNULL(ISNULL(g.[Parent_Id], g.[Id]), 4) AS [Kind], CASE WHEN g.[Parent_Id] IS NULL THEN 0 ELSE g.[Id] END AS [SubKind],
+            m.[MoverType_Id], g.[CarType_Id]
+        FROM [dbo].[fnGetCar](@inspectorate_Id, @date, 0, 0) c
+        JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = c.[Inspectorate_Id]
+        LEFT JOIN [dbo].[MarkSet] m ON m.[Id] = c.[Mark_Id]
+        LEFT JOIN [dbo].[CarNameSet] cn ON cn.[Id] = m.[CarName_Id]
+        LEFT JOIN [dbo].[MarkGroupSet] g ON g.[Id] = cn.[MarkGroup_Id]
+        WHERE c.[IsArchive] = 0) k
+);
+GO
+
+-- Plan-schedule of checks: per inspectorate and owner on @date, the owner's district, the machines by kind and the
+-- earliest next checkup; IsNot1KCH marks owners of trailers only, which the KCH-1 form (self-propelled machines) leaves out.
+CREATE FUNCTION [dbo].[fnReportCarByOwner] (@inspectorate_Id bigint, @date datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], k.[PersonName] AS [Name], k.[District] AS [AddressObjectName], k.[PersonGroupName],
+        CAST(CASE WHEN SUM(k.[CarCount]) = 0 THEN 1 ELSE 0 END AS bit) AS [IsNot1KCH], MIN(k.[NextCheckupDate]) AS [NextCheckupDate],
+        SUM(k.[TotalCount]) AS [TotalCount], SUM(k.[TrailerCount]) AS [TrailerCount], SUM(k.[CarCount]) AS [CarCount], SUM(k.[TractorCount]) AS [TractorCount],
+        SUM(k.[RoadBuildingCount]) AS [RoadBuildingCount], SUM(k.[OtherCount]) AS [OtherCount], SUM(k.[AgriculturalCount]) AS [AgriculturalCount]
+    FROM [dbo].[fnReportCarKind](@inspectorate_Id, @date) k
+    GROUP BY k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], k.[Person_Id], k.[PersonName], k.[District], k.[PersonGroupName]
+);
+GO
+
+-- Plan-schedule of checks for Moscow: the rows of fnReportCarByOwner one machine at a time, with no grouping.
+CREATE FUNCTION [dbo].[fnReportCarByOwner77] (@inspectorate_Id bigint, @date datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], k.[PersonName] AS [Name], k.[District] AS [AddressObjectName], k.[PersonGroupName],
+        CAST(CASE WHEN k.[CarCount] = 0 THEN 1 ELSE 0 END AS bit) AS [IsNot1KCH], k.[NextCheckupDate], k.[TotalCount], k.[TrailerCount], k.[CarCount],
+        k.[TractorCount], k.[RoadBuildingCount], k.[OtherCount], k.[AgriculturalCount]
+    FROM [dbo].[fnReportCarKind](@inspectorate_Id, @date) k
+);
+GO
+
+-- Machines on @date per inspectorate and owner group (OwnerType), by kind and subgroup, with the number of owners.
+CREATE FUNCTION [dbo].[fnReportCarByGroupOwner] (@inspectorate_Id bigint, @date datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], k.[PersonGroupName] AS [OwnerType],
+        SUM(k.[TractorTractorWheeledCount]) AS [TractorTractorWheeledCount], SUM(k.[TractorTractorCaterpillarCount]) AS [TractorTractorCaterpillarCount],
+        SUM(k.[TractorMiniTractorCount]) AS [TractorMiniTractorCount], SUM(k.[RoadBuildingRoadBuildingCount]) AS [RoadBuildingRoadBuildingCount],
+        SUM(k.[RoadBuildingIndustrialCount]) AS [RoadBuildingIndustrialCount], SUM(k.[AgriculturalGrainCombineCount]) AS [AgriculturalGrainCombineCount],
+        SUM(k.[AgriculturalFoodCombineCount]) AS [AgriculturalFoodCombineCount], SUM(k.[AgriculturalOtherCombineCount]) AS [AgriculturalOtherCombineCount],
+        SUM(k.[AgriculturalMowCount]) AS [AgriculturalMowCount], SUM(k.[OtherAutoloaderCount]) AS [OtherAutoloaderCount], SUM(k.[OtherKvadroCount]) AS [OtherKvadroCount],
+        SUM(k.[OtherMotoCount]) AS [OtherMotoCount], SUM(k.[OtherSnowmobileCount]) AS [OtherSnowmobileCount], SUM(k.[OtherSelfmadeCount]) AS [OtherSelfmadeCount],
+        SUM(k.[OtherOtherCount]) AS [OtherOtherCount], SUM(k.[TrailerCount]) AS [TrailerCount], SUM(k.[TractorCount]) AS [TractorCount],
+        SUM(k.[RoadBuildingCount]) AS [RoadBuildingCount], SUM(k.[AgriculturalCount]) AS [AgriculturalCount], SUM(k.[OtherCount]) AS [OtherCount],
+        SUM(k.[CarCount]) AS [CarCount], SUM(k.[TotalCount]) AS [TotalCount], COUNT(DISTINCT k.[Person_Id]) AS [PersonCount]
+    FROM [dbo].[fnReportCarKind](@inspectorate_Id, @date) k
+    GROUP BY k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], k.[PersonGroupName]
+);
+GO
+
+-- Machines on @date per inspectorate and owner group: legal entities, individuals, entrepreneurs, farms (КФХ), and the
+-- agricultural machines of all of them.
+CREATE FUNCTION [dbo].[fnReportCarByInspectorateAndGroupOwner] (@inspectorate_Id bigint, @date datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName],
+        SUM(CASE WHEN k.[PersonGroup_Id] = 2 THEN 1 ELSE 0 END) AS [LegalCount], SUM(CASE WHEN k.[PersonGroup_Id] = 1 THEN 1 ELSE 0 END) AS [IndividualCount],
+        SUM(CASE WHEN k.[PersonGroup_Id] = 3 THEN 1 ELSE 0 END) AS [EntrepreneurCount], SUM(CASE WHEN k.[PersonGroup_Id] IN (4, 5) THEN 1 ELSE 0 END) AS [FarmCount],
+        SUM(k.[AgriculturalCount]) AS [AgriculturalCount], SUM(k.[TotalCount]) AS [TotalCount]
+    FROM [dbo].[fnReportCarKind](@inspectorate_Id, @date) k
+    GROUP BY k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName]
+);
+GO
+
+-- Machines on @date per inspectorate and owner group, by kind, with the number of owners.
+CREATE FUNCTION [dbo].[fnReportCarByInspectorateAndGroupOwnerDetailed] (@inspectorate_Id bigint, @date datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], k.[PersonGroupName], COUNT(DISTINCT k.[Person_Id]) AS [PersonCount],
+        SUM(k.[TotalCount]) AS [TotalCount], SUM(k.[TrailerCount]) AS [TrailerCount], SUM(k.[CarCount]) AS [CarCount], SUM(k.[TractorCount]) AS [TractorCount],
+        SUM(k.[RoadBuildingCount]) AS [RoadBuildingCount], SUM(k.[OtherCount]) AS [OtherCount], SUM(k.[AgriculturalCount]) AS [AgriculturalCount]
+    FROM [dbo].[fnReportCarKind](@inspectorate_Id, @date) k
+    GROUP BY k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], k.[PersonGroupName]
+);
+GO
+
+-- Machines on @date per inspectorate (AddressObjectLevel 0) and per owner's district in it (level 1), by kind.
+CREATE FUNCTION [dbo].[fnReportCarByAddress] (@inspectorate_Id bigint, @date datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], a.[AddressObjectLevel], CASE WHEN a.[AddressObjectLevel] = 0 THEN NULL ELSE k.[District] END AS [AddressObjectName],
+        COUNT(DISTINCT k.[Person_Id]) AS [PersonCount], SUM(k.[TotalCount]) AS [TotalCount], SUM(k.[TrailerCount]) AS [TrailerCount], SUM(k.[CarCount]) AS [CarCount],
+        SUM(k.[TractorCount]) AS [TractorCount], SUM(k.[RoadBuildingCount]) AS [RoadBuildingCount], SUM(k.[OtherCount]) AS [OtherCount], SUM(k.[AgriculturalCount]) AS [AgriculturalCount]
+    FROM [dbo].[fnReportCarKind](@inspectorate_Id, @date) k
+    CROSS JOIN (SELECT 0 AS [AddressObjectLevel] UNION ALL SELECT 1) a
+    GROUP BY k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], a.[AddressObjectLevel], CASE WHEN a.[AddressObjectLevel] = 0 THEN NULL ELSE k.[District] END
+);
+GO
+
+-- Machines on @date per inspectorate, by kind, with the number of owners.
+CREATE FUNCTION [dbo].[fnReportCarByInspectorate] (@inspectorate_Id bigint, @date datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], COUNT(DISTINCT k.[Person_Id]) AS [PersonCount],
+        SUM(k.[TotalCount]) AS [TotalCount], SUM(k.[TrailerCount]) AS [TrailerCount], SUM(k.[CarCount]) AS [CarCount], SUM(k.[TractorCount]) AS [TractorCount],
+        SUM(k.[RoadBuildingCount]) AS [RoadBuildingCount], SUM(k.[OtherCount]) AS [OtherCount], SUM(k.[AgriculturalCount]) AS [AgriculturalCount]
+    FROM [dbo].[fnReportCarKind](@inspectorate_Id, @date) k
+    GROUP BY k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName]
+);
+GO
+
+-- Checkups made from @from to @to (NULL: no bound) per inspectorate (of @inspectorate_Id; NULL: all) and inspector (Name):
+-- of registered cars, for other inspectorates, of own temporary registrations (in TotalCount only), and the passed ones.
+CREATE FUNCTION [dbo].[fnReportCheckup] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT ins.[Id] AS [Inspectorate_Id], ins.[Code] AS [InspectorateCode], ins.[Name] AS [InspectorateName], i.[Name],
+        SUM(CASE WHEN ch.[Kind] = 0 THEN 1 ELSE 0 END) AS [CheckupCount], SUM(CASE WHEN ch.[Kind] = 1 THEN 1 ELSE 0 END) AS [CheckupForOtherInspCount],
+        SUM(CASE WHEN ch.[CheckupResult_Id] = 1 THEN 1 ELSE 0 END) AS [PassedCount], COUNT(*) AS [TotalCount]
+    FROM (SELECT r.[Id], r.[CheckupResult_Id], 0 AS [Kind] FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] r
+        UNION ALL
+        SELECT t.[Id], t.[CheckupResult_Id], CASE WHEN tr.[IsCheckup] = 1 THEN 1 ELSE 2 END FROM [dbo].[OperationSet_CheckupTempRegistrationCarOperation] t
+        JOIN [dbo].[OperationSet_TempRegistrationOperation] tr ON tr.[Id] = t.[TempRegistrationOperation_Id]) ch
+    JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
+    JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+    JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = i.[Inspectorate_Id]
+    WHERE (@inspectorate_Id IS NULL OR ins.[Id] = @inspectorate_Id) AND o.[OperationDate] BETWEEN ISNULL(@from, o.[OperationDate]) AND ISNULL(@to, o.[OperationDate])
+    GROUP BY ins.[Id], ins.[Code], ins.[Name], i.[Id], i.[Name]
+);
+GO
+
+-- Supervision register: the machines registered from @from to @to (NULL: no bound) and still on the register at @to,
+-- with their owners.
+CREATE FUNCTION [dbo].[fnReportCarSupervision] (@from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT c.[Car_Id], c.[Mark], c.[CarName], c.[WorkNumber], c.[IssuedGrz], c.[IssueYear], c.[RegistrationDate] AS [CarRegistrationDate],
+        p.[Name], pp.[Surname], pp.[Firstname], pp.[Middlename], pp.[Sex], pp.[BirthDate], pp.[BirthPlace], pp.[Snils], pp.[Citizenship],
+        p.[Inn] AS [INN], p.[Ogrn], p.[RegistrationDate], p.[RegistrationPlace], p.[Address] AS [AddresPerson], p.[FactualAddress] AS [FactualAdres],
+        p.[Kpp], p.[Email], p.[PhoneNumber], pg.[Name] AS [PersonGroupName], p.[LastDateEdit] AS [LastDateEditPerson]
+    FROM [dbo].[fnGetCar](NULL, @to, 0, 0) c
+    JOIN [dbo].[PersonSet] p ON p.[Id] = c.[Person_Id]
+    LEFT JOIN [dbo].[PersonSet_PhysicalPerson] pp ON pp.[Id] = p.[Id]
+    LEFT JOIN [dbo].[PersonGroupSet] pg ON pg.[Id] = p.[PersonGroup_Id]
+    WHERE c.[IsArchive] = 0 AND c.[RegistrationDate] >= ISNULL(@from, c.[RegistrationDate])
+);
+GO
+
+-- Transport tax: the machines of @inspectorate_Id (NULL: all) on the register at some time from @from to @to, with the
+-- rate of the band of their type (the band with the highest Low not above the power) and the tax, rate times power (hp).
+CREATE FUNCTION [dbo].[fnReportTransportTax] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT x.*, ISNULL(x.[Rate] * x.[EnginePowerLS], 0) AS [TaxSum]
+    FROM (SELECT k.[Car_Id], k.[PersonName] AS [OwnerName], k.[INN] AS [Inn], k.[IssuedGrz], k.[Mark], k.[EnginePowerLS],
+            (SELECT TOP(1) b.[Rate] FROM [dbo].[CarTaxRateSet] b WHERE b.[CarType_Id] = k.[CarType_Id] AND b.[Low] <= k.[EnginePowerLS] ORDER BY b.[Low] DESC) AS [Rate]
+        FROM (SELECT * FROM [dbo].[fnReportCarKind](@inspectorate_Id, @to)
+            UNION ALL
+            SELECT * FROM [dbo].[fnReportCarKind](@inspectorate_Id, @from) f
+            WHERE NOT EXISTS (SELECT 1 FROM [dbo].[fnReportCarKind](@inspectorate_Id, @to) t WHERE t.[Car_Id] = f.[Car_Id])) k) x
+);
+GO

@@ -57,7 +57,7 @@ INSERT INTO [dbo].[MoverTypeSet] ([Id], [Name]) VALUES
 SET IDENTITY_INSERT [dbo].[MoverTypeSet] OFF;
 GO
 
--- Mark groups (MarkGroupConsts): the top-level groups and the subgroups of Other.
+-- Mark groups (MarkGroupConsts): the top-level groups and the subgroups that the car reports count apart.
 SET IDENTITY_INSERT [dbo].[MarkGroupSet] ON;
 INSERT INTO [dbo].[MarkGroupSet] ([Id], [Name], [GroupLevel], [Parent_Id]) VALUES
     (1, N'Тракторы', 1, NULL),
@@ -65,9 +65,17 @@ INSERT INTO [dbo].[MarkGroupSet] ([Id], [Name], [GroupLevel], [Parent_Id]) VALUE
     (3, N'Сельскохозяйственные машины', 1, NULL),
     (4, N'Прочие', 1, NULL),
     (5, N'Прицепы', 1, NULL),
+    (11, N'Мини-тракторы', 2, 1),
+    (21, N'Промышленные машины', 2, 2),
+    (31, N'Зерноуборочные комбайны', 2, 3),
+    (32, N'Кормоуборочные комбайны', 2, 3),
+    (33, N'Прочие комбайны', 2, 3),
+    (34, N'Косилки', 2, 3),
     (41, N'Снегоходы', 2, 4),
     (42, N'Мотоциклы', 2, 4),
-    (43, N'Квадрициклы', 2, 4);
+    (43, N'Квадрициклы', 2, 4),
+    (44, N'Автопогрузчики', 2, 4),
+    (45, N'Самодельные машины', 2, 4);
 SET IDENTITY_INSERT [dbo].[MarkGroupSet] OFF;
 GO
 

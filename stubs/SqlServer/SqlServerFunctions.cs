@@ -2,6 +2,7 @@
 using System;
 using System.Data.SQLite;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Linq;
 using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
@@ -11,6 +12,10 @@ namespace SqlServerStandIn
     public static class SqlServerFunctions
     {
         public const string RightName = "TSQL_RIGHT";
+        public const string CastIntName = "TSQL_CAST_INT";
+        public const string CastDateTimeName = "TSQL_CAST_DATETIME";
+        private static readonly DateTime DayZero = new DateTime(1900, 1, 1);
+        private static readonly Regex DatePattern = new Regex(@"^\d{4}-\d{2}-\d{2}");
 
         private static bool registered;
 
@@ -27,6 +32,8 @@ namespace SqlServerStandIn
             SQLiteFunction.RegisterFunction(typeof(DateAdd));
             SQLiteFunction.RegisterFunction(typeof(IsNumeric));
             SQLiteFunction.RegisterFunction(typeof(Like));
+            SQLiteFunction.RegisterFunction(typeof(CastInt));
+            SQLiteFunction.RegisterFunction(typeof(CastDateTime));
             registered = true;
         }
 
@@ -138,6 +145,38 @@ namespace SqlServerStandIn
             {
                 decimal number;
                 return !(args[0] is DBNull) && Decimal.TryParse(Text(args[0]), NumberStyles.Any, CultureInfo.InvariantCulture, out number) ? 1 : 0;
+            }
+        }
+
+        /// <summary>
+        /// CAST(value AS int): a date gives its day number from 1900-01-01, rounded to the nearest day.
+        /// </summary>
+        [SQLiteFunction(Name = CastIntName, Arguments = 1, FuncType = FunctionType.Scalar)]
+        private class CastInt : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                var value = args[0];
+                if (value is DBNull || value is long)
+                    return value;
+                if (value is string text && DatePattern.IsMatch(text))
+                    return (long)Math.Floor((Date(text) - DayZero).TotalDays + 0.5);
+                return (long)Math.Truncate(string.IsNullOrWhiteSpace(Text(value)) ? 0 : Convert.ToDecimal(value, CultureInfo.InvariantCulture));
+            }
+        }
+
+        /// <summary>
+        /// CAST(value AS DateTime): a number is a day number from 1900-01-01 (whole days, as T-SQL's AVG of int gives).
+        /// </summary>
+        [SQLiteFunction(Name = CastDateTimeName, Arguments = 1, FuncType = FunctionType.Scalar)]
+        private class CastDateTime : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                var value = args[0];
+                if (value is DBNull)
+                    return value;
+                return Stored(value is string ? Date(value) : DayZero.AddDays(Math.Truncate(Convert.ToDouble(value, CultureInfo.InvariantCulture))));
             }
         }
 

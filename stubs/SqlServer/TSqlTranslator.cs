@@ -14,6 +14,8 @@ namespace SqlServerStandIn
         public const string Collation = "Cyrillic_General_CI_AS";
 
         private static readonly Regex Dbo = new Regex(@"(\[dbo\]|\bdbo)\.", RegexOptions.IgnoreCase);
+        private static readonly Regex Cast = new Regex(@"\bCAST\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex CastType = new Regex(@"^(.*)\s+AS\s+(int|datetime)\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex Right = new Regex(@"\bRIGHT\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex DateLiteral = new Regex(@"'(\d{4}-\d{2}-\d{2})T(\d{2}:\d{2}:\d{2})(?:(\.\d*[1-9])0*|\.0+)?'");
@@ -44,6 +46,7 @@ namespace SqlServerStandIn
                     + " WHERE (" + update.Groups[6].Value + ") AND (" + update.Groups[7].Value + ")";
             sql = InlineFunction.ExpandCalls(sql, functions);
             sql = IsNull.Replace(sql, "IFNULL(");
+            sql = WithCasts(sql);
             // The date part of DATEADD is a word in T-SQL and a text for the function that stands in for it.
             sql = DateAdd.Replace(sql, "DATEADD('$1',");
             // RIGHT is a keyword in SQLite (RIGHT JOIN), so the function goes by another name.
@@ -80,6 +83,23 @@ namespace SqlServerStandIn
                 }
                 sql = sql.Substring(0, match.Index) + "SELECT" + match.Groups[1].Value + " " + sql.Substring(rest, end - rest).TrimEnd()
                     + " LIMIT " + limit + " " + sql.Substring(end);
+            }
+            return sql;
+        }
+
+        /// <summary>
+        /// CAST(x AS int) and CAST(x AS DateTime) go to functions that convert between dates and day numbers as T-SQL does;
+        /// the inner casts first, from the end of the text.
+        /// </summary>
+        private static string WithCasts(string sql)
+        {
+            foreach (var match in Cast.Matches(sql).Cast<Match>().Reverse())
+            {
+                var close = Syntax.Closing(sql, match.Index + match.Length - 1);
+                var cast = CastType.Match(sql.Substring(match.Index + match.Length, close - match.Index - match.Length));
+                if (cast.Success)
+                    sql = sql.Substring(0, match.Index) + (cast.Groups[2].Value.ToLowerInvariant() == "int" ? SqlServerFunctions.CastIntName : SqlServerFunctions.CastDateTimeName)
+                        + "(" + cast.Groups[1].Value + ")" + sql.Substring(close + 1);
             }
             return sql;
         }

@@ -10,6 +10,7 @@ namespace IS.DaldeNia.Core.Data
         public long Id { get; set; }
         public long CarType_Id { get; set; }
         public decimal Low { get; set; }
+        public decimal Rate { get; set; }
 
         /// <summary>
         /// Position of the band in its car type's list, set when the list is read.

@@ -8,5 +8,6 @@ namespace IS.DaldeNia.Core.Data
         public long Id { get; set; }
         public int GroupLevel { get; set; }
         public long? Parent_Id { get; set; }
+        public long? CarType_Id { get; set; }
     }
 }

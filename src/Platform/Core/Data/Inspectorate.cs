@@ -8,5 +8,6 @@ namespace IS.DaldeNia.Platform.Core.Data
         public long Id { get; set; }
         public int Code { get; set; }
         public int RegionCode { get; set; }
+        public string Name { get; set; }
     }
 }

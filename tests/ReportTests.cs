@@ -1,0 +1,145 @@
+using System;
+using System.Linq;
+using IS.DaldeNia.Core.Data;
+using IS.DaldeNia.Platform.Core.Data;
+using IS.DaldeNia.Platform.DAL.Common;
+using Xunit;
+
+namespace IS.DaldeNia.DAL.Registration.Tests
+{
+    public class ReportTests : DatabaseTest
+    {
+        private static readonly DateTime March = new DateTime(2026, 3, 10, 9, 0, 0);
+        private readonly Inspectorate second;
+        private readonly long secondInspector;
+        private readonly CarOperation farmTractor;
+        private readonly CarOperation ivanovTractor;
+        private readonly CarReportDAO dao;
+
+        public ReportTests()
+        {
+            Current.Inspectorate.Name = "Первая";
+            Uow.DbSet<Inspector>().Find(Current.Inspector_Id).Name = "Орлов";
+            second = Store(new Inspectorate { Code = 46, Name = "Вторая" });
+            secondInspector = Store(new Inspector { Inspectorate = second, Name = "Сидоров" }).Id;
+            var farm = Owner(1, "ООО Поле", 2, "Северный");
+            var ivanov = Owner(2, "Иванов", 1, "Северный");
+            var kozlov = Owner(3, "Козлов", 1, "Северный");
+            var petrov = Owner(4, "Петров", 1, "Южный");
+            farmTractor = Register(farm, 1, 1, 100);
+            Register(farm, 31);
+            ivanovTractor = Register(ivanov, 11);
+            Checkup(ivanovTractor, March.AddDays(10), 1);
+            Checkup(Register(kozlov, 42), March.AddDays(20), 1);
+            Register(petrov, 41, date: March.Date.AddHours(23));
+            Register(Owner(5, "Сергеев", 1, "Южный"), 5);
+            Register(Owner(6, "ИП Орлов", 3, "Западный"), 1, 2, 50, secondInspector);
+            dao = new CarReportDAO(Uow);
+        }
+
+        private Person Owner(long number, string name, long group, string district)
+        {
+            return Store(new Person { Number = number, Name = name, PersonGroup_Id = group, District = district, IsActive = true, Ogrn = "OGRN" + number, Address = "Адрес " + number });
+        }
+
+        private CarOperation Register(Person owner, long group, long? mover = null, decimal? power = null, long inspector = 0, DateTime? date = null)
+        {
+            var car = new Car { Mark = new Mark { Name = "Марка " + group, MoverType_Id = mover, CarName = new CarName { Name = "Машина", MarkGroup_Id = group } } };
+            return Store(new CarOperation { OperationType_Id = 8, Car = car, OperationDate = date ?? March, Inspector_Id = inspector == 0 ? Current.Inspector_Id : inspector,
+                Person_Id = owner.Id, WorkNumber = "W" + owner.Number + "-" + group, EnginePowerLS = power });
+        }
+
+        private void Checkup(CarOperation registration, DateTime date, long result, long inspector = 0)
+        {
+            Store(new CheckupRegisteredCarOperation { OperationType_Id = 40, OperationDate = date, CarOperation_Id = registration.Id, CheckupResult = Uow.DbSet<CheckupResult>().Find(result),
+                Inspector_Id = inspector == 0 ? Current.Inspector_Id : inspector });
+        }
+
+        [Fact]
+        public void Checkups_are_counted_per_inspectorate_and_inspector_over_whole_days()
+        {
+            Checkup(farmTractor, March.AddDays(12).AddHours(14), 2);
+            Checkup(farmTractor, March.AddDays(11), 1, secondInspector);
+            var temp = new TempRegistrationOperation { OperationType_Id = 71, OperationDate = March, IsCheckup = true, StartDate = March, Inspector_Id = Current.Inspector_Id };
+            temp.CheckupTempRegistrationOperation.Add(new CheckupTempRegistrationCarOperation { OperationType_Id = 40, OperationDate = March.AddDays(11), Inspector_Id = Current.Inspector_Id });
+            Store(temp);
+
+            var rows = dao.ReportCheckup(null, March.AddDays(10).AddHours(5), March.AddDays(12).Date);
+            Assert.Equal(new[] { "45 Орлов 2 1 1 3", "46 Сидоров 1 0 1 1" },
+                rows.Select(x => string.Join(" ", x.InspectorateCode, x.Name, x.CheckupCount, x.CheckupForOtherInspCount, x.PassedCount, x.TotalCount)));
+            Assert.Equal("Вторая", dao.ReportCheckup(second.Id, null, null).Single().InspectorateName);
+            Assert.Equal(3, dao.ReportCheckup(Current.Inspectorate_Id, March.AddDays(11), null).Single().TotalCount);
+        }
+
+        [Fact]
+        public void Cars_by_owner_and_the_plan_schedules()
+        {
+            var owners = dao.ReportCarByOwner(Current.Inspectorate_Id, March.Date);
+            Assert.Equal(new[] { "Иванов", "Козлов", "ООО Поле", "Петров", "Сергеев" }, owners.Select(x => x.Name));
+            var farm = owners[2];
+            Assert.Equal(new[] { 2, 1, 1, 2, 0 }, new[] { farm.TotalCount, farm.TractorCount, farm.AgriculturalCount, farm.CarCount, farm.TrailerCount });
+            Assert.Equal(new[] { false, false, false, false, true }, owners.Select(x => x.IsNot1KCH));
+            Assert.Null(owners[0].NextCheckupDate);
+            Assert.Equal(March.AddDays(10).AddYears(1), dao.ReportCarByOwner(Current.Inspectorate_Id, March.AddDays(30))[0].NextCheckupDate);
+            Assert.Equal(new[] { "Западный", "Северный", "Южный" }, dao.ReportCarByOwner(null, March.Date, true).Select(x => x.AddressObjectName).Distinct().OrderBy(x => x));
+
+            var plan = dao.ReportPlanCheckup(null, March.AddDays(30));
+            Assert.Equal("ООО Поле", plan[0].Name);
+            Assert.Equal(new[] { "1 ИП Западный", "1 ФЛ Южный", "2 ФЛ Северный", "ООО Поле ЮЛ Северный" }, plan.Select(x => x.Name + " " + x.PersonGroupName + " " + x.AddressObjectName).OrderBy(x => x));
+            var north = plan.Single(x => x.Name == "2");
+            Assert.Equal(new DateTime(2027, 3, 25), north.NextCheckupDate);
+            Assert.Equal(2, north.TractorCount + north.OtherCount);
+
+            Assert.Equal(new[] { "Иванов", "Козлов", "ООО Поле", "ООО Поле", "Петров" }, dao.ReportPlanCheckupMoscow(Current.Inspectorate_Id, March).Select(x => x.Name));
+        }
+
+        [Fact]
+        public void Cars_by_owner_group_inspectorate_and_address()
+        {
+            var groups = dao.ReportCarByGroupOwner(Current.Inspectorate_Id, March).ToDictionary(x => x.OwnerType);
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { groups["ЮЛ"].TractorTractorWheeledCount, groups["ЮЛ"].AgriculturalGrainCombineCount, groups["ЮЛ"].PersonCount });
+            var people = groups["ФЛ"];
+            Assert.Equal(new[] { 1, 1, 1, 1, 4, 4 }, new[] { people.TractorMiniTractorCount, people.OtherMotoCount, people.OtherSnowmobileCount, people.TrailerCount, people.PersonCount, people.TotalCount });
+            var all = dao.ReportCarByGroupOwner(null, March.Date);
+            Assert.All(all, x => Assert.Equal("Все инспекции", x.InspectorateName));
+            Assert.Equal(1, all.Single(x => x.OwnerType == "ИП").TractorTractorCaterpillarCount);
+
+            var apk = dao.ReportCarByInspectorateAndGroupOwner(null, March);
+            Assert.Equal(new[] { "45: 2 4 0 1 6", "46: 0 0 1 0 1" }, apk.Select(x => x.InspectorateCode + ": " + string.Join(" ", x.LegalCount, x.IndividualCount, x.EntrepreneurCount, x.AgriculturalCount, x.TotalCount)));
+            Assert.Equal(new[] { 4, 1 }, dao.ReportCarByInspectorateAndGroupOwnerDetailed(Current.Inspectorate_Id, March).OrderBy(x => x.PersonGroupName).Select(x => x.PersonCount));
+
+            var address = dao.ReportCarByAddress(Current.Inspectorate_Id, March);
+            Assert.Equal(new[] { ":6:5", "Северный:4:3", "Южный:2:2" }, address.Select(x => x.AddressObjectName + ":" + x.TotalCount + ":" + x.PersonCount));
+            Assert.Equal(new[] { "45 6 5", "46 1 1" }, dao.ReportCarByInspectorate(null, March).Select(x => x.InspectorateCode + " " + x.TotalCount + " " + x.CarCount));
+        }
+
+        [Fact]
+        public void Supervision_registers_list_the_new_cars_and_their_owners_once()
+        {
+            Register(Store(new Person { Number = 1, Name = "ООО Поле", PersonGroup_Id = 2, Ogrn = "OGRN1", Address = "Адрес 1", IsActive = true }), 4, date: March.AddDays(3));
+
+            var cars = dao.ReportSupervisionCar(March.AddDays(3), March.AddDays(3));
+            Assert.Equal("OGRN1", cars.Single().Ogrn);
+            Assert.Equal(8, dao.ReportSupervisionCar(null, March.AddDays(3)).Count);
+            var persons = dao.ReportSupervisionPerson(March.AddHours(5), March.AddDays(3));
+            Assert.Equal(6, persons.Count);
+            Assert.Equal(1, persons.Count(x => x.Name == "ООО Поле" && x.AddresPerson == "Адрес 1" && x.PersonGroupName == "ЮЛ"));
+        }
+
+        [Fact]
+        public void Transport_tax_is_the_rate_of_the_power_band_times_the_power()
+        {
+            var type = Store(new CarType());
+            Uow.DbSet<MarkGroup>().Find(1L).CarType_Id = type.Id;
+            Store(new CarTaxRate { CarType_Id = type.Id, Low = 0, Rate = 5 });
+            Store(new CarTaxRate { CarType_Id = type.Id, Low = 100, Rate = 10 });
+            var gone = Register(Store(new Person { Number = 9, Name = "Белов", IsActive = true }), 1, 1, 80);
+            Store(new CarDeregistrationOperation { OperationType_Id = 14, Car = gone.Car, OperationDate = March.AddDays(5), Inspector_Id = Current.Inspector_Id });
+
+            var tax = dao.ReportTransportTax(Current.Inspectorate_Id, March.AddDays(1), March.AddDays(9));
+            Assert.Equal(new[] { "Белов 400", "Иванов 0", "Козлов 0", "ООО Поле 0", "ООО Поле 1000", "Петров 0", "Сергеев 0" }, tax.Select(x => x.OwnerName + " " + x.TaxSum.ToString("0")));
+            Assert.Equal(250m, dao.ReportTransportTax(null, March, March).Single(x => x.OwnerName == "ИП Орлов").TaxSum);
+            Assert.Empty(dao.ReportTransportTax(Current.Inspectorate_Id, March.AddDays(-2), March.AddDays(-1)));
+        }
+    }
+}

@@ -52,7 +52,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
         private void Checkup(CarOperation registration, DateTime date, long result, long inspector = 0)
         {
             Store(new CheckupRegisteredCarOperation { OperationType_Id = 40, OperationDate = date, CarOperation_Id = registration.Id, CheckupResult = Uow.DbSet<CheckupResult>().Find(result),
-                Inspector_Id = inspector == 0 ? Current.Inspector_Id : inspector });
+                Inspector_Id = inspector == 0 ? Current.Inspector_Id : inspector, Person_Id = registration.Person_Id });
         }
 
         [Fact]
@@ -140,6 +140,93 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Equal(new[] { "Белов 400", "Иванов 0", "Козлов 0", "ООО Поле 0", "ООО Поле 1000", "Петров 0", "Сергеев 0" }, tax.Select(x => x.OwnerName + " " + x.TaxSum.ToString("0")));
             Assert.Equal(250m, dao.ReportTransportTax(null, March, March).Single(x => x.OwnerName == "ИП Орлов").TaxSum);
             Assert.Empty(dao.ReportTransportTax(Current.Inspectorate_Id, March.AddDays(-2), March.AddDays(-1)));
+        }
+
+        [Fact]
+        public void Registration_and_deregistration_statistics_by_period_inspectorate_month_and_year()
+        {
+            Store(new CarDeregistrationOperation { OperationType_Id = 14, Car = ivanovTractor.Car, OperationDate = March.AddDays(26), Inspector_Id = Current.Inspector_Id });
+            var from = new DateTime(2026, 2, 1);
+            var to = new DateTime(2026, 4, 30);
+
+            Assert.Equal(7, dao.ReportCarRegistration(null, from, to).Single().TotalCount);
+            Assert.Equal(6, dao.ReportCarRegistration(Current.Inspectorate_Id, March.Date, March.Date).Single().TotalCount);
+            Assert.Equal(new[] { 0, 7, 0 }, dao.ReportCarRegistrationDiagram(null, from, to).Select(x => x.TotalCount));
+            Assert.Equal(new[] { "45 6", "46 1" }, dao.ReportCarRegistrationByInspectorate(null, from, to).Select(x => x.InspectorateCode + " " + x.TotalCount));
+            Assert.Equal("3.2026 7", dao.ReportCarRegistrationByMonth(null, from, to).Select(x => x.Month + "." + x.Year + " " + x.TotalCount).Single());
+            Assert.Equal("1.2026 7", dao.ReportCarRegistrationByYear(null, from, to).Select(x => x.Month + "." + x.Year + " " + x.TotalCount).Single());
+            Assert.Equal(1, dao.ReportCarDeregistration(null, from, to).Single().TotalCount);
+            Assert.Equal(new[] { 0, 0, 1 }, dao.ReportCarDeregistrationDiagram(Current.Inspectorate_Id, from, to).Select(x => x.TotalCount));
+            Assert.Equal("45 1", dao.ReportCarDeregistrationByInspectorate(null, from, to).Select(x => x.InspectorateCode + " " + x.TotalCount).Single());
+            Assert.Equal("4.2026 1", dao.ReportCarDeregistrationByMonth(null, from, to).Select(x => x.Month + "." + x.Year + " " + x.TotalCount).Single());
+            Assert.Single(dao.ReportCarDeregistrationByYear(null, from, to));
+            Assert.Empty(dao.ReportCarDeregistrationByYear(second.Id, from, to));
+
+            Assert.Equal(new[] { 7, 6, 6 }, dao.ReportCarByMonth(new DateTime(2026, 3, 1), new DateTime(2026, 5, 31), null).Select(x => x.TotalCount));
+            Assert.Equal("1.2026 5", dao.ReportCarByYear(from, to, Current.Inspectorate_Id).Select(x => x.Month + "." + x.Year + " " + x.TotalCount).Single());
+            Assert.Equal(72, dao.ReportCarRegistrationDiagram(null, new DateTime(2015, 1, 1), new DateTime(2020, 12, 31)).Count);
+            Assert.Equal("Период построения диаграммы не должен превышать 5 лет.",
+                Assert.Throws<ApplicationException>(() => dao.ReportCarDeregistrationDiagram(null, new DateTime(2014, 12, 1), new DateTime(2020, 1, 1))).Message);
+        }
+
+        [Fact]
+        public void Checkup_statistics_by_month_inspectorate_and_year()
+        {
+            var temp = new TempRegistrationOperation { OperationType_Id = 71, OperationDate = March, IsCheckup = true, StartDate = March, Inspector_Id = secondInspector };
+            temp.CheckupTempRegistrationOperation.Add(new CheckupTempRegistrationCarOperation { OperationType_Id = 40, OperationDate = March.AddDays(25), Inspector_Id = secondInspector });
+            Store(temp);
+            var from = new DateTime(2026, 3, 1);
+            var to = new DateTime(2026, 5, 31);
+
+            Assert.Equal(new[] { "2 0", "0 1", "0 0" }, dao.ReportCheckupDiagram(null, from, to).Select(x => x.CheckupCar + " " + x.CheckupForOtherInsp));
+            Assert.Equal(new[] { "45 2 0", "46 0 1" }, dao.ReportCarCheckupByInspectorate(null, from, to).Select(x => x.InspectorateCode + " " + x.CheckupCar + " " + x.CheckupForOtherInsp));
+            Assert.Equal(new[] { "3 2 0", "4 0 1" }, dao.ReportCarCheckupByMonth(from, to, null).Select(x => x.Month + " " + x.CheckupCar + " " + x.CheckupForOtherInsp));
+            Assert.Equal("2026 0 1", dao.ReportCarCheckupByYear(from, to, second.Id).Select(x => x.Year + " " + x.CheckupCar + " " + x.CheckupForOtherInsp).Single());
+        }
+
+        [Fact]
+        public void KCH1_forms_count_the_register_and_the_checkups_by_kind_and_owner()
+        {
+            Checkup(farmTractor, March.AddDays(15), 2);
+            Register(Owner(7, "КФХ Нива", 4, "Южный"), 1, 1);
+            var from = new DateTime(2026, 3, 1);
+            var to = new DateTime(2026, 3, 31);
+            Func<ReportKCH1View, string> figures = x => string.Join(" ", x.Row1, x.Row2, x.Row3, x.Row4, x.Row5, x.Row6, x.Row7, x.PersonCount);
+
+            var form = dao.ReportKCH1(null, from, to);
+            Assert.Equal(new[] { 3, 4, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18 }, form.Select(x => x.RowNumber));
+            Assert.Equal(new[] { "2 1 0 1 2 0 0 2", "1 0 0 0 1 0 0 1" }, form.Take(2).Select(figures));
+            Assert.Equal("1 1 1 0 0 0 0 1", figures(form.Single(x => x.RowNumber == 9)));
+            Assert.Equal("8 3 2 1 6 0 0 7", figures(dao.ReportKCH1Sub(null, from, to, 0, false)));
+            Assert.Equal(14, dao.ReportKCH1New(Current.Inspectorate_Id, from, to).Count);
+            Assert.Equal("0 0 0 0 0 0 0 2", figures(dao.ReportKCH1NewSubPerson(null, from, to, 1, false)));
+            var detailed = dao.ReportKCH1NewDetailed(null, from, to);
+            Assert.Equal(new[] { "1 0 0 0 1 0 0 1", "0 0 0 0 0 0 0 0", "1 1 0 1 1 0 0 1" }, detailed.Take(3).Select(figures));
+            Assert.Equal(new[] { "45 7", "46 1" }, dao.ReportKCH1ByInspectorate(null, from, to, 0, false).Select(x => x.InspectorateCode + " " + x.Row1));
+            Assert.Equal(new[] { "3 2026 2 7", "4 2026 0 7" }, dao.ReportKCH1ByMonth(from, new DateTime(2026, 4, 30), 0, false, Current.Inspectorate_Id).Select(x => x.Month + " " + x.Year + " " + x.Row3 + " " + x.Row1));
+            Assert.Equal("1 2026 3", dao.ReportKCH1ByYear(from, to, 0, false, null).Select(x => x.Month + " " + x.Year + " " + x.Row2).Single());
+
+            Checkup(farmTractor, DateTime.Today, 1);
+            var current = new ReportKCH1ViewExportDAO(Uow).GetCurrent();
+            var expected = dao.ReportKCH1Sub(null, new DateTime(DateTime.Today.Year, 1, 1), DateTime.Today, 0, false);
+            Assert.Equal(new[] { 8, expected.Row2, expected.Row3 }, new[] { current.Row1, current.Row2, current.Row3 });
+            Assert.True(current.Row3 >= 1);
+        }
+
+        [Fact]
+        public void Consolidated_KCH1_forms_with_totals_before_the_district_details()
+        {
+            Checkup(ivanovTractor, March.AddDays(12), 2);
+            var from = new DateTime(2026, 3, 1);
+            var to = new DateTime(2026, 3, 31);
+
+            var details = dao.ReportKCH1Consolidated(from, to, false, true, true);
+            Assert.Equal(new[] { "45 0 4 3 2 1", "45 1 2 2 1 1", "45 2 2 1 1 0" }, details.Select(x => string.Join(" ", x.InspectorateCode, x.TempNumber, x.RowTotal1, x.RowSam1, x.RowS1, x.Row31)));
+            Assert.Equal(new[] { 2, 1 }, new[] { details[0].RowTotal2, details[0].Row91 });
+            Assert.Equal(new[] { "45 0 2 1 1", "46 0 1 0 0" }, dao.ReportKCH1Consolidated(from, to, false, false, false).Select(x => string.Join(" ", x.InspectorateCode, x.TempNumber, x.RowTotal1, x.Row11, x.Row51)));
+            Assert.Empty(dao.ReportKCH1Consolidated(new DateTime(2020, 1, 1), new DateTime(2020, 1, 2), false, false, true));
+            Assert.Equal(new[] { 2, 3 }, new[] { details[0].RowTotal3, dao.GetReportKCH1ConsolidatedVar3(from, to, false, true).Single().RowTotal3 });
+            Assert.Equal(new[] { "Северный", "Южный" }, dao.GetReportKCH1ConsolidatedVar3Details(from, to, false, true).Select(x => x.AddressObjectName));
         }
     }
 }

@@ -321,9 +321,23 @@ RETURN (
 );
 GO
 
+-- Kind of a machine on the KCH-1 form from its mark group and mover type: 1 wheeled tractors, 2 caterpillar tractors,
+-- 3 mini-tractors, 4 road-building, 5 agricultural, 6 snowmobiles, 7 motorcycles and quadricycles, 8 other machines
+-- (also those without a group), 9 trailers.
+CREATE FUNCTION [dbo].[fnReportKchKind] (@markGroup_Id bigint, @moverType_Id bigint)
+RETURNS int
+AS
+BEGIN
+    RETURN (ISNULL((SELECT CASE ISNULL(g.[Parent_Id], g.[Id]) WHEN 1 THEN CASE WHEN g.[Id] = 11 THEN 3 WHEN @moverType_Id = 2 THEN 2 ELSE 1 END
+        WHEN 2 THEN 4 WHEN 3 THEN 5 WHEN 5 THEN 9 ELSE CASE WHEN g.[Id] = 41 THEN 6 WHEN g.[Id] IN (42, 43) THEN 7 ELSE 8 END END
+        FROM [dbo].[MarkGroupSet] g WHERE g.[Id] = @markGroup_Id), 8))
+END;
+GO
+
 -- Machines on the register on @date (of @inspectorate_Id; NULL: all) with their inspectorate and owner, and a flag (1 or
 -- 0) for each kind the car reports count: the top mark group (Tractor, RoadBuilding, Agricultural, Other, Trailer;
--- without a group: Other), the subgroups and, for tractors, the mover type. CarCount counts the self-propelled ones.
+-- without a group: Other), the subgroups and, for tractors, the mover type. CarCount counts the self-propelled ones;
+-- KchKind is the kind on the KCH-1 form.
 CREATE FUNCTION [dbo].[fnReportCarKind] (@inspectorate_Id bigint, @date datetime)
 RETURNS TABLE
 AS
@@ -345,11 +359,12 @@ RETURN (
         CASE WHEN k.[SubKind] = 42 THEN 1 ELSE 0 END AS [OtherMotoCount],
         CASE WHEN k.[SubKind] = 41 THEN 1 ELSE 0 END AS [OtherSnowmobileCount],
         CASE WHEN k.[SubKind] = 45 THEN 1 ELSE 0 END AS [OtherSelfmadeCount],
-        CASE WHEN k.[Kind] = 4 AND k.[SubKind] NOT IN (41, 42, 43, 44, 45) THEN 1 ELSE 0 END AS [OtherOtherCount]
+        CASE WHEN k.[Kind] = 4 AND k.[SubKind] NOT IN (41, 42, 43, 44, 45) THEN 1 ELSE 0 END AS [OtherOtherCount],
+        [dbo].[fnReportKchKind](k.[MarkGroup_Id], k.[MoverType_Id]) AS [KchKind]
     FROM (SELECT c.[Car_Id], c.[Inspectorate_Id], ins.[Code] AS [InspectorateCode], ins.[Name] AS [InspectorateName],
             c.[Person_Id], c.[PersonName], c.[PersonGroup_Id], c.[PersonGroupName], c.[District], c.[INN], c.[NextCheckupDate], c.[EnginePowerLS],
             c.[Mark], c.[IssuedGrz], ISNULL(ISNULL(g.[Parent_Id], g.[Id]), 4) AS [Kind], CASE WHEN g.[Parent_Id] IS NULL THEN 0 ELSE g.[Id] END AS [SubKind],
-            m.[MoverType_Id], g.[CarType_Id]
+            m.[MoverType_Id], g.[CarType_Id], cn.[MarkGroup_Id]
         FROM [dbo].[fnGetCar](@inspectorate_Id, @date, 0, 0) c
         JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = c.[Inspectorate_Id]
         LEFT JOIN [dbo].[MarkSet] m ON m.[Id] = c.[Mark_Id]
@@ -513,5 +528,448 @@ RETURN (
             UNION ALL
             SELECT * FROM [dbo].[fnReportCarKind](@inspectorate_Id, @from) f
             WHERE NOT EXISTS (SELECT 1 FROM [dbo].[fnReportCarKind](@inspectorate_Id, @to) t WHERE t.[Car_Id] = f.[Car_Id])) k) x
+);
+GO
+
+-- Owners counted on the KCH-1 form (1) by their group: with @isApk = 1 the farms (КФХ) of the agro-industrial complex;
+-- otherwise with @isFL NULL everyone, with @isFL = 1 individuals, with @isFL = 0 the others (neither farms nor individuals).
+CREATE FUNCTION [dbo].[fnReportKchOwner] (@personGroup_Id bigint, @isApk bit, @isFL bit)
+RETURNS bit
+AS
+BEGIN
+    RETURN (CASE WHEN @isApk = 1 THEN CASE WHEN @personGroup_Id IN (4, 5) THEN 1 ELSE 0 END WHEN @isFL IS NULL THEN 1
+        WHEN @isFL = 1 THEN CASE WHEN @personGroup_Id = 1 THEN 1 ELSE 0 END ELSE CASE WHEN ISNULL(@personGroup_Id, 0) IN (1, 4, 5) THEN 0 ELSE 1 END END)
+END;
+GO
+
+-- Registrations (EventType 0), deregistrations (1), checkups of registered cars (2) and checkups for other
+-- inspectorates (3) made from @from to @to (NULL: no bound) by the inspectors of @inspectorate_Id (NULL: all).
+CREATE FUNCTION [dbo].[fnReportCarEvent] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT o.[Id], e.[EventType], o.[OperationDate], i.[Inspectorate_Id], ins.[Code] AS [InspectorateCode], ins.[Name] AS [InspectorateName]
+    FROM (SELECT co.[Id], 0 AS [EventType] FROM [dbo].[OperationSet_CarOperation] co JOIN [dbo].[OperationSet] r ON r.[Id] = co.[Id] WHERE r.[OperationType_Id] = 8
+        UNION ALL SELECT d.[Id], 1 FROM [dbo].[OperationSet_CarDeregistrationOperation] d
+        UNION ALL SELECT c.[Id], 2 FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] c
+        UNION ALL SELECT t.[Id], 3 FROM [dbo].[OperationSet_CheckupTempRegistrationCarOperation] t
+            JOIN [dbo].[OperationSet_TempRegistrationOperation] tr ON tr.[Id] = t.[TempRegistrationOperation_Id] WHERE tr.[IsCheckup] = 1) e
+    JOIN [dbo].[OperationSet] o ON o.[Id] = e.[Id]
+    JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+    JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = i.[Inspectorate_Id]
+    WHERE (@inspectorate_Id IS NULL OR i.[Inspectorate_Id] = @inspectorate_Id) AND o.[OperationDate] BETWEEN ISNULL(@from, o.[OperationDate]) AND ISNULL(@to, o.[OperationDate])
+);
+GO
+
+-- The months (@isYear = 0) or years (1) from @from to @to: the first day of each (PeriodStart) and the part of it in the
+-- period (PeriodFrom to PeriodTo, the end of its last day).
+CREATE FUNCTION [dbo].[fnReportPeriods] (@from datetime, @to datetime, @isYear bit)
+RETURNS TABLE
+AS
+RETURN (
+    WITH p AS (SELECT DATEFROMPARTS(YEAR(@from), CASE WHEN @isYear = 1 THEN 1 ELSE MONTH(@from) END, 1) AS [PeriodStart]
+        UNION ALL SELECT DATEADD(month, CASE WHEN @isYear = 1 THEN 12 ELSE 1 END, p.[PeriodStart]) FROM p
+        WHERE DATEADD(month, CASE WHEN @isYear = 1 THEN 12 ELSE 1 END, p.[PeriodStart]) <= @to)
+    SELECT p.[PeriodStart], CASE WHEN p.[PeriodStart] < @from THEN @from ELSE p.[PeriodStart] END AS [PeriodFrom],
+        CASE WHEN DATEADD(second, -1, DATEADD(month, CASE WHEN @isYear = 1 THEN 12 ELSE 1 END, p.[PeriodStart])) > @to THEN @to
+            ELSE DATEADD(second, -1, DATEADD(month, CASE WHEN @isYear = 1 THEN 12 ELSE 1 END, p.[PeriodStart])) END AS [PeriodTo]
+    FROM p
+);
+GO
+
+-- The events of fnReportCarEvent counted per month or year of the period, months without events included.
+CREATE FUNCTION [dbo].[fnReportCarEventByPeriod] (@inspectorate_Id bigint, @from datetime, @to datetime, @isYear bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT p.[PeriodStart], COUNT(CASE WHEN e.[EventType] = 0 THEN 1 END) AS [RegistrationCount], COUNT(CASE WHEN e.[EventType] = 1 THEN 1 END) AS [DeregistrationCount],
+        COUNT(CASE WHEN e.[EventType] = 2 THEN 1 END) AS [CheckupCar], COUNT(CASE WHEN e.[EventType] = 3 THEN 1 END) AS [CheckupForOtherInsp]
+    FROM [dbo].[fnReportPeriods](@from, @to, @isYear) p
+    LEFT JOIN [dbo].[fnReportCarEvent](@inspectorate_Id, @from, @to) e ON e.[OperationDate] BETWEEN p.[PeriodFrom] AND p.[PeriodTo]
+    GROUP BY p.[PeriodStart]
+);
+GO
+
+-- The events of fnReportCarEvent counted per inspectorate.
+CREATE FUNCTION [dbo].[fnReportCarEventByInspectorate] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT e.[InspectorateCode], e.[InspectorateName], COUNT(CASE WHEN e.[EventType] = 0 THEN 1 END) AS [RegistrationCount],
+        COUNT(CASE WHEN e.[EventType] = 1 THEN 1 END) AS [DeregistrationCount], COUNT(CASE WHEN e.[EventType] = 2 THEN 1 END) AS [CheckupCar],
+        COUNT(CASE WHEN e.[EventType] = 3 THEN 1 END) AS [CheckupForOtherInsp]
+    FROM [dbo].[fnReportCarEvent](@inspectorate_Id, @from, @to) e
+    GROUP BY e.[Inspectorate_Id], e.[InspectorateCode], e.[InspectorateName]
+);
+GO
+
+-- The number of registrations of the period.
+CREATE FUNCTION [dbo].[fnReportCarRegistration] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT COUNT(CASE WHEN e.[EventType] = 0 THEN 1 END) AS [TotalCount] FROM [dbo].[fnReportCarEvent](@inspectorate_Id, @from, @to) e
+);
+GO
+
+-- The registrations of each month of the period, months without any included.
+CREATE FUNCTION [dbo].[fnReportCarRegistrationDiagram] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentMonth], [RegistrationCount] AS [TotalCount] FROM [dbo].[fnReportCarEventByPeriod](@inspectorate_Id, @from, @to, 0)
+);
+GO
+
+-- The registrations of the period per inspectorate.
+CREATE FUNCTION [dbo].[fnReportCarRegistrationByInspectorate] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [InspectorateCode], [InspectorateName], [RegistrationCount] AS [TotalCount] FROM [dbo].[fnReportCarEventByInspectorate](@inspectorate_Id, @from, @to) WHERE [RegistrationCount] > 0
+);
+GO
+
+-- The registrations per month, months with registrations only.
+CREATE FUNCTION [dbo].[fnReportCarRegistrationByMonth] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentMonth], [RegistrationCount] AS [TotalCount] FROM [dbo].[fnReportCarEventByPeriod](@inspectorate_Id, @from, @to, 0) WHERE [RegistrationCount] > 0
+);
+GO
+
+-- The registrations per year, years with registrations only.
+CREATE FUNCTION [dbo].[fnReportCarRegistrationByYear] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentYear], [RegistrationCount] AS [TotalCount] FROM [dbo].[fnReportCarEventByPeriod](@inspectorate_Id, @from, @to, 1) WHERE [RegistrationCount] > 0
+);
+GO
+
+-- The number of deregistrations of the period.
+CREATE FUNCTION [dbo].[fnReportCarDeregistration] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT COUNT(CASE WHEN e.[EventType] = 1 THEN 1 END) AS [TotalCount] FROM [dbo].[fnReportCarEvent](@inspectorate_Id, @from, @to) e
+);
+GO
+
+-- The deregistrations of each month of the period, months without any included.
+CREATE FUNCTION [dbo].[fnReportCarDeregistrationDiagram] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentMonth], [DeregistrationCount] AS [TotalCount] FROM [dbo].[fnReportCarEventByPeriod](@inspectorate_Id, @from, @to, 0)
+);
+GO
+
+-- The deregistrations of the period per inspectorate.
+CREATE FUNCTION [dbo].[fnReportCarDeregistrationByInspectorate] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [InspectorateCode], [InspectorateName], [DeregistrationCount] AS [TotalCount] FROM [dbo].[fnReportCarEventByInspectorate](@inspectorate_Id, @from, @to) WHERE [DeregistrationCount] > 0
+);
+GO
+
+-- The deregistrations per month, months with deregistrations only.
+CREATE FUNCTION [dbo].[fnReportCarDeregistrationByMonth] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentMonth], [DeregistrationCount] AS [TotalCount] FROM [dbo].[fnReportCarEventByPeriod](@inspectorate_Id, @from, @to, 0) WHERE [DeregistrationCount] > 0
+);
+GO
+
+-- The deregistrations per year, years with deregistrations only.
+CREATE FUNCTION [dbo].[fnReportCarDeregistrationByYear] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentYear], [DeregistrationCount] AS [TotalCount] FROM [dbo].[fnReportCarEventByPeriod](@inspectorate_Id, @from, @to, 1) WHERE [DeregistrationCount] > 0
+);
+GO
+
+-- Checkups of registered cars and for other inspectorates in each month of the period, months without any included.
+CREATE FUNCTION [dbo].[fnReportCheckupDiagram] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentMonth], [CheckupCar], [CheckupForOtherInsp] FROM [dbo].[fnReportCarEventByPeriod](@inspectorate_Id, @from, @to, 0)
+);
+GO
+
+-- Checkups of registered cars and for other inspectorates per inspectorate.
+CREATE FUNCTION [dbo].[fnReportCheckupByInspectorate] (@inspectorate_Id bigint, @from datetime, @to datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [InspectorateCode], [InspectorateName], [CheckupCar], [CheckupForOtherInsp] FROM [dbo].[fnReportCarEventByInspectorate](@inspectorate_Id, @from, @to) WHERE [CheckupCar] + [CheckupForOtherInsp] > 0
+);
+GO
+
+-- Checkups per month, months with checkups only.
+CREATE FUNCTION [dbo].[fnReportCheckupByMonth] (@from datetime, @to datetime, @inspectorate_Id bigint)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentMonth], [CheckupCar], [CheckupForOtherInsp] FROM [dbo].[fnReportCarEventByPeriod](@inspectorate_Id, @from, @to, 0) WHERE [CheckupCar] + [CheckupForOtherInsp] > 0
+);
+GO
+
+-- Checkups per year, years with checkups only.
+CREATE FUNCTION [dbo].[fnReportCheckupByYear] (@from datetime, @to datetime, @inspectorate_Id bigint)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentYear], [CheckupCar], [CheckupForOtherInsp] FROM [dbo].[fnReportCarEventByPeriod](@inspectorate_Id, @from, @to, 1) WHERE [CheckupCar] + [CheckupForOtherInsp] > 0
+);
+GO
+
+-- Machines of all marks on the register at the end of each month of the period.
+CREATE FUNCTION [dbo].[fnGetCarByMonth] (@from datetime, @to datetime, @inspectorate_Id bigint)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT p.[PeriodStart] AS [CurrentMonth], (SELECT COUNT(*) FROM [dbo].[fnGetCar](@inspectorate_Id, p.[PeriodTo], 0, 0) c WHERE c.[IsArchive] = 0) AS [CarsCount]
+    FROM [dbo].[fnReportPeriods](@from, @to, 0) p
+);
+GO
+
+-- Machines of all marks on the register at the end of each year of the period.
+CREATE FUNCTION [dbo].[fnGetCarByYear] (@from datetime, @to datetime, @inspectorate_Id bigint)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT p.[PeriodStart] AS [CurrentYear], (SELECT COUNT(*) FROM [dbo].[fnGetCar](@inspectorate_Id, p.[PeriodTo], 0, 0) c WHERE c.[IsArchive] = 0) AS [CarsCount]
+    FROM [dbo].[fnReportPeriods](@from, @to, 1) p
+);
+GO
+
+-- The machines on the register at @to (Source 0; Passed 0 when their checkup is overdue then) and the checkups made from
+-- @from to @to (Source 1; Kind 0 of registered cars, 1 for other inspectorates, 2 of own temporary registrations) for
+-- the KCH-1 form, with the inspectorate (of the car, or of the inspector who made the checkup), the owner and his
+-- district and the form kind (KchKind), for the owners of fnReportKchOwner.
+CREATE FUNCTION [dbo].[fnReportKchCore] (@inspectorate_Id bigint, @from datetime, @to datetime, @isApk bit, @isFL bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT x.*, ins.[Code] AS [InspectorateCode], ins.[Name] AS [InspectorateName]
+    FROM (SELECT 0 AS [Source], k.[Inspectorate_Id], k.[District], k.[KchKind], k.[Car_Id], k.[Person_Id], 0 AS [Kind], NULL AS [OperationDate],
+            CASE WHEN k.[NextCheckupDate] IS NULL OR k.[NextCheckupDate] < ISNULL(@to, GETDATE()) THEN 0 ELSE 1 END AS [Passed]
+        FROM [dbo].[fnReportCarKind](@inspectorate_Id, @to) k
+        WHERE [dbo].[fnReportKchOwner](k.[PersonGroup_Id], @isApk, @isFL) = 1
+        UNION ALL
+        SELECT 1, i.[Inspectorate_Id], p.[District], [dbo].[fnReportKchKind](ch.[MarkGroup_Id], ch.[MoverType_Id]), ch.[Car_Id], p.[Id], ch.[Kind], o.[OperationDate],
+            CASE WHEN ch.[CheckupResult_Id] = 1 THEN 1 ELSE 0 END
+        FROM (SELECT r.[Id], r.[CheckupResult_Id], 0 AS [Kind], co.[Car_Id], cn.[MarkGroup_Id], m.[MoverType_Id]
+                FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] r
+                JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = r.[CarOperation_Id]
+                JOIN [dbo].[CarSet] c ON c.[Id] = co.[Car_Id]
+                LEFT JOIN [dbo].[MarkSet] m ON m.[Id] = c.[Mark_Id]
+                LEFT JOIN [dbo].[CarNameSet] cn ON cn.[Id] = m.[CarName_Id]
+            UNION ALL
+            SELECT t.[Id], t.[CheckupResult_Id], CASE WHEN tr.[IsCheckup] = 1 THEN 1 ELSE 2 END, NULL, tr.[MarkGroup_Id], NULL
+                FROM [dbo].[OperationSet_CheckupTempRegistrationCarOperation] t
+                JOIN [dbo].[OperationSet_TempRegistrationOperation] tr ON tr.[Id] = t.[TempRegistrationOperation_Id]) ch
+        JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
+        JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+        LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id]
+        WHERE (@inspectorate_Id IS NULL OR i.[Inspectorate_Id] = @inspectorate_Id) AND [dbo].[fnReportKchOwner](p.[PersonGroup_Id], @isApk, @isFL) = 1
+            AND o.[OperationDate] BETWEEN ISNULL(@from, o.[OperationDate]) AND ISNULL(@to, o.[OperationDate])) x
+    JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = x.[Inspectorate_Id]
+);
+GO
+
+-- KCH-1 figures per inspectorate for the form column @column (a KchKind; 0: all kinds): Row1 the machines on the
+-- register, Row2 the registered machines checked, Row3 and Row4 their checkups passed and failed, Row5 the machines whose
+-- checkup is overdue, Row6 the checkups for other inspectorates, Row7 those of own temporary registrations, and
+-- PersonCount the owners of the machines of Row1.
+CREATE FUNCTION [dbo].[fnReportKchByInspectorate] (@inspectorate_Id bigint, @from datetime, @to datetime, @column int, @isApk bit, @isFL bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.[InspectorateCode], k.[InspectorateName], COUNT(CASE WHEN k.[Source] = 0 THEN 1 END) AS [Row1],
+        COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 THEN k.[Car_Id] END) AS [Row2], COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[Passed] = 1 THEN 1 END) AS [Row3],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[Passed] = 0 THEN 1 END) AS [Row4], COUNT(CASE WHEN k.[Source] = 0 AND k.[Passed] = 0 THEN 1 END) AS [Row5],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 1 THEN 1 END) AS [Row6], COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 2 THEN 1 END) AS [Row7],
+        COUNT(DISTINCT CASE WHEN k.[Source] = 0 THEN k.[Person_Id] END) AS [PersonCount]
+    FROM [dbo].[fnReportKchCore](@inspectorate_Id, @from, @to, @isApk, @isFL) k
+    WHERE @column = 0 OR k.[KchKind] = @column
+    GROUP BY k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName]
+);
+GO
+
+-- One row of the KCH-1 form: the figures of fnReportKchByInspectorate over all its inspectorates (owners apart by
+-- @isApk and @isFL as in fnReportKchOwner).
+CREATE FUNCTION [dbo].[fnReportKCH1NewDetailedSub] (@inspectorate_Id bigint, @from datetime, @to datetime, @column int, @isApk bit, @isFL bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT ISNULL(SUM(k.[Row1]), 0) AS [Row1], ISNULL(SUM(k.[Row2]), 0) AS [Row2], ISNULL(SUM(k.[Row3]), 0) AS [Row3], ISNULL(SUM(k.[Row4]), 0) AS [Row4],
+        ISNULL(SUM(k.[Row5]), 0) AS [Row5], ISNULL(SUM(k.[Row6]), 0) AS [Row6], ISNULL(SUM(k.[Row7]), 0) AS [Row7], ISNULL(SUM(k.[PersonCount]), 0) AS [PersonCount]
+    FROM [dbo].[fnReportKchByInspectorate](@inspectorate_Id, @from, @to, @column, @isApk, @isFL) k
+);
+GO
+
+-- One row of the KCH-1 form for all owners (@isApk = 0) or the agro-industrial ones (@isApk = 1).
+CREATE FUNCTION [dbo].[fnReportKCH1Sub] (@inspectorate_Id bigint, @from datetime, @to datetime, @column int, @isApk bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT * FROM [dbo].[fnReportKCH1NewDetailedSub](@inspectorate_Id, @from, @to, @column, @isApk, NULL)
+);
+GO
+
+-- One row of the new KCH-1 form: the figures of the original form, which the new one places on other rows.
+CREATE FUNCTION [dbo].[fnReportKCH1NewSub] (@inspectorate_Id bigint, @from datetime, @to datetime, @column int, @isApk bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT * FROM [dbo].[fnReportKCH1Sub](@inspectorate_Id, @from, @to, @column, @isApk)
+);
+GO
+
+-- A row of the KCH-1 form per inspectorate.
+CREATE FUNCTION [dbo].[fnReportKCH1ByInspectorate] (@inspectorate_Id bigint, @from datetime, @to datetime, @column int, @isApk bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT * FROM [dbo].[fnReportKchByInspectorate](@inspectorate_Id, @from, @to, @column, @isApk, NULL)
+);
+GO
+
+-- A row of the KCH-1 form (as fnReportKchByInspectorate over all inspectorates, without PersonCount) per month
+-- (@isYear = 0) or year (1) of the period: the register at the end of each, the checkups made in it.
+CREATE FUNCTION [dbo].[fnReportKchByPeriod] (@inspectorate_Id bigint, @from datetime, @to datetime, @column int, @isApk bit, @isYear bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT p.[PeriodStart],
+        (SELECT COUNT(*) FROM [dbo].[fnReportCarKind](@inspectorate_Id, p.[PeriodTo]) k
+            WHERE (@column = 0 OR k.[KchKind] = @column) AND [dbo].[fnReportKchOwner](k.[PersonGroup_Id], @isApk, NULL) = 1) AS [Row1],
+        COUNT(DISTINCT CASE WHEN h.[Kind] = 0 THEN h.[Car_Id] END) AS [Row2], COUNT(CASE WHEN h.[Kind] = 0 AND h.[Passed] = 1 THEN 1 END) AS [Row3],
+        COUNT(CASE WHEN h.[Kind] = 0 AND h.[Passed] = 0 THEN 1 END) AS [Row4],
+        (SELECT COUNT(*) FROM [dbo].[fnReportCarKind](@inspectorate_Id, p.[PeriodTo]) k WHERE (@column = 0 OR k.[KchKind] = @column)
+            AND [dbo].[fnReportKchOwner](k.[PersonGroup_Id], @isApk, NULL) = 1 AND (k.[NextCheckupDate] IS NULL OR k.[NextCheckupDate] < p.[PeriodTo])) AS [Row5],
+        COUNT(CASE WHEN h.[Kind] = 1 THEN 1 END) AS [Row6], COUNT(CASE WHEN h.[Kind] = 2 THEN 1 END) AS [Row7]
+    FROM [dbo].[fnReportPeriods](@from, @to, @isYear) p
+    LEFT JOIN (SELECT * FROM [dbo].[fnReportKchCore](@inspectorate_Id, @from, @to, @isApk, NULL) c WHERE c.[Source] = 1 AND (@column = 0 OR c.[KchKind] = @column)) h
+        ON h.[OperationDate] BETWEEN p.[PeriodFrom] AND p.[PeriodTo]
+    GROUP BY p.[PeriodStart], p.[PeriodTo]
+);
+GO
+
+-- A row of the KCH-1 form per month of the period.
+CREATE FUNCTION [dbo].[fnReportKCH1ByMonth] (@inspectorate_Id bigint, @from datetime, @to datetime, @column int, @isApk bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentMonth], [Row1], [Row2], [Row3], [Row4], [Row5], [Row6], [Row7] FROM [dbo].[fnReportKchByPeriod](@inspectorate_Id, @from, @to, @column, @isApk, 0)
+);
+GO
+
+-- A row of the KCH-1 form per year of the period.
+CREATE FUNCTION [dbo].[fnReportKCH1ByYear] (@inspectorate_Id bigint, @from datetime, @to datetime, @column int, @isApk bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT [PeriodStart] AS [CurrentYear], [Row1], [Row2], [Row3], [Row4], [Row5], [Row6], [Row7] FROM [dbo].[fnReportKchByPeriod](@inspectorate_Id, @from, @to, @column, @isApk, 1)
+);
+GO
+
+-- Consolidated KCH-1 form per inspectorate and owner's district (AddressObjectName): for all machines (RowTotal), the
+-- self-propelled ones (RowSam), snowmobiles, motorcycles and quadricycles (RowS) and each form kind 1 to 9 (Row11 to
+-- Row93), column 1 the machines on the register, 2 the machines checked, 3 the checkups passed (@isVar3 = 1: all checkups).
+CREATE FUNCTION [dbo].[fnReportKchConsolidated] (@inspectorate_Id bigint, @from datetime, @to datetime, @isApk bit, @isFL bit, @isVar3 bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.[InspectorateCode], k.[InspectorateName], k.[District] AS [AddressObjectName],
+        COUNT(CASE WHEN k.[Source] = 0 THEN 1 END) AS [RowTotal1], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 THEN k.[Car_Id] END) AS [RowTotal2],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) THEN 1 END) AS [RowTotal3],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] <> 9 THEN 1 END) AS [RowSam1], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] <> 9 THEN k.[Car_Id] END) AS [RowSam2],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] <> 9 THEN 1 END) AS [RowSam3],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] IN (6, 7) THEN 1 END) AS [RowS1],
+        COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] IN (6, 7) THEN k.[Car_Id] END) AS [RowS2],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] IN (6, 7) THEN 1 END) AS [RowS3],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] = 1 THEN 1 END) AS [Row11], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] = 1 THEN k.[Car_Id] END) AS [Row12],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] = 1 THEN 1 END) AS [Row13],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] = 2 THEN 1 END) AS [Row21], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] = 2 THEN k.[Car_Id] END) AS [Row22],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] = 2 THEN 1 END) AS [Row23],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] = 3 THEN 1 END) AS [Row31], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] = 3 THEN k.[Car_Id] END) AS [Row32],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] = 3 THEN 1 END) AS [Row33],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] = 4 THEN 1 END) AS [Row41], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] = 4 THEN k.[Car_Id] END) AS [Row42],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] = 4 THEN 1 END) AS [Row43],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] = 5 THEN 1 END) AS [Row51], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] = 5 THEN k.[Car_Id] END) AS [Row52],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] = 5 THEN 1 END) AS [Row53],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] = 6 THEN 1 END) AS [Row61], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] = 6 THEN k.[Car_Id] END) AS [Row62],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] = 6 THEN 1 END) AS [Row63],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] = 7 THEN 1 END) AS [Row71], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] = 7 THEN k.[Car_Id] END) AS [Row72],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] = 7 THEN 1 END) AS [Row73],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] = 8 THEN 1 END) AS [Row81], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] = 8 THEN k.[Car_Id] END) AS [Row82],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] = 8 THEN 1 END) AS [Row83],
+        COUNT(CASE WHEN k.[Source] = 0 AND k.[KchKind] = 9 THEN 1 END) AS [Row91], COUNT(DISTINCT CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND k.[KchKind] = 9 THEN k.[Car_Id] END) AS [Row92],
+        COUNT(CASE WHEN k.[Source] = 1 AND k.[Kind] = 0 AND (k.[Passed] = 1 OR @isVar3 = 1) AND k.[KchKind] = 9 THEN 1 END) AS [Row93]
+    FROM [dbo].[fnReportKchCore](@inspectorate_Id, @from, @to, @isApk, @isFL) k
+    GROUP BY k.[Inspectorate_Id], k.[InspectorateCode], k.[InspectorateName], k.[District]
+);
+GO
+
+-- Consolidated KCH-1 form per inspectorate: the sums of fnReportKchConsolidated.
+CREATE FUNCTION [dbo].[fnReportKchConsolidatedTotal] (@inspectorate_Id bigint, @from datetime, @to datetime, @isApk bit, @isFL bit, @isVar3 bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT k.[InspectorateCode], k.[InspectorateName],
+        SUM(k.[RowTotal1]) AS [RowTotal1], SUM(k.[RowTotal2]) AS [RowTotal2], SUM(k.[RowTotal3]) AS [RowTotal3], SUM(k.[RowSam1]) AS [RowSam1],
+        SUM(k.[RowSam2]) AS [RowSam2], SUM(k.[RowSam3]) AS [RowSam3], SUM(k.[RowS1]) AS [RowS1], SUM(k.[RowS2]) AS [RowS2],
+        SUM(k.[RowS3]) AS [RowS3], SUM(k.[Row11]) AS [Row11], SUM(k.[Row12]) AS [Row12], SUM(k.[Row13]) AS [Row13], SUM(k.[Row21]) AS [Row21],
+        SUM(k.[Row22]) AS [Row22], SUM(k.[Row23]) AS [Row23], SUM(k.[Row31]) AS [Row31], SUM(k.[Row32]) AS [Row32], SUM(k.[Row33]) AS [Row33],
+        SUM(k.[Row41]) AS [Row41], SUM(k.[Row42]) AS [Row42], SUM(k.[Row43]) AS [Row43], SUM(k.[Row51]) AS [Row51], SUM(k.[Row52]) AS [Row52],
+        SUM(k.[Row53]) AS [Row53], SUM(k.[Row61]) AS [Row61], SUM(k.[Row62]) AS [Row62], SUM(k.[Row63]) AS [Row63], SUM(k.[Row71]) AS [Row71],
+        SUM(k.[Row72]) AS [Row72], SUM(k.[Row73]) AS [Row73], SUM(k.[Row81]) AS [Row81], SUM(k.[Row82]) AS [Row82], SUM(k.[Row83]) AS [Row83],
+        SUM(k.[Row91]) AS [Row91], SUM(k.[Row92]) AS [Row92], SUM(k.[Row93]) AS [Row93]
+    FROM [dbo].[fnReportKchConsolidated](@inspectorate_Id, @from, @to, @isApk, @isFL, @isVar3) k
+    GROUP BY k.[InspectorateCode], k.[InspectorateName]
+);
+GO
+
+-- Consolidated KCH-1 form per inspectorate and owner's district.
+CREATE FUNCTION [dbo].[fnReportKCH1ConsolidatedDetails] (@inspectorate_Id bigint, @from datetime, @to datetime, @isApk bit, @isFL bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT * FROM [dbo].[fnReportKchConsolidated](@inspectorate_Id, @from, @to, @isApk, @isFL, 0)
+);
+GO
+
+-- Consolidated KCH-1 form per inspectorate.
+CREATE FUNCTION [dbo].[fnReportKCH1Consolidated] (@inspectorate_Id bigint, @from datetime, @to datetime, @isApk bit, @isFL bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT * FROM [dbo].[fnReportKchConsolidatedTotal](@inspectorate_Id, @from, @to, @isApk, @isFL, 0)
+);
+GO
+
+-- Consolidated KCH-1 form, variant 3 (column 3 counts all checkups), per inspectorate and owner's district.
+CREATE FUNCTION [dbo].[fnReportKCH1ConsolidatedVar3Details] (@inspectorate_Id bigint, @from datetime, @to datetime, @isApk bit, @isFL bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT * FROM [dbo].[fnReportKchConsolidated](@inspectorate_Id, @from, @to, @isApk, @isFL, 1)
+);
+GO
+
+-- Consolidated KCH-1 form, variant 3 (column 3 counts all checkups), per inspectorate.
+CREATE FUNCTION [dbo].[fnReportKCH1ConsolidatedVar3] (@inspectorate_Id bigint, @from datetime, @to datetime, @isApk bit, @isFL bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT * FROM [dbo].[fnReportKchConsolidatedTotal](@inspectorate_Id, @from, @to, @isApk, @isFL, 1)
 );
 GO

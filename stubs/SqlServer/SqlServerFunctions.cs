@@ -27,6 +27,8 @@ namespace SqlServerStandIn
             SQLiteFunction.RegisterFunction(typeof(Concat));
             SQLiteFunction.RegisterFunction(typeof(Right));
             SQLiteFunction.RegisterFunction(typeof(Year));
+            SQLiteFunction.RegisterFunction(typeof(Month));
+            SQLiteFunction.RegisterFunction(typeof(DateFromParts));
             SQLiteFunction.RegisterFunction(typeof(GetDate));
             SQLiteFunction.RegisterFunction(typeof(Len));
             SQLiteFunction.RegisterFunction(typeof(DateAdd));
@@ -90,6 +92,30 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
+        /// MONTH(date).
+        /// </summary>
+        [SQLiteFunction(Name = "MONTH", Arguments = 1, FuncType = FunctionType.Scalar)]
+        private class Month : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                return args[0] is DBNull ? (object)DBNull.Value : Date(args[0]).Month;
+            }
+        }
+
+        /// <summary>
+        /// DATEFROMPARTS(year, month, day).
+        /// </summary>
+        [SQLiteFunction(Name = "DATEFROMPARTS", Arguments = 3, FuncType = FunctionType.Scalar)]
+        private class DateFromParts : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                return args.Any(x => x is DBNull) ? (object)DBNull.Value : Stored(new DateTime(Convert.ToInt32(args[0]), Convert.ToInt32(args[1]), Convert.ToInt32(args[2])));
+            }
+        }
+
+        /// <summary>
         /// GETDATE(): now, in the form the provider stores dates in.
         /// </summary>
         [SQLiteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
@@ -114,7 +140,7 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// DATEADD('year' | 'month' | 'day', n, date).
+        /// DATEADD('year' | 'month' | 'day' | 'second', n, date).
         /// </summary>
         [SQLiteFunction(Name = "DATEADD", Arguments = 3, FuncType = FunctionType.Scalar)]
         private class DateAdd : SQLiteFunction
@@ -129,6 +155,7 @@ namespace SqlServerStandIn
                 {
                     case "year": case "yy": case "yyyy": date = date.AddYears(n); break;
                     case "month": case "mm": case "m": date = date.AddMonths(n); break;
+                    case "second": case "ss": case "s": date = date.AddSeconds(n); break;
                     default: date = date.AddDays(n); break;
                 }
                 return Stored(date);

@@ -1,12 +1,13 @@
 namespace IS.DaldeNia.Core.Data
 {
     /// <summary>
-    /// Row of the consolidated KCH-1 form (fnReportKCH1Consolidated*): the checkups of an inspectorate by form row and column.
+    /// Row of the consolidated KCH-1 form (fnReportKCH1Consolidated*): the checkups of an inspectorate (or of an owner's district in it) by form row and column.
     /// </summary>
     public partial class ReportKCH1ConsolidatedView
     {
         public int? InspectorateCode { get; set; }
         public string InspectorateName { get; set; }
+        public string AddressObjectName { get; set; }
         public int TempNumber { get; set; }
         public int RowTotal1 { get; set; }
         public int RowTotal2 { get; set; }

@@ -32,7 +32,7 @@ namespace IS.DaldeNia.DAL.Registration
 
             if (document_ids != null && document_ids.Count > 0)
             {
-                sqlResult = @"SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5}) Where Document_Id IN ({6})";
+                sqlResult = @"SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5}) Where Document_Id IN (" + String.Join(", ", document_ids.Select((x, i) => "{" + (i + 7) + "}")) + ")";
                 documentIdWhere = String.Join("', '", document_ids);
             }
             else
@@ -48,10 +48,9 @@ namespace IS.DaldeNia.DAL.Registration
             if (!string.IsNullOrWhiteSpace(search))
                 sqlResult = sqlResult + " WHERE 1=1 " + search;
 
-            count = this._unitOfWork.ExecuteQuery<CarImnsViewError>(sqlResult, inspectorate_Id, beginDate, endDate, isAllOperation, onlyError,
-                DateHelper.StartOfDay(minDate), documentIdWhere).Count();
-            var list = this._unitOfWork.ExecuteQuery<CarImnsViewError>(GetPaging(sqlResult, page, limit, sort), inspectorate_Id, beginDate,
-                endDate, isAllOperation, onlyError, DateHelper.StartOfDay(minDate), documentIdWhere).ToList();
+            var parameters = new object[] { inspectorate_Id, beginDate, endDate, isAllOperation, onlyError, DateHelper.StartOfDay(minDate), documentIdWhere }.Concat((document_ids ?? new List<Guid?>()).Cast<object>()).ToArray();
+            count = this._unitOfWork.ExecuteQuery<CarImnsViewError>(sqlResult, parameters).Count();
+            var list = this._unitOfWork.ExecuteQuery<CarImnsViewError>(GetPaging(sqlResult, page, limit, sort), parameters).ToList();
             return list;
         }
 
@@ -68,14 +67,14 @@ namespace IS.DaldeNia.DAL.Registration
             documentIdWhere = String.Join("', '", selectedItems);
             sqlResult = @"SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5})";
             if (!string.IsNullOrWhiteSpace(documentIdWhere))
-                sqlResult = sqlResult + "Where Id IN ({6}) ";
+                sqlResult = sqlResult + "Where Id IN (" + String.Join(", ", selectedItems.Select((x, i) => "{" + (i + 7) + "}")) + ") ";
 
                 sqlResult += search;
 
                 sqlResult += " ORDER BY " + sort;
 
-            return this._unitOfWork.ExecuteQuery<CarImnsViewError>(sqlResult, inspectorate_Id, beginDate, endDate, isAllOperation, true,
-                DateHelper.StartOfDay(minDate), documentIdWhere).ToList();
+            return this._unitOfWork.ExecuteQuery<CarImnsViewError>(sqlResult, new object[] { inspectorate_Id, beginDate, endDate, isAllOperation, true,
+                DateHelper.StartOfDay(minDate), documentIdWhere }.Concat(selectedItems.Cast<object>()).ToArray()).ToList();
         }
 
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using IS.DaldeNia.Core.Data;
 using IS.DaldeNia.Platform.Core.Data;
@@ -44,7 +45,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
 
         private CarOperation Register(Person owner, long group, long? mover = null, decimal? power = null, long inspector = 0, DateTime? date = null)
         {
-            var car = new Car { Mark = new Mark { Name = "Марка " + group, MoverType_Id = mover, CarName = new CarName { Name = "Машина", MarkGroup_Id = group } } };
+            var car = new Car { Number = owner.Number * 100 + group, Mark = new Mark { Name = "Марка " + group, MoverType_Id = mover, CarName = new CarName { Name = "Машина", MarkGroup_Id = group } } };
             return Store(new CarOperation { OperationType_Id = 8, Car = car, OperationDate = date ?? March, Inspector_Id = inspector == 0 ? Current.Inspector_Id : inspector,
                 Person_Id = owner.Id, WorkNumber = "W" + owner.Number + "-" + group, EnginePowerLS = power });
         }
@@ -227,6 +228,76 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Empty(dao.ReportKCH1Consolidated(new DateTime(2020, 1, 1), new DateTime(2020, 1, 2), false, false, true));
             Assert.Equal(new[] { 2, 3 }, new[] { details[0].RowTotal3, dao.GetReportKCH1ConsolidatedVar3(from, to, false, true).Single().RowTotal3 });
             Assert.Equal(new[] { "Северный", "Южный" }, dao.GetReportKCH1ConsolidatedVar3Details(from, to, false, true).Select(x => x.AddressObjectName));
+        }
+
+        [Fact]
+        public void Tax_service_reports_by_owner_kind_district_power_and_change()
+        {
+            Store(new CarOperation { OperationType_Id = 25, Car = farmTractor.Car, OperationDate = March.AddDays(5), Inspector_Id = Current.Inspector_Id, Person_Id = farmTractor.Person_Id, EnginePowerLS = 120 });
+            var moto = Uow.DbSet<Car>().Single(x => x.Number == 342);
+            Store(new CarDeregistrationOperation { OperationType_Id = 14, Car = moto, OperationDate = March.AddDays(6), Inspector_Id = Current.Inspector_Id });
+            Register(Store(new PhysicalPerson { Number = 8, Name = "Орлова", District = "Южный", IdentityDocumentType_Id = Store(new IdentityDocumentType()).Id, IsActive = true }), 1, date: March.AddDays(1));
+            Store(new Stealing { WorkNumber = "W4-41" });
+            var imns = new CarImnsViewWebDAO(Uow);
+            var end = March.AddDays(10);
+            Func<bool?, bool, bool, string, bool, bool, bool, List<CarImnsView>> report = (physical, changed, power, district, registered, all, stealings) =>
+                imns.Get(null, March, end, physical, power, changed, district, registered, all, stealings);
+
+            Assert.Equal(10, report(null, false, false, null, false, true, false).Count);
+            Assert.Equal(9, report(null, false, false, "", false, false, false).Count);
+            Assert.Equal(new decimal?[] { 100, 50, 120 }, report(null, true, false, null, false, true, false).Select(x => x.EnginePowerLS));
+            Assert.Equal(new decimal?[] { 100, 50, 120 }, report(null, false, true, null, false, true, false).Select(x => x.EnginePowerLS));
+            Assert.Equal(new[] { "Орлова", "Петров", "Сергеев" }, report(null, false, false, "Южный", false, true, false).Select(x => x.PersonName).OrderBy(x => x));
+            Assert.Equal("Орлова", report(true, false, false, null, false, true, false).Single().PersonName);
+            Assert.DoesNotContain(report(null, false, false, null, true, true, false), x => x.Car_Id == moto.Id);
+            Assert.Equal("Угон", report(null, false, false, null, false, true, true).Last().OperationTypeName);
+            var stamp = report(null, false, false, null, false, true, true).Max(x => x.UpdateTimestamp);
+            farmTractor.Car.Color = "Красный";
+            Uow.SaveChanges();
+            Assert.Equal(new[] { farmTractor.Car_Id }, imns.Get(Current.Inspectorate_Id, March, end, null, false, false, "", false, true, true, stamp).Select(x => x.Car_Id).Distinct());
+            int count;
+            Assert.Equal(2, imns.GetReportFormat2005WithPaging(1, null, March, end, null, false, false, null, false, true, 0, 2, "Id", " AND PersonName = 'ООО Поле'", out count).Count);
+            Assert.Equal(3, count);
+            Assert.Equal(2, imns.GetReportFormat2005WithPaging(0, second.Id, March, end, null, false, false, null, true, true, 0, 5, "Id", null, out count).Count + count);
+
+            var gibdd = new CarImnsView2DAO(Uow).Get(null, March, end, null, false, "", false);
+            Assert.Equal(new[] { 11, 11, 11, 11, 11, 11, 11, 11, 41, 62 }, gibdd.Select(x => x.TypeOperation).OrderBy(x => x));
+            Assert.Equal(8, new CarImnsView2DAO(Uow).Get(null, March, end, null, false, null, true).Count);
+            Assert.Single(imns.GetReportCarImnsFormatGibdd(1, null, March, end, null, true, "", false, 0, 1, "Id", " AND Inn IS NULL", out count));
+            Assert.Equal(3, count);
+        }
+
+        [Fact]
+        public void Tax_service_protocols_and_the_reconciliation_report()
+        {
+            Guid first = Guid.NewGuid(), second = Guid.NewGuid(), late = Guid.NewGuid();
+            Func<long, Guid, int, string, ImnsExport> export = (operation, document, day, error) => Store(new ImnsExport { CarOperation_Id = operation, Document_Id = document,
+                DateOperation = March.AddDays(day), DateImportProtocol = March.AddDays(day + 2), Error = error, Inspector = Uow.DbSet<Inspector>().Find(Current.Inspector_Id) });
+            var old = export(farmTractor.Id, first, 0, "Старая ошибка");
+            var newest = export(farmTractor.Id, first, 1, "Ошибка");
+            export(ivanovTractor.Id, second, 0, null);
+            var pending = export(ivanovTractor.Id, late, 20, "Поздняя");
+            var imns = new CarImnsViewDAO(Uow);
+            var errors = new CarImnsViewErrorWebDAO(Uow);
+            int count;
+
+            Assert.Equal("Ошибка", imns.GetCarViewImnsError(null, March, March.AddDays(5), false).Single().Error);
+            Assert.Equal(2, imns.GetCarViewImnsError(Current.Inspectorate_Id, March, March.AddDays(5), false, false).Count);
+            Assert.Equal(3, imns.GetCarViewImnsError(null, March, March.AddDays(5), true).Count + 1);
+            Assert.Equal(2, imns.GetCarViewImnsError(null, March, March.AddDays(5), false, new List<Guid?> { first, second }, false).Count);
+            var page = errors.GetCarViewImnsErrorWithPaging(null, March, March.AddDays(5), false, 0, 10, "Id", null, new List<Guid?> { first, second }, out count, new List<long> { newest.Id }, false);
+            Assert.Equal(new[] { false, true, false }, page.Select(x => x.IsChecked));
+            Assert.Equal(3, count);
+            Assert.Equal(new[] { newest.Id, old.Id }, errors.GetCarViewImnsErrorForPrint(null, March, March.AddDays(5), false, "Id DESC", "", new List<long> { old.Id, newest.Id, pending.Id }).Select(x => x.Id));
+
+            var rectal = new CarRectalViewWebDAO(Uow);
+            Assert.Equal(7, rectal.Get(null, March, March.AddDays(10), "", false, false, 0).Count);
+            Assert.Equal(4, rectal.Get(Current.Inspectorate_Id, March, March.AddDays(10), "ФЛ", false, false, 0).Count);
+            Assert.Equal(new[] { farmTractor.Car_Id }, rectal.Get(Current.Inspectorate_Id, March, March, null, true, true, 1).Select(x => (long?)x.Car_Id));
+            Assert.Empty(rectal.Get(null, March.AddDays(1), March.AddDays(2), null, false, false, 1));
+            var checkedPage = rectal.GetWithPaging(null, March, March.AddDays(10), null, false, false, 0, 0, 3, "Id", " AND PersonGroupName = 'ФЛ'", new List<long> { ivanovTractor.Car_Id.Value });
+            Assert.Equal(new[] { true, false, false }, checkedPage.Select(x => x.IsChecked));
+            Assert.Equal(7, rectal.GetListChecked(null, March, March.AddDays(10), "", false, false, 0).Count);
         }
     }
 }

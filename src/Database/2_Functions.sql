@@ -973,3 +973,118 @@ RETURN (
     SELECT * FROM [dbo].[fnReportKchConsolidatedTotal](@inspectorate_Id, @from, @to, @isApk, @isFL, 1)
 );
 GO
+
+-- Car data for the tax service (IMNS), format 2005: the car operations and deregistrations (with @isAllOperation = 0
+-- registrations and deregistrations only) made from @from to @to by the inspectors of @inspectorate_Id (NULL or 0: all),
+-- with the owner (@isPhysical: 1 individuals, 0 organisations, NULL both; @cityDistrict: his district, '' any) and the
+-- car (@isPowerNotEmpty: with an engine power; @isOnlyChangedPower: operations that changed it; @car_Id: that car only).
+-- UpdateTimestamp is the row version of the car.
+CREATE FUNCTION [dbo].[fnReportCarImns] (@inspectorate_Id bigint, @from datetime, @to datetime, @isPhysical bit, @isOnlyChangedPower bit,
+    @isPowerNotEmpty bit, @cityDistrict nvarchar(255), @isAllOperation bit, @car_Id bigint = NULL)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT o.[Id], e.[Car_Id], o.[OperationType_Id], ot.[Name] AS [OperationTypeName], o.[OperationDate], i.[Inspectorate_Id], ins.[Code] AS [InspectorateCode],
+        p.[Number] AS [PersonNumber], p.[Name] AS [PersonName], p.[Inn], p.[Kpp], pp.[BirthDate], p.[Address] AS [PersonAddress], p.[District],
+        CAST(CASE WHEN pp.[Id] IS NULL THEN 0 ELSE 1 END AS bit) AS [IsPhysical], c.[VIN], s.[WorkNumber], s.[Mark], c.[IssueYear],
+        ISNULL(e.[EnginePowerLS], s.[EnginePowerLS]) AS [EnginePowerLS], s.[IssuedGrz], CAST(c.[UpdateTimestamp] AS bigint) AS [UpdateTimestamp]
+    FROM (SELECT co.[Id], co.[Car_Id], co.[EnginePowerLS],
+            CASE WHEN co.[EnginePowerLS] <> ISNULL((SELECT TOP(1) pc.[EnginePowerLS] FROM [dbo].[OperationSet_CarOperation] pc JOIN [dbo].[OperationSet] po ON po.[Id] = pc.[Id]
+                WHERE pc.[Car_Id] = co.[Car_Id] AND (po.[OperationDate] < co_o.[OperationDate] OR po.[OperationDate] = co_o.[OperationDate] AND po.[Id] < co_o.[Id])
+                ORDER BY po.[OperationDate] DESC, po.[Id] DESC), -1) THEN 1 ELSE 0 END AS [PowerChanged]
+            FROM [dbo].[OperationSet_CarOperation] co JOIN [dbo].[OperationSet] co_o ON co_o.[Id] = co.[Id]
+        UNION ALL
+        SELECT d.[Id], d.[Car_Id], NULL, 0 FROM [dbo].[OperationSet_CarDeregistrationOperation] d) e
+    JOIN [dbo].[OperationSet] o ON o.[Id] = e.[Id]
+    JOIN [dbo].[OperationTypeSet] ot ON ot.[Id] = o.[OperationType_Id]
+    JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+    JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = i.[Inspectorate_Id]
+    JOIN [dbo].[CarSet] c ON c.[Id] = e.[Car_Id]
+    JOIN [dbo].[fnGetCarState](NULL) s ON s.[Car_Id] = c.[Id]
+    LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = ISNULL(o.[Person_Id], s.[Person_Id])
+    LEFT JOIN [dbo].[PersonSet_PhysicalPerson] pp ON pp.[Id] = p.[Id]
+    WHERE (ISNULL(@inspectorate_Id, 0) = 0 OR i.[Inspectorate_Id] = @inspectorate_Id)
+        AND o.[OperationDate] BETWEEN ISNULL(@from, o.[OperationDate]) AND ISNULL(@to, o.[OperationDate])
+        AND (@isAllOperation = 1 OR o.[OperationType_Id] IN (8, 14))
+        AND (@isPhysical IS NULL OR @isPhysical = CASE WHEN pp.[Id] IS NULL THEN 0 ELSE 1 END)
+        AND (ISNULL(@cityDistrict, '') = '' OR p.[District] = @cityDistrict)
+        AND (@isPowerNotEmpty = 0 OR ISNULL(e.[EnginePowerLS], s.[EnginePowerLS]) > 0)
+        AND (@isOnlyChangedPower = 0 OR e.[PowerChanged] = 1)
+        AND (@car_Id IS NULL OR c.[Id] = @car_Id)
+);
+GO
+
+-- Stolen cars for the tax service, with the columns of fnReportCarImns: the cars on the register at @to (of
+-- @inspectorate_Id; NULL or 0: all) that are stolen, or were returned from @from to @to (OperationDate), by VIN or work
+-- number, with the owner (@isPhysical as there).
+CREATE FUNCTION [dbo].[fnReportStealingCarImns] (@inspectorate_Id bigint, @from datetime, @to datetime, @isPhysical bit)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT st.[Id], g.[Car_Id], CAST(NULL AS bigint) AS [OperationType_Id], CASE WHEN st.[DateReturn] IS NULL THEN N'Угон' ELSE N'Возврат после угона' END AS [OperationTypeName],
+        st.[DateReturn] AS [OperationDate], g.[Inspectorate_Id], ins.[Code] AS [InspectorateCode], p.[Number] AS [PersonNumber], p.[Name] AS [PersonName], p.[Inn], p.[Kpp],
+        pp.[BirthDate], p.[Address] AS [PersonAddress], p.[District], CAST(CASE WHEN pp.[Id] IS NULL THEN 0 ELSE 1 END AS bit) AS [IsPhysical], g.[VIN], g.[WorkNumber], g.[Mark],
+        g.[IssueYear], g.[EnginePowerLS], g.[IssuedGrz], CAST(c.[UpdateTimestamp] AS bigint) AS [UpdateTimestamp]
+    FROM [dbo].[StealingSet] st
+    JOIN [dbo].[fnGetCar](NULLIF(@inspectorate_Id, 0), @to, 0, 0) g ON g.[IsArchive] = 0 AND (g.[VIN] = st.[VIN] OR g.[WorkNumber] = st.[WorkNumber])
+    JOIN [dbo].[CarSet] c ON c.[Id] = g.[Car_Id]
+    JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = g.[Inspectorate_Id]
+    LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = g.[Person_Id]
+    LEFT JOIN [dbo].[PersonSet_PhysicalPerson] pp ON pp.[Id] = p.[Id]
+    WHERE (st.[DateReturn] IS NULL OR st.[DateReturn] BETWEEN ISNULL(@from, st.[DateReturn]) AND ISNULL(@to, st.[DateReturn]))
+        AND (@isPhysical IS NULL OR @isPhysical = CASE WHEN pp.[Id] IS NULL THEN 0 ELSE 1 END)
+);
+GO
+
+-- Car data for the tax service in GIBDD format: the operations of fnReportCarImns (all kinds) with the car's number and
+-- the GIBDD operation code (TypeOperation): 11 registration, 41 change, 62 deregistration.
+CREATE FUNCTION [dbo].[fnReportCarIMNS2] (@inspectorate_Id bigint, @from datetime, @to datetime, @isPhysical bit, @isPowerNotEmpty bit, @cityDistrict nvarchar(255))
+RETURNS TABLE
+AS
+RETURN (
+    SELECT m.[Id], c.[Number], CASE m.[OperationType_Id] WHEN 8 THEN 11 WHEN 14 THEN 62 ELSE 41 END AS [TypeOperation], m.[OperationDate], m.[InspectorateCode],
+        m.[PersonName], m.[Inn], m.[PersonAddress], m.[District], m.[IsPhysical], m.[VIN], m.[Mark], m.[IssueYear], m.[EnginePowerLS], m.[IssuedGrz]
+    FROM [dbo].[fnReportCarImns](@inspectorate_Id, @from, @to, @isPhysical, 0, @isPowerNotEmpty, @cityDistrict, 1, DEFAULT) m
+    JOIN [dbo].[CarSet] c ON c.[Id] = m.[Car_Id]
+);
+GO
+
+-- Answers of the tax service to the records sent to it (ImnsExportSet), of the inspectors of @inspectorate_Id (NULL or
+-- 0: all): the records whose protocol was imported from @from to @to, or (@isAllOperation = 1) every record of an
+-- operation dated from @minOperationDate on; @onlyError: only those with an error not yet corrected.
+CREATE FUNCTION [dbo].[fnReportCarImnsProtocol] (@inspectorate_Id bigint, @from datetime, @to datetime, @isAllOperation bit, @onlyError bit, @minOperationDate datetime)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT x.[Id], x.[Document_Id], x.[FileName], x.[ImnsExportDate], x.[DateOperation], x.[DateAccept], x.[DateImportProtocol], x.[Error], x.[IsErrorCorrected],
+        co.[Car_Id], o.[OperationType_Id], o.[OperationDate], ins.[Code] AS [InspectorateCode], s.[VIN], s.[WorkNumber], s.[IssuedGrz], s.[PersonName]
+    FROM [dbo].[ImnsExportSet] x
+    LEFT JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = x.[CarOperation_Id]
+    LEFT JOIN [dbo].[OperationSet] o ON o.[Id] = x.[CarOperation_Id]
+    LEFT JOIN [dbo].[InspectorSet] i ON i.[Id] = ISNULL(x.[Inspector_Id], o.[Inspector_Id])
+    LEFT JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = i.[Inspectorate_Id]
+    LEFT JOIN [dbo].[fnGetCarState](NULL) s ON s.[Car_Id] = co.[Car_Id]
+    WHERE (ISNULL(@inspectorate_Id, 0) = 0 OR i.[Inspectorate_Id] = @inspectorate_Id)
+        AND (@onlyError = 0 OR x.[Error] IS NOT NULL AND x.[IsErrorCorrected] = 0)
+        AND (@isAllOperation = 0 AND x.[DateImportProtocol] BETWEEN ISNULL(@from, x.[DateImportProtocol]) AND ISNULL(@to, x.[DateImportProtocol])
+            OR @isAllOperation = 1 AND x.[DateOperation] >= @minOperationDate)
+);
+GO
+
+-- Reconciliation with the tax service: the cars on the register at @to (of @inspectorate_Id; NULL or 0: all) with their
+-- owner (@personType: his group, '' any) and engine power (@isPowerNotEmpty: with one); @isNotAllValue = 1 only the cars
+-- with an operation of fnReportCarImns from @from to @to, @isOnlyChangedPower only those whose power changed then.
+CREATE FUNCTION [dbo].[fnReportCarRectal] (@inspectorate_Id bigint, @from datetime, @to datetime, @personType nvarchar(255), @isPowerNotEmpty bit,
+    @isOnlyChangedPower bit, @isNotAllValue int)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT rc.[Car_Id] AS [Id], rc.[Car_Id], ins.[Code] AS [InspectorateCode], rc.[PersonNumber], rc.[PersonName], rc.[INN] AS [Inn], rc.[PersonGroupName],
+        rc.[PersonAddress], rc.[District], rc.[VIN], rc.[WorkNumber], rc.[Mark], rc.[IssueYear], rc.[EnginePowerLS], rc.[IssuedGrz], rc.[RegistrationDate]
+    FROM [dbo].[fnGetCar](NULLIF(@inspectorate_Id, 0), @to, 0, 0) rc
+    JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = rc.[Inspectorate_Id]
+    WHERE rc.[IsArchive] = 0 AND (ISNULL(@personType, '') = '' OR rc.[PersonGroupName] = @personType) AND (@isPowerNotEmpty = 0 OR rc.[EnginePowerLS] > 0)
+        AND (@isNotAllValue = 0 AND @isOnlyChangedPower = 0
+            OR EXISTS (SELECT 1 FROM [dbo].[fnReportCarImns](@inspectorate_Id, @from, @to, NULL, @isOnlyChangedPower, 0, '', 1, rc.[Car_Id]) m))
+);
+GO

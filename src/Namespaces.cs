@@ -18,3 +18,4 @@ namespace IS.DaldeNia.Core.Data.Access { }
 namespace IS.DaldeNia.Core.Data.Domain.Operation.Views { }
 namespace IS.DaldeNia.Core.Data.Infrastructure { }
 namespace IS.DaldeNia.Core.Data.Operation { }
+namespace IS.DaldeNia.Core.Data.Infrastructure.ParamQuery.Register.BIApi { }

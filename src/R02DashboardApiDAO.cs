@@ -94,7 +94,7 @@ JOIN
     vwMarkGroup mg(NOLOCK) ON mg.CarName_Id = m.CarName_Id
 WHERE 
     c.IsArchive = 0 " + markGroupWhere + inspectortaeWhere +
-"GROUP BY c.IssueYear ORDER BY c.IssueYear"
+" GROUP BY c.IssueYear ORDER BY c.IssueYear"
                     , markGroup_Id, inspectorate_id).ToList();
             }
             catch (Exception exc)
@@ -165,7 +165,7 @@ JOIN
     vwMarkGroup mg(NOLOCK) ON mg.CarName_Id = m.CarName_Id
 WHERE 
     c.IsArchive = 0 " + markGroupWhere + inspectortaeWhere +
-"GROUP BY ISNULL(c.Category, 'НЕ УКАЗАНА') ORDER BY ISNULL(c.Category, 'НЕ УКАЗАНА')"
+" GROUP BY ISNULL(c.Category, 'НЕ УКАЗАНА') ORDER BY ISNULL(c.Category, 'НЕ УКАЗАНА')"
                     , markGroup_Id, inspectorate_id).ToList();
             }
             catch (Exception exc)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using IS.DaldeNia.Core.Data;
+using IS.DaldeNia.Core.Data.Consts;
 using IS.DaldeNia.Platform.Core.Data;
 using IS.DaldeNia.Platform.DAL.Common;
 using Xunit;
@@ -298,6 +299,78 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             var checkedPage = rectal.GetWithPaging(null, March, March.AddDays(10), null, false, false, 0, 0, 3, "Id", " AND PersonGroupName = 'ФЛ'", new List<long> { ivanovTractor.Car_Id.Value });
             Assert.Equal(new[] { true, false, false }, checkedPage.Select(x => x.IsChecked));
             Assert.Equal(7, rectal.GetListChecked(null, March, March.AddDays(10), "", false, false, 0).Count);
+        }
+
+        [Fact]
+        public void Regional_dashboard_counts_by_mark_group_inspectorate_and_year()
+        {
+            var combine = Uow.DbSet<Car>().Single(x => x.Number == 131);
+            combine.IssueYear = 2000;
+            farmTractor.Car.IssueYear = 2010;
+            farmTractor.Category = Uow.DbSet<Category>().Find(3L);
+            Uow.SaveChanges();
+            Register(Owner(7, "КФХ Нива", 4, "Южный"), 5);
+            Checkup(Uow.DbSet<CarOperation>().Single(x => x.Car_Id == combine.Id), DateTime.Today, 1);
+            var elsewhere = Store(new Inspector { Inspectorate = Store(new Inspectorate { Code = 47, RegionCode = 99 }) }).Id;
+            Checkup(Uow.DbSet<CarOperation>().Single(x => x.Car_Id == combine.Id), DateTime.Today, 1, elsewhere);
+            Store(new CarConstraint { Car = combine, CarConstraintType = new CarConstraintType { Name = "АРЕСТ имущества" }, ConstraintDate = March });
+            var dashboard = new R02DashboardApiDAO(Uow);
+            Func<List<R02DashboardCarByGroupView>, string> groups = list => string.Join(", ", list.Select(x => x.GroupValue + ":" + x.CarCount));
+
+            Assert.Equal(1, dashboard.GetCheckupByInspectorate(31, null).Single().CheckupCount);
+            Assert.Equal(0, dashboard.GetCheckupByInspectorate(31, second.Id).Single().CheckupCount);
+            Assert.Equal(":1, 2010:1", groups(dashboard.GetCarByYear(MarkGroupConsts.Tractor, Current.Inspectorate_Id)));
+            Assert.Equal("ИП:2, ФЛ:4, ЮЛ:2", groups(dashboard.GetCarByOwnerGroup(null, null)));
+            Assert.Equal("B:1, НЕ УКАЗАНА:2", groups(dashboard.GetCarByCategory(MarkGroupConsts.Tractor, null)));
+            Assert.Equal("GetCarByCategory", Assert.Throws<ApplicationException>(() => dashboard.GetCarByCategory(999, null)).Message);
+
+            var now = dashboard.GetCarStatisticByYear(DateTime.Now.Year, 31, null).Single();
+            Assert.Equal(new int?[] { 1, 1, 1, 0, 1 }, new[] { now.RegisteredCount, now.CheckupFromRegisteredCount, now.ArrestedFromRegisteredCount, now.InExploitationCount, now.Older10YearsCount });
+            var last = DateTime.Now.Year - 1;
+            var mower = Register(Owner(8, "Мельников", 1, "Южный"), 34, power: 30, date: new DateTime(last, 6, 1));
+            Checkup(mower, new DateTime(last, 7, 1), 1);
+            var past = dashboard.GetCarStatisticByYear(last, 34, null).Single();
+            Assert.Equal(new int?[] { 1, 1, 0, 1 }, new[] { past.RegisteredCount, past.CheckupFromRegisteredCount, past.ArrestedFromRegisteredCount, past.InExploitationCount });
+            Assert.Equal(30m, past.InExploitationEnginePowerLS);
+            var empty = dashboard.GetCarStatisticByYear(2000, null, null).Single();
+            Assert.Equal(0, empty.RegisteredCount);
+            Assert.Null(empty.EnginePowerLSTotal);
+        }
+
+        [Fact]
+        public void Supervision_export_lists_legal_owners_in_their_latest_version_with_their_cars()
+        {
+            Store(new Person { Number = 1, Name = "ООО Поле и Ко", PersonGroup_Id = 2, IsActive = true, Version = 2, Inn = "7701" });
+            var knd = new R50KndApiDAO(Uow);
+
+            Assert.Equal(new[] { "1 ООО Поле и Ко 7701", "6 ИП Орлов " }, knd.GetCarPerson().Select(x => x.Number + " " + x.Name + " " + x.Inn));
+            Assert.Equal(new[] { "1 Марка 1", "1 Марка 31", "6 Марка 1" }, knd.GetCar().Select(x => x.PersonNumber + " " + x.Mark).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void BI_counters_by_period_inspectorate_and_owner_group()
+        {
+            var owner = Uow.DbSet<Person>().Single(x => x.Number == 1);
+            Uow.ExecuteCommand("UPDATE CarSet SET IssueYear = 2015");
+            farmTractor.Car.IssueYear = 2010;
+            Uow.SaveChanges();
+            Store(new CarDeregistrationOperation { OperationType_Id = 14, Car = ivanovTractor.Car, OperationDate = March.AddDays(1), Inspector_Id = Current.Inspector_Id, Person_Id = ivanovTractor.Person_Id });
+            Func<long, int, Operation> operation = (type, day) => Store(new Operation { OperationType_Id = type, OperationDate = March.AddDays(day), Inspector_Id = Current.Inspector_Id, Person_Id = owner.Id });
+            foreach (var type in new long[] { 29, 30, 30, 37, 52 })
+                operation(type, 1);
+            Uow.ExecuteCommand("INSERT INTO OperationSet_Protocol (Id, FineSum) VALUES ({0}, {1})", operation(36, 2).Id, 1500.5m);
+            Uow.ExecuteCommand("INSERT INTO OperationSet_Taxi (Id, CancellationDate) VALUES ({0}, {1})", operation(52, -30).Id, March.AddDays(3));
+            Store(new Certification { CreationDate = March.AddDays(2), Person = owner, Inspectorate = Current.Inspectorate });
+            var bi = new R86BIApiDAO(Uow);
+            DateTime? from = March.Date, to = March.AddDays(30);
+
+            Assert.Equal(new long[] { 7, 1, 1, 2 }, new[] { bi.GetCarRegistrationCount(null, from, to, null, null), bi.GetCarRegistrationCount(null, from, to, null, 2010),
+                bi.GetCarRegistrationCount(second.Id, from, to, null, null), bi.GetCarRegistrationCount(null, from, to, 2, null) });
+            Assert.Equal(new[] { 1, 2, 1, 1, 1, 2, 1, 1, 1 }, new[] { bi.GetCarDeregistrationCount(null, from, to, null), bi.GetCarCheckupCount(null, from, to, null),
+                bi.GetCertificateCount(Current.Inspectorate_Id, from, to, 2), bi.GetAttractionRegistrationCount(null, from, to, null), bi.GetProtocolCount(null, from, to, 2),
+                bi.GetAttractionDeregistrationCount(null, from, to, null), bi.GetTaxiCount(null, from, to, null), bi.GetTaxiReturnedCount(null, from, to, null), bi.GetPrescriptionCount(null, from, to, null) });
+            Assert.Equal(1500.5m, bi.GetFineSumCount(null, from, to, null));
+            Assert.Equal(new[] { 0m, 0m }, new[] { bi.GetFineSumCount(null, from, to, 1), bi.GetTaxiCount(second.Id, from, to, null) });
         }
     }
 }

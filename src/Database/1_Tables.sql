@@ -41,7 +41,8 @@ GO
 
 -- Types of constraints imposed on cars.
 CREATE TABLE [dbo].[CarConstraintTypeSet] (
-    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY
+    [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(255) NULL
 );
 GO
 
@@ -547,6 +548,20 @@ GO
 CREATE TABLE [dbo].[IdentityDocumentTypeSet] (
     [Id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Name] nvarchar(255) NULL
+);
+GO
+
+-- Taxi permits issued (operation type 52) and their cancellation.
+CREATE TABLE [dbo].[OperationSet_Taxi] (
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_Taxi_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [CancellationDate] datetime NULL
+);
+GO
+
+-- Protocols of administrative offences (operation type 36) and the fine imposed.
+CREATE TABLE [dbo].[OperationSet_Protocol] (
+    [Id] bigint NOT NULL PRIMARY KEY CONSTRAINT [FK_Protocol_Operation] REFERENCES [dbo].[OperationSet] ([Id]),
+    [FineSum] decimal(18, 2) NULL
 );
 GO
 

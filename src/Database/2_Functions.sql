@@ -49,8 +49,10 @@ GO
 -- State of every car as of @date (NULL: with every operation): its registration and deregistration (IsArchive) on or
 -- before the date, the owner and unit numbers of its latest car operation, the plate (IssuedGrz "0077 AB 50"), PSM
 -- (CurrentPsm "AB 000123") and SVR of the latest operations that issued one, whether it is stolen or under
--- constraint (the register's OperationDate is the registration date), its latest checkup and the next one due (a year after the latest passed checkup), and its current
--- leasing. One row per car (Car_Id); the register functions below add the row Id.
+-- constraint (and the type of the latest constraint; the register's OperationDate is the registration date), its
+-- latest checkup and the next one due (a year after the latest passed checkup; HasNoCheckup when that is past), the
+-- category of its latest car operation and its current leasing. One row per car (Car_Id); the register functions below
+-- add the row Id.
 CREATE FUNCTION [dbo].[fnGetCarState] (@date datetime)
 RETURNS TABLE
 AS
@@ -63,7 +65,8 @@ RETURN (
         last.[WorkNumber], last.[EngineNumber], last.[TransmissionNumber], last.[MainAxleNumber], last.[OtherAxleNumbers],
         last.[EngineModelName], last.[EnginePowerKW], last.[EnginePowerLS], last.[RegistrationEndDate],
         svr.[OperationDate] AS [SvrDate], chk.[OperationDate] AS [CheckupDate], chk.[CheckupResult_Id] AS [CheckupResultId],
-        DATEADD(year, 1, passed.[OperationDate]) AS [NextCheckupDate],
+        DATEADD(year, 1, passed.[OperationDate]) AS [NextCheckupDate], ctg.[Name] AS [Category],
+        CAST(CASE WHEN DATEADD(year, 1, passed.[OperationDate]) >= ISNULL(@date, GETDATE()) THEN 0 ELSE 1 END AS bit) AS [HasNoCheckup],
         grz.[GrzSerie], grz.[GrzNumber], CAST(grz.[GrzCode] AS int) AS [GrzRegion],
         CASE WHEN grz.[Id] IS NULL THEN NULL ELSE CONCAT(RIGHT(CONCAT('0000', grz.[GrzNumber]), 4), ' ', grz.[GrzSerie], ' ', grz.[GrzCode]) END AS [IssuedGrz],
         psm.[PsmSerie], psm.[PsmNumber], CASE WHEN psm.[Id] IS NULL THEN NULL ELSE CONCAT(psm.[PsmSerie], ' ', RIGHT(CONCAT('000000', psm.[PsmNumber]), 6)) END AS [CurrentPsm],
@@ -74,6 +77,8 @@ RETURN (
         CAST(CASE WHEN EXISTS (SELECT 1 FROM [dbo].[StealingSet] s WHERE s.[DateReturn] IS NULL AND (s.[VIN] = c.[VIN] OR s.[WorkNumber] = last.[WorkNumber])) THEN 1 ELSE 0 END AS bit) AS [IsInStealing],
         CAST(CASE WHEN EXISTS (SELECT 1 FROM [dbo].[CarConstraintSet] k WHERE k.[Car_Id] = c.[Id]
             AND NOT EXISTS (SELECT 1 FROM [dbo].[CarConstraintRemovalSet] r WHERE r.[CarConstraint_Id] = k.[Id])) THEN 1 ELSE 0 END AS bit) AS [IsInConstraint],
+        (SELECT TOP(1) t.[Name] FROM [dbo].[CarConstraintSet] k JOIN [dbo].[CarConstraintTypeSet] t ON t.[Id] = k.[CarConstraintType_Id] WHERE k.[Car_Id] = c.[Id]
+            AND NOT EXISTS (SELECT 1 FROM [dbo].[CarConstraintRemovalSet] r WHERE r.[CarConstraint_Id] = k.[Id]) ORDER BY k.[ConstraintDate] DESC, k.[Id] DESC) AS [ConstraintTypeName],
         lc.[Name] AS [LeasingCompany], l.[IsMortgagee] AS [LeasingIsMortgagee], l.[ContractNumber] AS [LeasingContractNumber], l.[StartDate] AS [LeasingStartDate],
         l.[EndDate] AS [LeasingEndDate], l.[Note] AS [LeasingNote], lr.[RemovalDate] AS [LeasingRemovalDate], lr.[RemovalReason] AS [LeasingRemovalReason]
     FROM [dbo].[CarSet] c
@@ -86,12 +91,13 @@ RETURN (
     LEFT JOIN (SELECT d.[Id], d.[Car_Id], o.[OperationDate], ROW_NUMBER() OVER (PARTITION BY d.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
         FROM [dbo].[OperationSet_CarDeregistrationOperation] d JOIN [dbo].[OperationSet] o ON o.[Id] = d.[Id]
         WHERE o.[OperationDate] <= ISNULL(@date, o.[OperationDate])) dereg ON dereg.[Car_Id] = c.[Id] AND dereg.[Row] = 1
-    LEFT JOIN (SELECT co.[Id], co.[Car_Id], co.[WorkNumber], co.[EngineNumber], co.[TransmissionNumber], co.[MainAxleNumber], co.[OtherAxleNumbers], co.[EngineModelName], co.[EnginePowerKW], co.[EnginePowerLS], co.[RegistrationEndDate], o.[Person_Id], o.[Inspector_Id], ROW_NUMBER() OVER (PARTITION BY co.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
+    LEFT JOIN (SELECT co.[Id], co.[Car_Id], co.[WorkNumber], co.[EngineNumber], co.[TransmissionNumber], co.[MainAxleNumber], co.[OtherAxleNumbers], co.[EngineModelName], co.[EnginePowerKW], co.[EnginePowerLS], co.[RegistrationEndDate], co.[Category_Id], o.[Person_Id], o.[Inspector_Id], ROW_NUMBER() OVER (PARTITION BY co.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
         FROM [dbo].[OperationSet_CarOperation] co JOIN [dbo].[OperationSet] o ON o.[Id] = co.[Id]
         WHERE o.[OperationDate] <= ISNULL(@date, o.[OperationDate])) last ON last.[Car_Id] = c.[Id] AND last.[Row] = 1
     LEFT JOIN [dbo].[InspectorSet] li ON li.[Id] = last.[Inspector_Id]
     LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = last.[Person_Id]
     LEFT JOIN [dbo].[PersonGroupSet] pg ON pg.[Id] = p.[PersonGroup_Id]
+    LEFT JOIN [dbo].[CategorySet] ctg ON ctg.[Id] = last.[Category_Id]
     LEFT JOIN (SELECT co.[Car_Id], o.[OperationDate], ch.[CheckupResult_Id], ROW_NUMBER() OVER (PARTITION BY co.[Car_Id] ORDER BY o.[OperationDate] DESC, o.[Id] DESC) AS [Row]
         FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] ch JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
         JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = ch.[CarOperation_Id]
@@ -1086,5 +1092,47 @@ RETURN (
     WHERE rc.[IsArchive] = 0 AND (ISNULL(@personType, '') = '' OR rc.[PersonGroupName] = @personType) AND (@isPowerNotEmpty = 0 OR rc.[EnginePowerLS] > 0)
         AND (@isNotAllValue = 0 AND @isOnlyChangedPower = 0
             OR EXISTS (SELECT 1 FROM [dbo].[fnReportCarImns](@inspectorate_Id, @from, @to, NULL, @isOnlyChangedPower, 0, '', 1, rc.[Car_Id]) m))
+);
+GO
+
+-- Operations per type (OperationCount) made from @from to @to by the inspectors of @inspectorate_Id for owners of the
+-- group @personGroup_Id (NULL: no restriction, but an operation without inspector, owner or group drops out).
+CREATE FUNCTION [dbo].[fnReportOperationSub] (@inspectorate_Id bigint, @from datetime, @to datetime, @personGroup_Id bigint)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT o.[OperationType_Id], COUNT(*) AS [OperationCount]
+    FROM [dbo].[OperationSet] o
+    JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+    JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id]
+    WHERE i.[Inspectorate_Id] = ISNULL(@inspectorate_Id, i.[Inspectorate_Id]) AND p.[PersonGroup_Id] = ISNULL(@personGroup_Id, p.[PersonGroup_Id])
+        AND o.[OperationDate] >= ISNULL(@from, o.[OperationDate]) AND o.[OperationDate] <= ISNULL(@to, o.[OperationDate])
+    GROUP BY o.[OperationType_Id]
+);
+GO
+
+-- Counters for analytics (RowNumber 0: the total of the group, filtered as fnReportOperationSub): group 1 attraction
+-- registrations, 3 car deregistrations, 4 checkups, 5 certificates issued (by their inspectorate and creation date), 11
+-- protocols of administrative offences with the sum of their fines (OperationSum).
+CREATE FUNCTION [dbo].[fnReportOperation] (@inspectorate_Id bigint, @from datetime, @to datetime, @personGroup_Id bigint)
+RETURNS TABLE
+AS
+RETURN (
+    SELECT g.[GroupNumber], 0 AS [RowNumber], COUNT(*) AS [OperationCount], ISNULL(SUM(g.[FineSum]), 0) AS [OperationSum]
+    FROM (SELECT CASE o.[OperationType_Id] WHEN 29 THEN 1 WHEN 14 THEN 3 WHEN 40 THEN 4 WHEN 36 THEN 11 END AS [GroupNumber], pr.[FineSum]
+            FROM [dbo].[OperationSet] o
+            JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
+            JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id]
+            LEFT JOIN [dbo].[OperationSet_Protocol] pr ON pr.[Id] = o.[Id]
+            WHERE i.[Inspectorate_Id] = ISNULL(@inspectorate_Id, i.[Inspectorate_Id]) AND p.[PersonGroup_Id] = ISNULL(@personGroup_Id, p.[PersonGroup_Id])
+                AND o.[OperationDate] >= ISNULL(@from, o.[OperationDate]) AND o.[OperationDate] <= ISNULL(@to, o.[OperationDate])
+        UNION ALL
+        SELECT 5, NULL
+            FROM [dbo].[CertificationSet] c
+            JOIN [dbo].[PersonSet] p ON p.[Id] = c.[Person_Id]
+            WHERE c.[Inspectorate_Id] = ISNULL(@inspectorate_Id, c.[Inspectorate_Id]) AND p.[PersonGroup_Id] = ISNULL(@personGroup_Id, p.[PersonGroup_Id])
+                AND c.[CreationDate] >= ISNULL(@from, c.[CreationDate]) AND c.[CreationDate] <= ISNULL(@to, c.[CreationDate])) g
+    WHERE g.[GroupNumber] IS NOT NULL
+    GROUP BY g.[GroupNumber]
 );
 GO

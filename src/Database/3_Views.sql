@@ -157,7 +157,8 @@ GO
 
 -- Checkups of registered cars and of temporary registrations (IsTempRegistration; IsCheckupForOtherInsp for the
 -- records of checkups made for other inspectorates), with the result, the certificate (SpecialDocument*), the act
--- (ActSerieNumber), the next checkup due a year after a passed one, and the plate and work number of the car.
+-- (ActSerieNumber), the next checkup due a year after a passed one, the plate and work number of the car, and
+-- IsCheckupInOtherRegion for checkups of cars registered in another region than the inspectorate that checked them.
 CREATE VIEW [dbo].[vwCheckupOperation] AS
 SELECT c.*, (SELECT MAX(CONCAT(b.[Serie], ' ', d.[Number])) FROM [dbo].[OperationSpecialDocumentSet] osd
         JOIN [dbo].[SpecialDocumentSet] d ON d.[Id] = osd.[SpecialDocument_Id]
@@ -171,9 +172,13 @@ FROM (
         CASE WHEN ch.[CheckupResult_Id] = 1 THEN DATEADD(year, 1, o.[OperationDate]) END AS [NextCheckupDate],
         co.[Car_Id], ch.[CarOperation_Id], CAST(NULL AS bigint) AS [TempRegistration_Id],
         CAST(0 AS bit) AS [IsTempRegistration], CAST(0 AS bit) AS [IsCheckupForOtherInsp],
-        CASE WHEN co.[GrzNumber] IS NULL THEN NULL ELSE CONCAT(RIGHT(CONCAT('0000', co.[GrzNumber]), 4), ' ', co.[GrzSerie], ' ', co.[GrzCode]) END AS [Grz], co.[WorkNumber]
+        CASE WHEN co.[GrzNumber] IS NULL THEN NULL ELSE CONCAT(RIGHT(CONCAT('0000', co.[GrzNumber]), 4), ' ', co.[GrzSerie], ' ', co.[GrzCode]) END AS [Grz], co.[WorkNumber],
+        CAST(CASE WHEN cins.[RegionCode] <> ins.[RegionCode] THEN 1 ELSE 0 END AS bit) AS [IsCheckupInOtherRegion]
     FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] ch
     JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = ch.[CarOperation_Id]
+    JOIN [dbo].[OperationSet] coo ON coo.[Id] = co.[Id]
+    JOIN [dbo].[InspectorSet] ci ON ci.[Id] = coo.[Inspector_Id]
+    JOIN [dbo].[InspectorateSet] cins ON cins.[Id] = ci.[Inspectorate_Id]
     JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
     JOIN [dbo].[OperationTypeSet] ot ON ot.[Id] = o.[OperationType_Id]
     JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
@@ -188,7 +193,7 @@ FROM (
         CASE WHEN ch.[CheckupResult_Id] = 1 THEN DATEADD(year, 1, o.[OperationDate]) END,
         NULL, NULL, t.[Id],
         CAST(CASE WHEN t.[IsCheckup] = 1 THEN 0 ELSE 1 END AS bit), t.[IsCheckup],
-        t.[GRZNumber], t.[WorkNumber]
+        t.[GRZNumber], t.[WorkNumber], CAST(0 AS bit)
     FROM [dbo].[OperationSet_CheckupTempRegistrationCarOperation] ch
     JOIN [dbo].[OperationSet_TempRegistrationOperation] t ON t.[Id] = ch.[TempRegistrationOperation_Id]
     JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
@@ -222,4 +227,18 @@ JOIN [dbo].[OperationSet] o ON o.[Id] = m.[Id]
 JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
 LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id]
 LEFT JOIN [dbo].[MortgageCompanySet] mc ON mc.[Id] = m.[Mortgagee_Id];
+GO
+
+-- Mark groups of each car name: the top group (Level1_Id) and the subgroup (Level2_Id), NULL where there is none.
+CREATE VIEW [dbo].[vwMarkGroup] AS
+SELECT cn.[Id], cn.[Id] AS [CarName_Id], ISNULL(g.[Parent_Id], g.[Id]) AS [Level1_Id], CASE WHEN g.[Parent_Id] IS NULL THEN NULL ELSE g.[Id] END AS [Level2_Id]
+FROM [dbo].[CarNameSet] cn
+LEFT JOIN [dbo].[MarkGroupSet] g ON g.[Id] = cn.[MarkGroup_Id];
+GO
+
+-- Every version of every person (natural or legal) with the columns common to both and the name of its group.
+CREATE VIEW [dbo].[vwPersonCommon] AS
+SELECT p.[Id], p.[Number], p.[Name], p.[Address], p.[Inn], p.[Kpp], p.[Ogrn], p.[District], p.[PersonGroup_Id], pg.[Name] AS [PersonGroupName], p.[IsActive], p.[Version]
+FROM [dbo].[PersonSet] p
+LEFT JOIN [dbo].[PersonGroupSet] pg ON pg.[Id] = p.[PersonGroup_Id];
 GO

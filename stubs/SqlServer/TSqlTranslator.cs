@@ -23,6 +23,7 @@ namespace SqlServerStandIn
         private static readonly Regex DateAdd = new Regex(@"\bDATEADD\s*\(\s*(\w+)\s*,", RegexOptions.IgnoreCase);
         private static readonly Regex UpdateFrom = new Regex(@"^\s*UPDATE\s+(\w+)\s+SET\s+(.*?)\s+FROM\s+(\w+)\s+(\w+)\s+JOIN\s+(.*?)\s+ON\s+(.*?)\s+WHERE\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex NoLock = new Regex(@"(\bWITH\s*)?\(\s*NOLOCK\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex RightJoin = new Regex(@"\bFROM\s+(\[?\w+\]?(?:\s+(?:AS\s+)?\w+)?)\s+RIGHT\s+(?:OUTER\s+)?JOIN\s+(\[?\w+\]?(?:\s+(?:AS\s+)?\w+)?)\s+ON\b", RegexOptions.IgnoreCase);
         private static readonly Regex NumberBeforeKeyword = new Regex(@"(?<![\w.@])(\d+)(AND|OR|ORDER)\b", RegexOptions.IgnoreCase);
         private static readonly Regex Unicode = new Regex(@"(?<![\w'])N'");
         private static readonly Regex IdentityInsert = new Regex(@"\bSET\s+IDENTITY_INSERT\s+\S+\s+(ON|OFF)\s*;?", RegexOptions.IgnoreCase);
@@ -53,6 +54,8 @@ namespace SqlServerStandIn
             sql = Right.Replace(sql, SqlServerFunctions.RightName + "(");
             sql = Unicode.Replace(sql, "'");
             sql = NoLock.Replace(sql, "");
+            // SQLite has no RIGHT JOIN: FROM a RIGHT JOIN b ON ... is FROM b LEFT JOIN a ON ...
+            sql = RightJoin.Replace(sql, "FROM $2 LEFT JOIN $1 ON");
             // T-SQL reads "1=1AND" as "1=1 AND" (also OR, ORDER); SQLite needs the space.
             sql = NumberBeforeKeyword.Replace(sql, "$1 $2");
             sql = WithLimits(sql);

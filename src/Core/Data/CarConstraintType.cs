@@ -6,5 +6,6 @@ namespace IS.DaldeNia.Core.Data
     public partial class CarConstraintType
     {
         public long Id { get; set; }
+        public string Name { get; set; }
     }
 }

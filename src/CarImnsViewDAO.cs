@@ -88,9 +88,9 @@ namespace IS.DaldeNia.DAL.Registration
        .Where(c => c.DateImportProtocol >= beginDate && c.DateImportProtocol <= endDate)
        .Min(p => p.DateOperation);
 
-      // Each id is a parameter of its own, from {7} on, while the earliest operation date moves to {6}.
-      var carimns = _unitOfWork.ExecuteQuery<CarImnsViewError>("SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {6}) Where Document_Id IN (" + string.Join(", ", document_ids.Select((x, i) => "{" + (i + 7) + "}")) + ")",
-               new object[] { inspectorate_Id, beginDate, endDate, isAllOperation, onlyError, string.Join("', '", document_ids), dateOperation }.Concat(document_ids.Cast<object>()).ToArray())
+      // Each id is a parameter of its own, from {6} on, after the earliest operation date at {5}.
+      var carimns = _unitOfWork.ExecuteQuery<CarImnsViewError>("SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5}) Where Document_Id IN (" + string.Join(", ", document_ids.Select((x, i) => "{" + (i + 6) + "}")) + ")",
+               new object[] { inspectorate_Id, beginDate, endDate, isAllOperation, onlyError, dateOperation }.Concat(document_ids.Cast<object>()).ToArray())
                .ToList();
 
       // Keeps the first row per document in the order the query returned them, since this overload

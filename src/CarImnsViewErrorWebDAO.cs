@@ -28,12 +28,10 @@ namespace IS.DaldeNia.DAL.Registration
             DateTime? minDate = _unitOfWork.DbSet<ImnsExport>().Where(c => c.DateImportProtocol >= beginDate && c.DateImportProtocol <= endDate).Min(p => p.DateOperation);
 
             string sqlResult = string.Empty;
-            string documentIdWhere = string.Empty;
 
             if (document_ids != null && document_ids.Count > 0)
             {
-                sqlResult = @"SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5}) Where Document_Id IN (" + String.Join(", ", document_ids.Select((x, i) => "{" + (i + 7) + "}")) + ")";
-                documentIdWhere = String.Join("', '", document_ids);
+                sqlResult = @"SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5}) Where Document_Id IN (" + String.Join(", ", document_ids.Select((x, i) => "{" + (i + 6) + "}")) + ")";
             }
             else
                 sqlResult = @"SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5})";
@@ -48,7 +46,7 @@ namespace IS.DaldeNia.DAL.Registration
             if (!string.IsNullOrWhiteSpace(search))
                 sqlResult = sqlResult + " WHERE 1=1 " + search;
 
-            var parameters = new object[] { inspectorate_Id, beginDate, endDate, isAllOperation, onlyError, DateHelper.StartOfDay(minDate), documentIdWhere }.Concat((document_ids ?? new List<Guid?>()).Cast<object>()).ToArray();
+            var parameters = new object[] { inspectorate_Id, beginDate, endDate, isAllOperation, onlyError, DateHelper.StartOfDay(minDate) }.Concat((document_ids ?? new List<Guid?>()).Cast<object>()).ToArray();
             count = this._unitOfWork.ExecuteQuery<CarImnsViewError>(sqlResult, parameters).Count();
             var list = this._unitOfWork.ExecuteQuery<CarImnsViewError>(GetPaging(sqlResult, page, limit, sort), parameters).ToList();
             return list;
@@ -67,14 +65,14 @@ namespace IS.DaldeNia.DAL.Registration
             documentIdWhere = String.Join("', '", selectedItems);
             sqlResult = @"SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5})";
             if (!string.IsNullOrWhiteSpace(documentIdWhere))
-                sqlResult = sqlResult + "Where Id IN (" + String.Join(", ", selectedItems.Select((x, i) => "{" + (i + 7) + "}")) + ") ";
+                sqlResult = sqlResult + "Where Id IN (" + String.Join(", ", selectedItems.Select((x, i) => "{" + (i + 6) + "}")) + ") ";
 
                 sqlResult += search;
 
                 sqlResult += " ORDER BY " + sort;
 
             return this._unitOfWork.ExecuteQuery<CarImnsViewError>(sqlResult, new object[] { inspectorate_Id, beginDate, endDate, isAllOperation, true,
-                DateHelper.StartOfDay(minDate), documentIdWhere }.Concat(selectedItems.Cast<object>()).ToArray()).ToList();
+                DateHelper.StartOfDay(minDate) }.Concat(selectedItems.Cast<object>()).ToArray()).ToList();
         }
 
     }

@@ -482,6 +482,21 @@ RETURN (
 );
 GO
 
+-- Checkups of registered cars (Kind 0) and of temporary registrations (Kind 1 for other inspectorates, 2 own), with the
+-- result and the mark group and mover type of the car (of a temporary registration: its mark group), for the reports.
+CREATE VIEW [dbo].[vwReportCheckup] AS
+SELECT r.[Id], r.[CheckupResult_Id], 0 AS [Kind], co.[Car_Id], cn.[MarkGroup_Id], m.[MoverType_Id]
+FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] r
+JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = r.[CarOperation_Id]
+JOIN [dbo].[CarSet] c ON c.[Id] = co.[Car_Id]
+LEFT JOIN [dbo].[MarkSet] m ON m.[Id] = c.[Mark_Id]
+LEFT JOIN [dbo].[CarNameSet] cn ON cn.[Id] = m.[CarName_Id]
+UNION ALL
+SELECT t.[Id], t.[CheckupResult_Id], CASE WHEN tr.[IsCheckup] = 1 THEN 1 ELSE 2 END, NULL, tr.[MarkGroup_Id], NULL
+FROM [dbo].[OperationSet_CheckupTempRegistrationCarOperation] t
+JOIN [dbo].[OperationSet_TempRegistrationOperation] tr ON tr.[Id] = t.[TempRegistrationOperation_Id];
+GO
+
 -- Checkups made from @from to @to (NULL: no bound) per inspectorate (of @inspectorate_Id; NULL: all) and inspector (Name):
 -- of registered cars, for other inspectorates, of own temporary registrations (in TotalCount only), and the passed ones.
 CREATE FUNCTION [dbo].[fnReportCheckup] (@inspectorate_Id bigint, @from datetime, @to datetime)
@@ -491,10 +506,7 @@ RETURN (
     SELECT ins.[Id] AS [Inspectorate_Id], ins.[Code] AS [InspectorateCode], ins.[Name] AS [InspectorateName], i.[Name],
         SUM(CASE WHEN ch.[Kind] = 0 THEN 1 ELSE 0 END) AS [CheckupCount], SUM(CASE WHEN ch.[Kind] = 1 THEN 1 ELSE 0 END) AS [CheckupForOtherInspCount],
         SUM(CASE WHEN ch.[CheckupResult_Id] = 1 THEN 1 ELSE 0 END) AS [PassedCount], COUNT(*) AS [TotalCount]
-    FROM (SELECT r.[Id], r.[CheckupResult_Id], 0 AS [Kind] FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] r
-        UNION ALL
-        SELECT t.[Id], t.[CheckupResult_Id], CASE WHEN tr.[IsCheckup] = 1 THEN 1 ELSE 2 END FROM [dbo].[OperationSet_CheckupTempRegistrationCarOperation] t
-        JOIN [dbo].[OperationSet_TempRegistrationOperation] tr ON tr.[Id] = t.[TempRegistrationOperation_Id]) ch
+    FROM [dbo].[vwReportCheckup] ch
     JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
     JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
     JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = i.[Inspectorate_Id]
@@ -521,8 +533,9 @@ RETURN (
 );
 GO
 
--- Transport tax: the machines of @inspectorate_Id (NULL: all) on the register at some time from @from to @to, with the
--- rate of the band of their type (the band with the highest Low not above the power) and the tax, rate times power (hp).
+-- Transport tax: the machines of @inspectorate_Id (NULL: all) on the register at @to or at @from (as they stand at @to
+-- if they still do), with the rate of the band of their type (the band with the highest Low not above the power) and
+-- the tax, rate times power (hp).
 CREATE FUNCTION [dbo].[fnReportTransportTax] (@inspectorate_Id bigint, @from datetime, @to datetime)
 RETURNS TABLE
 AS
@@ -530,10 +543,11 @@ RETURN (
     SELECT x.*, ISNULL(x.[Rate] * x.[EnginePowerLS], 0) AS [TaxSum]
     FROM (SELECT k.[Car_Id], k.[PersonName] AS [OwnerName], k.[INN] AS [Inn], k.[IssuedGrz], k.[Mark], k.[EnginePowerLS],
             (SELECT TOP(1) b.[Rate] FROM [dbo].[CarTaxRateSet] b WHERE b.[CarType_Id] = k.[CarType_Id] AND b.[Low] <= k.[EnginePowerLS] ORDER BY b.[Low] DESC) AS [Rate]
-        FROM (SELECT * FROM [dbo].[fnReportCarKind](@inspectorate_Id, @to)
-            UNION ALL
-            SELECT * FROM [dbo].[fnReportCarKind](@inspectorate_Id, @from) f
-            WHERE NOT EXISTS (SELECT 1 FROM [dbo].[fnReportCarKind](@inspectorate_Id, @to) t WHERE t.[Car_Id] = f.[Car_Id])) k) x
+        FROM (SELECT u.*, ROW_NUMBER() OVER (PARTITION BY u.[Car_Id] ORDER BY u.[State]) AS [Row]
+            FROM (SELECT *, 0 AS [State] FROM [dbo].[fnReportCarKind](@inspectorate_Id, @to)
+                UNION ALL
+                SELECT *, 1 FROM [dbo].[fnReportCarKind](@inspectorate_Id, @from)) u) k
+        WHERE k.[Row] = 1) x
 );
 GO
 
@@ -557,9 +571,7 @@ RETURN (
     SELECT o.[Id], e.[EventType], o.[OperationDate], i.[Inspectorate_Id], ins.[Code] AS [InspectorateCode], ins.[Name] AS [InspectorateName]
     FROM (SELECT co.[Id], 0 AS [EventType] FROM [dbo].[OperationSet_CarOperation] co JOIN [dbo].[OperationSet] r ON r.[Id] = co.[Id] WHERE r.[OperationType_Id] = 8
         UNION ALL SELECT d.[Id], 1 FROM [dbo].[OperationSet_CarDeregistrationOperation] d
-        UNION ALL SELECT c.[Id], 2 FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] c
-        UNION ALL SELECT t.[Id], 3 FROM [dbo].[OperationSet_CheckupTempRegistrationCarOperation] t
-            JOIN [dbo].[OperationSet_TempRegistrationOperation] tr ON tr.[Id] = t.[TempRegistrationOperation_Id] WHERE tr.[IsCheckup] = 1) e
+        UNION ALL SELECT c.[Id], 2 + c.[Kind] FROM [dbo].[vwReportCheckup] c WHERE c.[Kind] IN (0, 1)) e
     JOIN [dbo].[OperationSet] o ON o.[Id] = e.[Id]
     JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
     JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = i.[Inspectorate_Id]
@@ -771,16 +783,7 @@ RETURN (
         UNION ALL
         SELECT 1, i.[Inspectorate_Id], p.[District], [dbo].[fnReportKchKind](ch.[MarkGroup_Id], ch.[MoverType_Id]), ch.[Car_Id], p.[Id], ch.[Kind], o.[OperationDate],
             CASE WHEN ch.[CheckupResult_Id] = 1 THEN 1 ELSE 0 END
-        FROM (SELECT r.[Id], r.[CheckupResult_Id], 0 AS [Kind], co.[Car_Id], cn.[MarkGroup_Id], m.[MoverType_Id]
-                FROM [dbo].[OperationSet_CheckupRegisteredCarOperation] r
-                JOIN [dbo].[OperationSet_CarOperation] co ON co.[Id] = r.[CarOperation_Id]
-                JOIN [dbo].[CarSet] c ON c.[Id] = co.[Car_Id]
-                LEFT JOIN [dbo].[MarkSet] m ON m.[Id] = c.[Mark_Id]
-                LEFT JOIN [dbo].[CarNameSet] cn ON cn.[Id] = m.[CarName_Id]
-            UNION ALL
-            SELECT t.[Id], t.[CheckupResult_Id], CASE WHEN tr.[IsCheckup] = 1 THEN 1 ELSE 2 END, NULL, tr.[MarkGroup_Id], NULL
-                FROM [dbo].[OperationSet_CheckupTempRegistrationCarOperation] t
-                JOIN [dbo].[OperationSet_TempRegistrationOperation] tr ON tr.[Id] = t.[TempRegistrationOperation_Id]) ch
+        FROM [dbo].[vwReportCheckup] ch
         JOIN [dbo].[OperationSet] o ON o.[Id] = ch.[Id]
         JOIN [dbo].[InspectorSet] i ON i.[Id] = o.[Inspector_Id]
         LEFT JOIN [dbo].[PersonSet] p ON p.[Id] = o.[Person_Id]

@@ -1094,7 +1094,7 @@ RETURN (
     JOIN [dbo].[InspectorateSet] ins ON ins.[Id] = rc.[Inspectorate_Id]
     WHERE rc.[IsArchive] = 0 AND (ISNULL(@personType, '') = '' OR rc.[PersonGroupName] = @personType) AND (@isPowerNotEmpty = 0 OR rc.[EnginePowerLS] > 0)
         AND (@isNotAllValue = 0 AND @isOnlyChangedPower = 0
-            OR EXISTS (SELECT 1 FROM [dbo].[fnReportCarImns](@inspectorate_Id, @from, @to, NULL, @isOnlyChangedPower, 0, '', 1, rc.[Car_Id]) m))
+            OR rc.[Car_Id] IN (SELECT m.[Car_Id] FROM [dbo].[fnReportCarImns](@inspectorate_Id, @from, @to, NULL, @isOnlyChangedPower, 0, '', 1, DEFAULT) m))
 );
 GO
 

@@ -437,9 +437,7 @@ namespace IS.DaldeNia.DAL.Registration
                 RemovePhotocopy(aggregateDocumentList);
 
                 var ownershipDocumentDAO = new OwnershipDocumentDAO(unitOfWork);
-                // Ownership documents are fetched here by operation Id, while GetById fetches them
-                // by car Id.
-                var ownershipDocumentList = ownershipDocumentDAO.Get(operation.Id);
+                var ownershipDocumentList = ownershipDocumentDAO.Get(operation.Car_Id.Value);
                 RemovePhotocopy(ownershipDocumentList);
             }
 

@@ -301,6 +301,14 @@ namespace IS.DaldeNia.DAL.Registration
             return carViews.FirstOrDefault();
         }
 
+        /// <summary>
+        /// Cars of the person with this number.
+        /// </summary>
+        public List<CarView> Get(long personNumber)
+        {
+            return _unitOfWork.ExecuteQuery<CarView>("SELECT * FROM " + viewName + " WHERE PersonNumber = {0} ORDER BY " + orderBy, personNumber).ToList();
+        }
+
         public List<CarView> Get(long personNumber, bool isArchive, long? inspectorate_Id = null, int selectTop = -1)
         {
             if (selectTop < 1)

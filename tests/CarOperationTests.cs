@@ -208,17 +208,19 @@ namespace IS.DaldeNia.DAL.Registration.Tests
         [Fact]
         public void DeleteRegistrationOperation_removes_the_operation_the_car_its_documents_and_their_scans()
         {
+            var unregistered = Store(new Car());
             var registration = Registration("W-1", Document(PlatformSpecialDocumentTypeConsts.Psm, "ТС", 1));
             var other = Registration("W-2");
             var leasing = Store(new Leasing { Car = registration.Car, StartDate = March });
             var osago = Store(new Osago { Car = registration.Car });
-            foreach (var scan in new[] { Tuple.Create(registration.Id, "CarOperation"), Tuple.Create(leasing.Id, "Leasing"), Tuple.Create(osago.Id, "Osago") })
+            var ownership = Store(new OwnershipDocument { Car = registration.Car });
+            foreach (var scan in new[] { Tuple.Create(registration.Id, "CarOperation"), Tuple.Create(leasing.Id, "Leasing"), Tuple.Create(osago.Id, "Osago"), Tuple.Create(ownership.Id, "OwnershipDocument") })
                 Store(new Photocopy { Object_Id = scan.Item1, ObjectType = scan.Item2 });
 
             dao.DeleteRegistrationOperation(registration);
 
             var check = new UnitOfWork(false);
-            Assert.Equal(new[] { other.Car_Id.Value }, check.DbSet<Car>().Select(x => x.Id));
+            Assert.Equal(new[] { unregistered.Id, other.Car_Id.Value }, check.DbSet<Car>().Select(x => x.Id).OrderBy(x => x));
             Assert.Equal(new[] { other.Id }, check.DbSet<CarOperation>().Select(x => x.Id));
             Assert.Empty(check.DbSet<Photocopy>());
             Assert.Empty(check.DbSet<Osago>());

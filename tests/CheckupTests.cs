@@ -235,6 +235,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             var rows = dao.GetWithPaging(Current.Inspectorate, null, null, true, true, out count, null, "OperationDate", null, null, 0, 5, new List<long> { second.Id });
             Assert.Equal(new[] { false, true }, rows.Select(x => x.IsSelected));
             Assert.Equal(2, count);
+            Assert.Equal(new[] { second.Id }, ((IAbstractWebRegisterDAO<CheckupOperationView>)dao).GetWithPaging(null, null, null, 0, 5, null, null, out count, new List<long> { second.Id }).Where(x => x.IsSelected).Select(x => x.Id));
             dao.GetWithPaging(null, null, null, false, null, out count, " AND NumberOfAct = '12'", "Id", null, null, 0, 5, null);
             Assert.Equal(1, count);
             Assert.Equal(LogReportConsts.RegisterCheckup, new UnitOfWork(false).DbSet<LogSelect>().First().RegisterName);

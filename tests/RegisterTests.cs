@@ -119,12 +119,13 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             int count;
 
             Assert.Equal(new[] { withPsm.Id }, psm.Get(Current.Inspectorate, March, March).Select(x => x.Id));
+            Assert.True(psm.GetWithPaging(null, null, null, 0, 5, null, null, out count, new List<long> { withPsm.Id }).Single().IsChecked);
             Assert.Equal(new[] { withSvr.Id }, ((IAbstractWebRegisterDAO<SvrRegisterView>)svr).GetWithPaging(null, null, null, 0, 5, null, null, out count).Select(x => x.Id));
             Assert.Equal(new[] { withPsm.Id }, new PsmRegisterViewNewDAO(Uow).GetAll(new BaseQueryParam { inspectorate_Id = Current.Inspectorate_Id }).Select(x => x.Id));
             Assert.Empty(new PsmRegisterViewNewDAO(Uow).GetAll(new BaseQueryParam { inspectorate_Id = other.Id }));
             Assert.Throws<NotSupportedException>(() => psm.Delete(withPsm.Id));
             Assert.Throws<NotSupportedException>(() => svr.Delete(withSvr.Id));
-            Assert.Equal(new[] { LogReportConsts.RegisterPsm, LogReportConsts.RegisterSvr }, Log().Select(x => x.RegisterName));
+            Assert.Equal(new[] { LogReportConsts.RegisterPsm, LogReportConsts.RegisterPsm, LogReportConsts.RegisterSvr }, Log().Select(x => x.RegisterName));
         }
 
         [Fact]
@@ -138,6 +139,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             int count;
 
             Assert.Equal(new[] { issued.Id }, register.Get(null, March, March).Select(x => x.Id));
+            Assert.True(register.GetWithPaging(null, null, null, 0, 5, null, null, out count, new List<long> { issued.Id }).Single().IsChecked);
             Assert.Equal(new[] { issued.Id }, new AggregateDocumentRegisterViewNewDAO(Uow).GetAll(new BaseQueryParam()).Select(x => x.Id));
             Assert.Equal(new[] { shown.Id }, shownRegister.GetWithPaging(Current.Inspectorate_Id, March, March, 0, 5, null, null, out count, null).Select(x => x.Id));
             Assert.Throws<NotSupportedException>(() => register.Delete(issued.Id));

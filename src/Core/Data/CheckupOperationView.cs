@@ -37,6 +37,7 @@ namespace IS.DaldeNia.Core.Data
         public string WorkNumber { get; set; }
         public long? PersonNumber { get; set; }
         public bool IsSelected { get; set; }
+        public bool IsChecked { get { return IsSelected; } set { IsSelected = value; } }
         public OperationSpecialDocument LastCertificate { get; set; }
         public OperationSpecialDocument LastAct { get; set; }
     }

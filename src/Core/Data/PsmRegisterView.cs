@@ -9,5 +9,6 @@ namespace IS.DaldeNia.Core.Data
     {
         public long Id { get; set; }
         public DateTime? OperationDate { get; set; }
+        public bool IsChecked { get; set; }
     }
 }

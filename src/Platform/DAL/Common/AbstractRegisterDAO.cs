@@ -62,14 +62,6 @@ namespace IS.DaldeNia.Platform.DAL.Common
         }
 
         /// <summary>
-        /// Rows of the person with this number.
-        /// </summary>
-        public virtual List<T> Get(long personNumber)
-        {
-            return _unitOfWork.ExecuteQuery<T>("SELECT * FROM " + viewName + " WHERE PersonNumber = {0} ORDER BY " + orderBy, personNumber).ToList();
-        }
-
-        /// <summary>
         /// A page of the rows of Get(inspectorate, dateFrom, dateTo) that match search, with IsChecked
         /// set on the rows whose Id is in selectedItemsId.
         /// </summary>

@@ -12,12 +12,11 @@ namespace IS.DaldeNia.DAL.Registration
         }
 
         /// <summary>
-        /// Max runs in the database; on an empty table the non-nullable Id makes it throw rather
-        /// than return null.
+        /// Max runs in the database; on an empty table it returns null.
         /// </summary>
         public long? GetMaxId() 
         {
-            return _unitOfWork.DbSet<CarConstraintType>().Max(e => e.Id);
+            return _unitOfWork.DbSet<CarConstraintType>().Max(e => (long?)e.Id);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace IS.DaldeNia.DAL.Registration
             catch (Exception e)
 
             {
-                throw new ApplicationException(String.Format("Ошибка при получении записи об убытии ТС." + Environment.NewLine + Platform.Common.ExceptionHelper.GetFullMessage(e)));
+                throw new ApplicationException("Ошибка при получении записи об убытии ТС." + Environment.NewLine + Platform.Common.ExceptionHelper.GetFullMessage(e));
             }
         }
     }

@@ -35,6 +35,7 @@ namespace IS.DaldeNia.DAL.Registration
 
         public static string GetPaging(string s, int start, int limit, string sort)
         {
+            sort = CheckSort(sort);
             return string.Format(@"select * from (select row_number() over(order by " + sort + 
                 ", Id) as _pagenumber, t.* from ({0}) t) q where _pagenumber between {1} and {2} order by " + sort, s, start + 1, start + limit, sort);
         }

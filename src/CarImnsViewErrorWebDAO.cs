@@ -44,7 +44,7 @@ namespace IS.DaldeNia.DAL.Registration
             }
 
             if (!string.IsNullOrWhiteSpace(search))
-                sqlResult = sqlResult + " WHERE 1=1 " + search;
+                sqlResult = "SELECT * FROM (" + sqlResult + ") t WHERE 1=1 " + search;
 
             var parameters = new object[] { inspectorate_Id, beginDate, endDate, isAllOperation, onlyError, DateHelper.StartOfDay(minDate) }.Concat((document_ids ?? new List<Guid?>()).Cast<object>()).ToArray();
             count = this._unitOfWork.ExecuteQuery<CarImnsViewError>(sqlResult, parameters).Count();
@@ -63,13 +63,13 @@ namespace IS.DaldeNia.DAL.Registration
             string documentIdWhere = string.Empty;
 
             documentIdWhere = String.Join("', '", selectedItems);
-            sqlResult = @"SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5})";
+            sqlResult = @"SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5}) WHERE 1=1 ";
             if (!string.IsNullOrWhiteSpace(documentIdWhere))
-                sqlResult = sqlResult + "Where Id IN (" + String.Join(", ", selectedItems.Select((x, i) => "{" + (i + 6) + "}")) + ") ";
+                sqlResult = sqlResult + "AND Id IN (" + String.Join(", ", selectedItems.Select((x, i) => "{" + (i + 6) + "}")) + ") ";
 
                 sqlResult += search;
 
-                sqlResult += " ORDER BY " + sort;
+                sqlResult += " ORDER BY " + CheckSort(sort);
 
             return this._unitOfWork.ExecuteQuery<CarImnsViewError>(sqlResult, new object[] { inspectorate_Id, beginDate, endDate, isAllOperation, true,
                 DateHelper.StartOfDay(minDate) }.Concat(selectedItems.Cast<object>()).ToArray()).ToList();

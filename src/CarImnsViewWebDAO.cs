@@ -25,6 +25,8 @@ namespace IS.DaldeNia.DAL.Registration
                 search = search.Remove(search.ToUpper().IndexOf("AND"), 3);
                 q += " WHERE " + search;
             }
+            if (isOnlyRegistered)
+                q = "SELECT * FROM (" + q + ") t WHERE NOT EXISTS (SELECT 1 FROM (" + q + ") d WHERE d.OperationType_Id = 14 AND d.Car_Id = t.Car_Id)";
             string queryLength = "SELECT COUNT(*) FROM (" + q + ") t";
             count = this._unitOfWork.ExecuteQuery<int>(queryLength,
                 inspectorate_Id ?? 0, beginDate, endDate, isPhysical, isOnlyChangedPower, isPowerNotEmpty, cityDistrict ?? string.Empty, isAllOperation).First();
@@ -36,7 +38,6 @@ namespace IS.DaldeNia.DAL.Registration
             {
                 List<CarImnsView> deregistrationList = result.Where(x => x.OperationType_Id == 14).ToList();
                 List<CarImnsView> filteredResult = result.Where(x => !deregistrationList.Exists(y => y.Car_Id == x.Car_Id)).ToList();
-                count = filteredResult.Count();
                 return filteredResult;
             }
             else
@@ -57,6 +58,8 @@ namespace IS.DaldeNia.DAL.Registration
                 search = search.Remove(search.ToUpper().IndexOf("AND"), 3);
                 q += " WHERE " + search;
             }
+            if (isOnlyRegistered)
+                q = "SELECT * FROM (" + q + ") t WHERE NOT EXISTS (SELECT 1 FROM (" + q + ") d WHERE d.TypeOperation = 62 AND d.Number = t.Number)";
             string queryLength = "SELECT COUNT(*) FROM (" + q + ") t";
             count = this._unitOfWork.ExecuteQuery<int>(queryLength,
                 inspectorate_Id ?? 0, beginDate, endDate, isPhysical, isPowerNotEmpty, cityDistrict ?? string.Empty).First();
@@ -69,7 +72,6 @@ namespace IS.DaldeNia.DAL.Registration
             {
                 List<CarImnsView2> deregistrationList = result.Where(x => x.TypeOperation == 62).ToList();
                 List<CarImnsView2> filteredResult = result.Where(x => !deregistrationList.Exists(y => y.Number == x.Number)).ToList();
-                count = filteredResult.Count();
                 return filteredResult;
             }
             else

@@ -135,12 +135,12 @@ namespace IS.DaldeNia.DAL.Registration
         {
             // Parameters go through ExecuteQuery as placeholders, so carId is not spliced into the
             // SQL text.
-            var carOperations = _unitOfWork.ExecuteQuery<CarOperation>(@"SELECT * FROM OperationSet_CarOperation co JOIN OperationSet o ON o.Id = co.Id WHERE Car_Id = {0} ORDER BY o.OperationDate DESC", carId).ToList();
+            var carOperations = _unitOfWork.ExecuteQuery<CarOperation>(@"SELECT * FROM OperationSet_CarOperation co JOIN OperationSet o ON o.Id = co.Id WHERE Car_Id = {0} ORDER BY o.OperationDate", carId).ToList();
             var curDiscardGRZ = string.Empty;
 
             foreach (var operation in carOperations)
             {
-                // Operations arrive newest first, so each later loop pass is older; an operation
+                // Operations arrive oldest first, so each later loop pass is newer; an operation
                 // of type 8 pulls the car's DiscardGRZ only while no plate has been picked yet,
                 // and is then skipped.
                 if (operation.OperationType_Id == 8 && string.IsNullOrWhiteSpace(curDiscardGRZ))
@@ -150,8 +150,8 @@ namespace IS.DaldeNia.DAL.Registration
                     {
                         curDiscardGRZ = car.DiscardGRZ;
                     }
-                    // Type 8 operations never contribute their own plate fields, even when they
-                    // carry a series or a reissued plate.
+                    // Such a type 8 operation does not contribute its own plate fields, even when
+                    // it carries a series or a reissued plate.
                     continue;
                 }
 
@@ -171,9 +171,9 @@ namespace IS.DaldeNia.DAL.Registration
                 }
             }
 
-            // Because older operations are visited last, a plate found on an older operation
-            // overwrites one found on a newer one. The result is an empty string when no operation
-            // holds a plate and the car has no DiscardGRZ.
+            // Because newer operations are visited last, the plate of the newest operation that
+            // holds one is returned. The result is an empty string when no operation holds a plate
+            // and the car has no DiscardGRZ.
             return curDiscardGRZ;
         }
 

@@ -18,10 +18,9 @@ namespace IS.DaldeNia.DAL.Registration
         {
             return this.DbSet.Include(x => x.OperationType)
                     .Include(x => x.Inspector).Include(x => x.Inspector.Inspectorate).Where(x => x.Car.Id == CarId).AsEnumerable<Operation>().WhereDynamic(searchBy, searchByType)
-                    .OrderDynamic(sortBy, defaultSortBy)
                     .Union(_unitOfWork.DbSet<CarDeregistrationOperation>().Include(x => x.OperationType)
-                    .Include(x => x.Inspector).Include(x => x.Inspector.Inspectorate).Where(x => x.Car.Id == CarId).AsEnumerable<Operation>().WhereDynamic(searchBy, searchByType)
-                    .OrderDynamic(sortBy, defaultSortBy)).ToList();
+                    .Include(x => x.Inspector).Include(x => x.Inspector.Inspectorate).Where(x => x.Car.Id == CarId).AsEnumerable<Operation>().WhereDynamic(searchBy, searchByType))
+                    .OrderDynamic(sortBy, defaultSortBy).ToList();
         }
 
         public long? GetFirstInspectorateIdOperationForCurrentCar(long carId)

@@ -41,6 +41,8 @@ namespace IS.DaldeNia.DAL.Registration
         public List<CarRectalView> GetListChecked(long? inspectorate_Id, DateTime? beginDate, DateTime? endDate, string personType, bool isPowerNotEmpty, bool isOnlyChangedPower,
             int IsNotAllValue)
         {
+            beginDate = beginDate.StartOfDay();
+            endDate = endDate.EndOfDay();
             return this._unitOfWork.ExecuteQuery<CarRectalView>("SELECT Id FROM fnReportCarRectal({0}, {1}, {2}, {3}, {4}, {5}, {6})",
                 inspectorate_Id, beginDate, endDate, personType, isPowerNotEmpty, isOnlyChangedPower, IsNotAllValue).ToList();
         }

@@ -293,7 +293,7 @@ namespace IS.DaldeNia.DAL.Registration
 				"SUM(OtherCount) AS OtherCount," +
 				"SUM(CarCount) AS CarCount, " +
 				"SUM(TotalCount) AS TotalCount, " +
-				"COUNT(PersonCount) AS PersonCount " +
+				"SUM(PersonCount) AS PersonCount " +
 				"FROM dbo.fnReportCarByGroupOwner({0}, {1}) f GROUP BY OwnerType",
 				inspectorate_Id, reportDate).ToList();
 		}

@@ -313,11 +313,11 @@ namespace IS.DaldeNia.DAL.Registration
         {
             if (selectTop < 1)
             {
-                return _unitOfWork.ExecuteQuery<CarView>("SELECT * FROM vwCar WHERE PersonNumber = {0} AND IsArchive = {1}", personNumber, isArchive).ToList();
+                return _unitOfWork.ExecuteQuery<CarView>("SELECT * FROM vwCar WHERE PersonNumber = {0} AND IsArchive = {1} AND ({2} IS NULL OR Inspectorate_Id = {2})", personNumber, isArchive, inspectorate_Id).ToList();
             }
             else
             {
-                return _unitOfWork.ExecuteQuery<CarView>("SELECT TOP " + selectTop.ToString() + " * FROM vwCar WHERE PersonNumber = {1} AND IsArchive = {2}", selectTop, personNumber, isArchive).ToList();
+                return _unitOfWork.ExecuteQuery<CarView>("SELECT TOP " + selectTop.ToString() + " * FROM vwCar WHERE PersonNumber = {1} AND IsArchive = {2} AND ({3} IS NULL OR Inspectorate_Id = {3})", selectTop, personNumber, isArchive, inspectorate_Id).ToList();
             }
         }
 
@@ -325,11 +325,11 @@ namespace IS.DaldeNia.DAL.Registration
         {
             if (selectTop < 1)
             {
-                return _unitOfWork.ExecuteQuery<CarView>("SELECT * FROM vwCar WHERE PersonNumber = {0} AND IsArchive = {1} AND IssuedGrz = {3}", personNumber, isArchive, selectTop, GRZ).ToList();
+                return _unitOfWork.ExecuteQuery<CarView>("SELECT * FROM vwCar WHERE PersonNumber = {0} AND IsArchive = {1} AND IssuedGrz = {3} AND ({4} IS NULL OR Inspectorate_Id = {4})", personNumber, isArchive, selectTop, GRZ, inspectorate_Id).ToList();
             }
             else
             {
-                return _unitOfWork.ExecuteQuery<CarView>("SELECT TOP " + selectTop.ToString() + " * FROM vwCar WHERE PersonNumber = {1} AND IsArchive = {2} AND IssuedGrz = {3}", selectTop, personNumber, isArchive, GRZ).ToList();
+                return _unitOfWork.ExecuteQuery<CarView>("SELECT TOP " + selectTop.ToString() + " * FROM vwCar WHERE PersonNumber = {1} AND IsArchive = {2} AND IssuedGrz = {3} AND ({4} IS NULL OR Inspectorate_Id = {4})", selectTop, personNumber, isArchive, GRZ, inspectorate_Id).ToList();
             }
         }
 
@@ -659,6 +659,7 @@ namespace IS.DaldeNia.DAL.Registration
 
         public static string GetPaging(string s, int start, int limit, string sort)
         {
+            sort = CheckSort(sort);
             return string.Format("select * from (select row_number() over(order by " + sort + ", Id) as _pagenumber, t.* from ({0}) t) q where _pagenumber between {1} and {2} order by "+sort,
                 s, start + 1, start + limit,sort);
         }

@@ -165,7 +165,7 @@ namespace IS.DaldeNia.DAL.Registration
             if (!string.IsNullOrWhiteSpace(sortBy) &&
                 !ignoreForSorting.Contains(sortBy.Replace(" ASC", "").Replace(" DESC", "")))
             {
-                queryNoOrderBy += " order By " + sortBy;
+                queryNoOrderBy += " order By " + CheckSort(sortBy);
             }
             else if (sortBy != null && ignoreForSorting.Contains(sortBy.Replace(" ASC", "").Replace(" DESC", "")))
                 return
@@ -197,7 +197,7 @@ namespace IS.DaldeNia.DAL.Registration
             {
                 queryNoOrderBy = query;
             }
-            count = _unitOfWork.ExecuteQuery<int>(query.Replace("*", "Count(*)")).First();
+            count = _unitOfWork.ExecuteQuery<int>(queryNoOrderBy.Replace("*", "Count(*)")).First();
             return _unitOfWork.ExecuteQuery<CarView>(GetPaging(queryNoOrderBy, start, limit, sortBy)).ToList();
         }
 
@@ -228,7 +228,7 @@ namespace IS.DaldeNia.DAL.Registration
 
             if (!string.IsNullOrWhiteSpace(sortBy) && !ignoreForSorting.Contains(sortBy.Replace(" ASC", "").Replace(" DESC", "")))
             {
-                queryNoOrderBy += " order By " + sortBy;
+                queryNoOrderBy += " order By " + CheckSort(sortBy);
             }
             else if (sortBy != null && ignoreForSorting.Contains(sortBy.Replace(" ASC", "").Replace(" DESC", "")))
                 return _unitOfWork.ExecuteQuery<CarView>(queryNoOrderBy).ToList().OrderDynamic(sort, "").ToList();
@@ -396,7 +396,7 @@ namespace IS.DaldeNia.DAL.Registration
             }
 
 
-            count = _unitOfWork.ExecuteQuery<int>(query.Replace("*", "Count(*)")).First();
+            count = _unitOfWork.ExecuteQuery<int>(queryNoOrderBy.Replace("*", "Count(*)")).First();
 
             return
                 _unitOfWork.ExecuteQuery<CarView>(GetPaging(queryNoOrderBy, start, limit, sort)).ToList();

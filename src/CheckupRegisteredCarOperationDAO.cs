@@ -109,7 +109,7 @@ namespace IS.DaldeNia.DAL.Registration
             // two cases could no longer be told apart.
             bool isnew = operation.Id == 0;
 
-            base.Save(operation, inspector_Id, isEdit, out errorMessage, personNumber, paymentDocument_Id, charge_Id, oldCharge_Id, true);
+            base.Save(operation, inspector_Id, isEdit, out errorMessage, personNumber, paymentDocument_Id, charge_Id, oldCharge_Id, isTrackerEnabled);
 
             if (!isnew && operation.Id > 0)
                 this._unitOfWork.ExecuteCommand(@"UPDATE OperationSet_CheckupRegisteredCarOperation SET Id = Id WHERE Id = {0}", operation.Id);

@@ -113,7 +113,7 @@ namespace IS.DaldeNia.DAL.Registration
                 operation.CheckupNumber = null;
             }
 
-            base.Save(operation, inspector_Id, isEdit, out errorMessage, personNumber, paymentDocument_Id, charge_Id, oldCharge_Id, isTrackerEnabled: true);
+            base.Save(operation, inspector_Id, isEdit, out errorMessage, personNumber, paymentDocument_Id, charge_Id, oldCharge_Id, isTrackerEnabled);
 
             if (operation.Id > 0)
                 _unitOfWork.ExecuteCommand("UPDATE OperationSet_CheckupTempRegistrationCarOperation SET Id = Id WHERE Id = {0}", operation.Id);

@@ -109,11 +109,10 @@ namespace IS.DaldeNia.DAL.Registration
                else
                 {
                     // Otherwise per-record errors are applied first, then the shared message
-                    // overwrites the error text of only the first record returned.
+                    // is added to the error text of every record returned.
                     result = UpdateImnsExportError(protocol.Document);
-                    var first = result.FirstOrDefault();
-                    if (first != null)
-                        first.Error = StringBulder.ToString();
+                    foreach (var item in result)
+                        item.Error += "\r\n" + StringBulder.ToString();
                 }
             }
             else

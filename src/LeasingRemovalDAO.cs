@@ -25,7 +25,8 @@ namespace IS.DaldeNia.DAL.Registration
 
         public LeasingRemoval GetByLeasingId(long leasingId)
         { 
-            return DbSet.Single(x => x.Leasing_Id == leasingId);
+            var removals = DbSet.Where(x => x.Leasing_Id == leasingId).ToList();
+            return removals.FirstOrDefault(x => x.Inspectorate_Id == Current.Inspectorate_Id) ?? removals.FirstOrDefault();
         }
     }
 }

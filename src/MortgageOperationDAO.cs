@@ -136,7 +136,6 @@ namespace IS.DaldeNia.DAL.Registration
                 operation.DepositorSerie = null;
                 operation.DepositorNumber = null;
             }
-            // The tracker flag is always passed as true here, whatever isTrackerEnabled holds.
             base.Save(
                 operation,
                 inspector_Id,
@@ -146,7 +145,7 @@ namespace IS.DaldeNia.DAL.Registration
                 paymentDocument_Id,
                 charge_Id,
                 oldCharge_Id,
-                true);
+                isTrackerEnabled);
         }
 
         public override void DeleteAndCommit(MortgageOperation operation)

@@ -33,11 +33,14 @@ namespace IS.DaldeNia.DAL.Registration
 
         public override void DeleteAndCommit(long id)
         {
-            new MortgageOperationDAO(_unitOfWork).DeleteAndCommit(id);
+            var dao = new MortgageOperationDAO(_unitOfWork);
+            dao.DeleteGISGMPChargeReference(id);
+            dao.DeleteAndCommit(id);
         }
 
         public static string GetPaging(string s, int start, int limit, string sort)
         {
+            sort = CheckSort(sort);
             return String.Format(@"select * from (select row_number() over(order by " + sort + @", Id) as _pagenumber, t.* from ({0}) t) q where _pagenumber between {1} and {2} order by " + sort,
                 s,
                 start + 1,

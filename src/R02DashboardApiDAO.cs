@@ -218,7 +218,7 @@ WHERE
     SUM(CASE WHEN(c.CheckupResultId = 1 AND YEAR(c.CheckupDate) = {2}) AND NOT(c.IsArrested = 1) THEN 1 ELSE 0 END) InExploitationCount, 
     SUM(CASE WHEN c.IssueYear < {3} THEN 1 ELSE 0 END) AS Older10YearsCount, 
     SUM(EnginePowerLS) AS EnginePowerLSTotal, 
-    SUM(CASE WHEN c.HasNoCheckup = 0 THEN EnginePowerLS ELSE 0 END) AS CheckupFromRegisteredEnginePowerLS, 
+    SUM(CASE WHEN c.CheckupResultId = 1 AND YEAR(c.CheckupDate) = {2} THEN EnginePowerLS ELSE 0 END) AS CheckupFromRegisteredEnginePowerLS, 
     SUM(CASE WHEN c.IsArrested = 1 THEN EnginePowerLS ELSE 0 END) AS ArrestedFromRegisteredEnginePowerLS,
     SUM(CASE WHEN(c.CheckupResultId = 1 AND YEAR(c.CheckupDate) = {2}) AND NOT(c.IsArrested = 1) THEN EnginePowerLS ELSE 0 END) InExploitationEnginePowerLS
 FROM (select *, (CASE WHEN IsInConstraint = 1 AND ConstraintTypeName LIKE 'АРЕСТ%' THEN 1 ELSE 0 END) AS IsArrested FROM dbo.fnGetCar(NULL, {4}, 0, 0)) AS c 

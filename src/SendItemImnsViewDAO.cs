@@ -52,7 +52,7 @@ namespace IS.DaldeNia.DAL.Registration
                 {
                     string message;
 
-                    var stream = smev.GetFile(path, EnumFileModelType.FileTransferAttachment, out message);
+                    using var stream = smev.GetFile(path, EnumFileModelType.FileTransferAttachment, out message);
 
                     if (stream == null)
                     {

@@ -83,11 +83,11 @@ namespace IS.DaldeNia.DAL.Registration
         /// <param name="s"></param>
         public void ReSaveConfiguration(SetOfParameters s)
         {
-            // The template to replace is matched by name and note only, across all inspectorates;
+            // The template to replace is matched by name and note within the template's inspectorate;
             // First throws when none exists. Removal and insertion are stored by the single
             // SaveChanges below.
             _unitOfWork.DbSet<SetOfParameters>().Remove(_unitOfWork.DbSet<SetOfParameters>().First(x => x.Name == s.Name &&
-                                                                        x.Note == s.Note));
+                                                                        x.Note == s.Note && x.Inspectorate.Id == s.Inspectorate.Id));
 
             SetOfParameters param = _unitOfWork.DbSet<SetOfParameters>().Create();
 

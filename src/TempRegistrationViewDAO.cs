@@ -58,7 +58,7 @@ namespace IS.DaldeNia.DAL.Registration
                 return _unitOfWork.ExecuteQuery<TempRegistrationView>("SELECT * FROM " + viewName + " WHERE PersonNumber = {0} " +
                   "AND (DeregistrationDate >= {1} OR DeregistrationDate IS NULL) " +
                   queryAppend + " " + (!string.IsNullOrEmpty(search) ? search : string.Empty) +
-                  " ORDER BY " + (!string.IsNullOrEmpty(sort) ? sort : orderBy), personNumber, nowDateTime)
+                  " ORDER BY " + (!string.IsNullOrEmpty(sort) ? CheckSort(sort) : orderBy), personNumber, nowDateTime)
                   .ToList();
             }
             else
@@ -66,7 +66,7 @@ namespace IS.DaldeNia.DAL.Registration
                 return _unitOfWork.ExecuteQuery<TempRegistrationView>("SELECT * FROM " + viewName + " WHERE PersonNumber = {0} " +
                   "AND DeregistrationDate < {1} " +
                   queryAppend + " " + (!string.IsNullOrEmpty(search) ? search : string.Empty) +
-                  " ORDER BY " + (!string.IsNullOrEmpty(sort) ? sort : orderBy), personNumber, nowDateTime)
+                  " ORDER BY " + (!string.IsNullOrEmpty(sort) ? CheckSort(sort) : orderBy), personNumber, nowDateTime)
                   .ToList();
             }
         }
@@ -100,6 +100,7 @@ namespace IS.DaldeNia.DAL.Registration
 
         public static string GetPaging(string s, int start, int limit, string sort)
         {
+            sort = CheckSort(sort);
             return string.Format(
                 @"select * from (select row_number() over(order by " + sort + ", Id) as _pagenumber, t.* from ({0}) t) q " +
                 "where _pagenumber between {1} and {2} order by " + sort,

@@ -68,7 +68,7 @@ namespace IS.DaldeNia.DAL.Registration
             {
                 Count =
                     _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + _query + ") t",
-                                                  Inspectorate_Id, dateFrom, dateTo).First()
+                                                  inspectorate == null || inspectorate.Code == 0 ? null as long? : inspectorate.Id, dateFrom, dateTo).First()
             };
 
             return

@@ -87,8 +87,7 @@ namespace IS.DaldeNia.DAL.Registration
                 operation.TransitCode = null;
             }
 
-            // The last argument is passed as true whatever isTrackerEnabled holds.
-            base.Save(operation, inspector_Id, isEdit, out errorMessage, personNumber, paymentDocument_Id, charge_Id, oldCharge_Id, true);
+            base.Save(operation, inspector_Id, isEdit, out errorMessage, personNumber, paymentDocument_Id, charge_Id, oldCharge_Id, isTrackerEnabled);
         }
 
         public override void DeleteAndCommit(long id)

@@ -67,14 +67,14 @@ namespace IS.DaldeNia.DAL.Registration
                 "SELECT TOP(100000000) * FROM vwTransitIssuance WHERE ({0} IS NULL OR Inspectorate_Id={0}) ";
             if (!string.IsNullOrWhiteSpace(sort))
             {
-                _query += sort;
+                _query += CheckSort(sort);
             }
             count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + _query + ") t",
                                   Inspectorate_Id).First();
 
             return
                 _unitOfWork.ExecuteQuery<TransitIssuanceView>(_query,
-                    Inspectorate_Id).ToList();
+                    Inspectorate_Id).Skip(start).Take(limit).ToList();
         }
 
         public string GetByPsm(string psm, long? personNumber, DateTime? deregDate, long? inspectorate_Id = null)

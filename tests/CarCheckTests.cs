@@ -165,7 +165,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Deregister(car);
             var dao = new CarOperationDAO(Uow);
 
-            Assert.Equal("0077 АВ 50", dao.GetGrzByCarId(car.Id));
+            Assert.Equal("0099 ВВ 50", dao.GetGrzByCarId(car.Id));
             var unplated = Store(new Car { DiscardGRZ = "1111 АА 77" });
             Assert.Equal("", dao.GetGrzByCarId(unplated.Id));
             Operation(unplated, 8, March, "W-5");

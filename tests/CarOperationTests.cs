@@ -110,6 +110,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Equal(new[] { registration.Id, change.Id, deregistration.Id }, reader.GetCarOperations(carId).Select(x => x.Id).OrderBy(x => x));
             Assert.Equal(new[] { change.Id, registration.Id }, reader.GetCarOperationsWhithoutDeregistration(carId).Select(x => x.Id).OrderByDescending(x => x));
             Assert.Equal(2, reader.GetCountOperations(carId));
+            Assert.Equal(new[] { deregistration.Id, change.Id, registration.Id }, reader.GetCarOperations(carId, "OperationDate DESC", "", null, null).Select(x => x.Id));
             Assert.Equal(new[] { change.Id, deregistration.Id }, reader.GetCarOperations(carId, "OperationDate DESC", "",
                 new Dictionary<string, SearchItem> { { "OperationType_Id", new SearchItem { Value = "25" } } }, null)
                 .Concat(reader.GetCarOperations(carId, null, null, new Dictionary<string, SearchItem> { { "OperationType_Id", new SearchItem { Value = "14" } } }, null)).Select(x => x.Id).Distinct());

@@ -101,7 +101,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Equal(new[] { "S-1", "S-2" }, dao.GetStealingRegister("WorkNumber ASC", "WorkNumberText ASC", null).Select(x => x.WorkNumber));
             Assert.Equal(new[] { "S-2", "S-1" }, dao.GetStealingRegister(null, "PersonName DESC", null).Select(x => x.WorkNumber));
             Assert.Equal(new[] { returned.Id }, dao.GetStealingRegisterWithPaging(0, 5, "Id", out count, " AND IsInStealing = 0").Select(x => x.Id));
-            Assert.Equal(2, count);
+            Assert.Equal(1, count);
             Assert.Single(dao.GetStealingRegisterDiscardPsmSvrCar(null, "Mark", " AND Mark = 'ЮМЗ'"));
         }
 

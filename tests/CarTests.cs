@@ -144,9 +144,11 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             var stamp = new CarExportViewDAO(Uow).GetAll().Single().UpdateTimestamp;
 
             Assert.Equal(removal.Id, dao.GetByLeasingId(leasing.Id).Id);
+            Store(new LeasingRemoval { Leasing_Id = leasing.Id, Inspectorate_Id = Store(new Inspectorate { Code = 12 }).Id });
+            Assert.Equal(removal.Id, dao.GetByLeasingId(leasing.Id).Id);
             dao.DeleteAndCommit(removal.Id);
 
-            Assert.Throws<InvalidOperationException>(() => dao.GetByLeasingId(leasing.Id));
+            Assert.Null(dao.GetByLeasingId(-1));
             Assert.True(new CarExportViewDAO(new UnitOfWork(false)).GetAll().Single().UpdateTimestamp > stamp);
             Assert.Throws<InvalidOperationException>(() => dao.DeleteAndCommit(removal.Id));
         }

@@ -97,6 +97,10 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Equal(new[] { first.Id, second.Id }, Ids(dao.Get(77, false)));
             Assert.Single(dao.Get(77, false, selectTop: 1));
             Assert.Equal(new[] { second.Id }, Ids(dao.Get(77, false, "0088 АВ 50")));
+            var elsewhere = Store(new Inspectorate { Code = 12 }).Id;
+            Assert.Equal(new[] { first.Id, second.Id }, Ids(dao.Get(77, false, Current.Inspectorate_Id)));
+            Assert.Empty(dao.Get(77, false, elsewhere));
+            Assert.Empty(dao.Get(77, false, "0088 АВ 50", elsewhere));
             Assert.Equal(new[] { second.Id, first.Id }, dao.Get(77, false, "RegistrationDate DESC", " AND Number > 0", "").Select(x => x.Car_Id.Value));
 
             var page = dao.GetWithPagingForGetCarViewOnPersonNumber(77, false, 1, 5, "RegistrationDate", "", out count, new List<long> { second.Id });
@@ -135,6 +139,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Empty(dao.GetForJournal(null, March.AddDays(1), March.AddDays(3), false, false, true, false));
             Assert.Equal(new[] { change.Id }, dao.GetForJournal(Store(new Inspectorate { Code = 0 }), March.AddDays(3), null, true, true, false, true).Where(x => x.ChangeDate != null).Select(x => x.Id));
             Assert.Equal(2, dao.GetForJournalWithPaging(Current.Inspectorate_Id, null, null, false, false, 0, 5, "Id", null, out count).Count);
+            Assert.Equal(2, dao.GetForJournalWithPaging(Current.Inspectorate_Id, March, null, false, false, 0, 5, "Id", null, out count).Count);
             Assert.Equal(3, dao.GetForJournalWithPaging(Current.Inspectorate_Id, March, null, true, false, 0, 5, "Id", null, out count).Count);
             Assert.Equal(2, dao.GetForRegisterCarJournal(Current.Inspectorate_Id, March.AddDays(3), null, true, true, false, false).Count);
             Assert.Equal(3, dao.GetForRegisterCarJournal(Current.Inspectorate_Id, null, null, true, false, true, false).Count);
@@ -153,7 +158,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Equal(new[] { first.Id }, Ids(dao.GetByGRZ((Inspectorate)null)));
             Assert.Equal(new[] { first.Id }, Ids(dao.GetForRegisterGetByGRZ(null, 0, 5, "Id", " AND Number = 1", out count)));
             Assert.Empty(dao.GetForRegisterGetByGRZ(Current.Inspectorate, 0, 5, "Id", " AND Number = 2", out count));
-            Assert.Equal(1, count);
+            Assert.Equal(0, count);
         }
 
         [Fact]

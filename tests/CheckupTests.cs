@@ -205,6 +205,8 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Equal(new[] { temp.Id }, dao.Get(Current.Inspectorate, March, March).Select(x => x.Id));
             Assert.Equal(2, dao.GetWithPaging(Current.Inspectorate_Id, March, March, 0, 5, "Id", out count).Count);
             Assert.Equal(new[] { temp.Id }, dao.GetWithPaging(Current.Inspectorate_Id, March, March, 0, 5, "Id", null, out total).Select(x => x.Id));
+            Assert.Equal(new[] { temp.Id }, dao.GetWithPaging(Store(new Inspectorate { Code = 0 }).Id, March, March, 0, 5, "Id", null, out total).Select(x => x.Id));
+            Assert.Equal(1, total.Count);
             Assert.Equal(new[] { temp.Id }, dao.GetByPersonNumber(77, true, March.AddDays(4)).Select(x => x.Id));
             Assert.Empty(dao.GetByPersonNumber(77, false, March.AddDays(4)));
             Assert.Equal(new[] { temp.Id }, dao.GetByPersonNumber(77).Select(x => x.Id));
@@ -235,6 +237,8 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             var rows = dao.GetWithPaging(Current.Inspectorate, null, null, true, true, out count, null, "OperationDate", null, null, 0, 5, new List<long> { second.Id });
             Assert.Equal(new[] { false, true }, rows.Select(x => x.IsSelected));
             Assert.Equal(2, count);
+            dao.GetWithPaging(Current.Inspectorate, null, null, true, true, out count, " AND NumberOfAct = '12'", "OperationDate", null, null, 0, 5, new List<long> { second.Id });
+            Assert.Equal(1, count);
             Assert.Equal(new[] { second.Id }, ((IAbstractWebRegisterDAO<CheckupOperationView>)dao).GetWithPaging(null, null, null, 0, 5, null, null, out count, new List<long> { second.Id }).Where(x => x.IsSelected).Select(x => x.Id));
             dao.GetWithPaging(null, null, null, false, null, out count, " AND NumberOfAct = '12'", "Id", null, null, 0, 5, null);
             Assert.Equal(1, count);
@@ -335,6 +339,8 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Equal(new[] { other.Id, empty.Id }, dao.Get(null, null, null).Select(x => x.Id));
             Assert.Single(dao.GetWithPaging(Current.Inspectorate_Id, null, null, 1, 5, "Id", null, null, out count));
             Assert.Equal(2, count);
+            Assert.Equal(new[] { empty.Id }, dao.GetWithPaging(Current.Inspectorate_Id, null, null, 0, 5, "Id", new Dictionary<string, SearchItem> { { "Id", new SearchItem { Value = empty.Id.ToString() } } }, null, out count).Select(x => x.Id));
+            Assert.Equal(1, count);
             Assert.Equal(new[] { other.Id }, dao.GetByPersonNumber(77, false, March.AddDays(1)).Select(x => x.Id));
             Assert.Equal(new[] { empty.Id }, dao.GetByPersonNumber(77, true, March.AddDays(1)).Select(x => x.Id));
             Assert.Equal(2, dao.GetByPersonNumber(77).Count);

@@ -49,10 +49,10 @@ namespace IS.DaldeNia.DAL.Registration.Tests
         }
 
         [Fact]
-        public void CarConstraintType_GetMaxId_returns_the_highest_id_and_throws_on_an_empty_table()
+        public void CarConstraintType_GetMaxId_returns_the_highest_id_and_null_on_an_empty_table()
         {
             ICarConstraintTypeDAO dao = new CarConstraintTypeDAO(Uow);
-            Assert.Throws<InvalidOperationException>(() => dao.GetMaxId());
+            Assert.Null(dao.GetMaxId());
 
             Store(new CarConstraintType());
             var last = Store(new CarConstraintType());

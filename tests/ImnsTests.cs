@@ -121,10 +121,15 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Equal(new[] { first.Id, second.Id }, wholeFile.Select(x => x.Id).OrderBy(x => x));
             Assert.All(wholeFile, x => Assert.StartsWith("Неверный формат.", x.Error));
 
-            var mixed = dao.UpdateImnsExportError(new CarImnsImportProtocol { Document = Protocol("03", "a.xml", fileError, Error(record, "Неверный ИНН")) });
-            Assert.Equal(first.Id, mixed.First().Id);
-            Assert.StartsWith("Неверный формат.", mixed.First().Error);
-            Assert.DoesNotContain(mixed, x => x.Id == second.Id);
+            var other = Guid.NewGuid();
+            var third = Export("a.xml", other);
+            var mixed = dao.UpdateImnsExportError(new CarImnsImportProtocol { Document = Protocol("03", "a.xml", fileError, Error(record, "Неверный ИНН"), Error(other, "Пустое поле")) });
+            var errorOf = mixed.ToDictionary(x => x.Id, x => x.Error);
+            Assert.StartsWith("Неверный ИНН.", errorOf[first.Id]);
+            Assert.StartsWith("Пустое поле.", errorOf[third.Id]);
+            Assert.Contains("\r\n\r\nНеверный формат.", errorOf[first.Id]);
+            Assert.Contains("\r\n\r\nНеверный формат.", errorOf[third.Id]);
+            Assert.False(errorOf.ContainsKey(second.Id));
         }
     }
 }

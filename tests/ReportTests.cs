@@ -105,6 +105,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             var all = dao.ReportCarByGroupOwner(null, March.Date);
             Assert.All(all, x => Assert.Equal("Все инспекции", x.InspectorateName));
             Assert.Equal(1, all.Single(x => x.OwnerType == "ИП").TractorTractorCaterpillarCount);
+            Assert.Equal(4, all.Single(x => x.OwnerType == "ФЛ").PersonCount);
 
             var apk = dao.ReportCarByInspectorateAndGroupOwner(null, March);
             Assert.Equal(new[] { "45: 2 4 0 1 6", "46: 0 0 1 0 1" }, apk.Select(x => x.InspectorateCode + ": " + string.Join(" ", x.LegalCount, x.IndividualCount, x.EntrepreneurCount, x.AgriculturalCount, x.TotalCount)));
@@ -260,12 +261,17 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Equal(2, imns.GetReportFormat2005WithPaging(1, null, March, end, null, false, false, null, false, true, 0, 2, "Id", " AND PersonName = 'ООО Поле'", out count).Count);
             Assert.Equal(3, count);
             Assert.Equal(2, imns.GetReportFormat2005WithPaging(0, second.Id, March, end, null, false, false, null, true, true, 0, 5, "Id", null, out count).Count + count);
+            var registered = report(null, false, false, null, true, true, false);
+            Assert.Equal(registered.Select(x => x.Id).OrderBy(x => x).Skip(2).Take(2), imns.GetReportFormat2005WithPaging(2, null, March, end, null, false, false, null, true, true, 0, 2, "Id", null, out count).Select(x => x.Id));
+            Assert.Equal(registered.Count, count);
 
             var gibdd = new CarImnsView2DAO(Uow).Get(null, March, end, null, false, "", false);
             Assert.Equal(new[] { 11, 11, 11, 11, 11, 11, 11, 11, 41, 62 }, gibdd.Select(x => x.TypeOperation).OrderBy(x => x));
             Assert.Equal(8, new CarImnsView2DAO(Uow).Get(null, March, end, null, false, null, true).Count);
             Assert.Single(imns.GetReportCarImnsFormatGibdd(1, null, March, end, null, true, "", false, 0, 1, "Id", " AND Inn IS NULL", out count));
             Assert.Equal(3, count);
+            imns.GetReportCarImnsFormatGibdd(0, null, March, end, null, false, "", true, 0, 2, "Id", null, out count);
+            Assert.Equal(new CarImnsView2DAO(Uow).Get(null, March, end, null, false, "", true).Count, count);
         }
 
         [Fact]
@@ -289,7 +295,9 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             var page = errors.GetCarViewImnsErrorWithPaging(null, March, March.AddDays(5), false, 0, 10, "Id", null, new List<Guid?> { first, second }, out count, new List<long> { newest.Id }, false);
             Assert.Equal(new[] { false, true, false }, page.Select(x => x.IsChecked));
             Assert.Equal(3, count);
+            Assert.Equal(new[] { newest.Id }, errors.GetCarViewImnsErrorWithPaging(null, March, March.AddDays(5), false, 0, 10, "Id", " AND Error = 'Ошибка'", new List<Guid?> { first }, out count, null, false).Select(x => x.Id));
             Assert.Equal(new[] { newest.Id, old.Id }, errors.GetCarViewImnsErrorForPrint(null, March, March.AddDays(5), false, "Id DESC", "", new List<long> { old.Id, newest.Id, pending.Id }).Select(x => x.Id));
+            Assert.Equal(new[] { old.Id }, errors.GetCarViewImnsErrorForPrint(null, March, March.AddDays(5), false, "Id", " AND Error = 'Старая ошибка'", new List<long>()).Select(x => x.Id));
 
             var rectal = new CarRectalViewWebDAO(Uow);
             Assert.Equal(7, rectal.Get(null, March, March.AddDays(10), "", false, false, 0).Count);
@@ -299,6 +307,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             var checkedPage = rectal.GetWithPaging(null, March, March.AddDays(10), null, false, false, 0, 0, 3, "Id", " AND PersonGroupName = 'ФЛ'", new List<long> { ivanovTractor.Car_Id.Value });
             Assert.Equal(new[] { true, false, false }, checkedPage.Select(x => x.IsChecked));
             Assert.Equal(7, rectal.GetListChecked(null, March, March.AddDays(10), "", false, false, 0).Count);
+            Assert.Single(rectal.GetListChecked(Current.Inspectorate_Id, March.Date, March.Date, null, true, true, 1));
         }
 
         [Fact]
@@ -322,6 +331,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             Assert.Equal(":1, 2010:1", groups(dashboard.GetCarByYear(MarkGroupConsts.Tractor, Current.Inspectorate_Id)));
             Assert.Equal("ИП:2, ФЛ:4, ЮЛ:2", groups(dashboard.GetCarByOwnerGroup(null, null)));
             Assert.Equal("B:1, НЕ УКАЗАНА:2", groups(dashboard.GetCarByCategory(MarkGroupConsts.Tractor, null)));
+            Assert.Equal("B:1, НЕ УКАЗАНА:1", groups(dashboard.GetCarByCategory(MarkGroupConsts.Tractor, Current.Inspectorate_Id)));
             Assert.Equal("GetCarByCategory", Assert.Throws<ApplicationException>(() => dashboard.GetCarByCategory(999, null)).Message);
 
             var now = dashboard.GetCarStatisticByYear(DateTime.Now.Year, 31, null).Single();
@@ -329,9 +339,12 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             var last = DateTime.Now.Year - 1;
             var mower = Register(Owner(8, "Мельников", 1, "Южный"), 34, power: 30, date: new DateTime(last, 6, 1));
             Checkup(mower, new DateTime(last, 7, 1), 1);
+            var failed = Register(Owner(9, "Зайцев", 1, "Южный"), 34, power: 20, date: new DateTime(last, 6, 1));
+            Checkup(failed, new DateTime(last, 7, 1), 1);
+            Checkup(failed, new DateTime(last, 8, 1), 2);
             var past = dashboard.GetCarStatisticByYear(last, 34, null).Single();
-            Assert.Equal(new int?[] { 1, 1, 0, 1 }, new[] { past.RegisteredCount, past.CheckupFromRegisteredCount, past.ArrestedFromRegisteredCount, past.InExploitationCount });
-            Assert.Equal(30m, past.InExploitationEnginePowerLS);
+            Assert.Equal(new int?[] { 2, 1, 0, 1 }, new[] { past.RegisteredCount, past.CheckupFromRegisteredCount, past.ArrestedFromRegisteredCount, past.InExploitationCount });
+            Assert.Equal(new decimal?[] { 30m, 30m }, new[] { past.InExploitationEnginePowerLS, past.CheckupFromRegisteredEnginePowerLS });
             var empty = dashboard.GetCarStatisticByYear(2000, null, null).Single();
             Assert.Equal(0, empty.RegisteredCount);
             Assert.Null(empty.EnginePowerLSTotal);

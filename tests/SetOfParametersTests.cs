@@ -75,16 +75,19 @@ namespace IS.DaldeNia.DAL.Registration.Tests
         }
 
         [Fact]
-        public void ReSaveConfiguration_replaces_the_template_of_any_inspectorate_and_throws_when_none()
+        public void ReSaveConfiguration_replaces_the_template_of_its_inspectorate_and_throws_when_none()
         {
             Template("Поиск", "по ГРЗ", other);
+            Template("Поиск", "по ГРЗ", Current.Inspectorate);
             var dao = new SetOfParametersDAO(new UnitOfWork(false));
 
             dao.ReSaveConfiguration(new SetOfParameters { Name = "Поиск", Note = "по ГРЗ", Parameters = "Grz=2", Inspectorate = Current.Inspectorate });
 
-            var saved = new SetOfParametersDAO(new UnitOfWork(false)).GetAll().Single();
+            var templates = new SetOfParametersDAO(new UnitOfWork(false)).GetAll();
+            Assert.Equal(2, templates.Count);
+            var saved = templates.Single(x => x.Inspectorate.Id == Current.Inspectorate_Id);
             Assert.Equal("Grz=2", saved.Parameters);
-            Assert.Equal(Current.Inspectorate_Id, saved.Inspectorate.Id);
+            Assert.NotEqual("Grz=2", templates.Single(x => x.Inspectorate.Id == other.Id).Parameters);
             Assert.Throws<InvalidOperationException>(() => dao.ReSaveConfiguration(new SetOfParameters { Name = "Поиск", Note = "по VIN", Inspectorate = other }));
         }
     }

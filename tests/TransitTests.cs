@@ -111,7 +111,7 @@ namespace IS.DaldeNia.DAL.Registration.Tests
             int count;
 
             Assert.Equal(new[] { second.Id }, dao.GetWithPaging(Current.Inspectorate_Id, March.AddDays(6), null, 0, 5, "OperationDate", out count).Select(x => x.Id));
-            Assert.Equal(new[] { second.Id, first.Id }, dao.GetTransitIssuanceWithPaging(null, 0, 1, " ORDER BY OperationDate DESC", out count).Select(x => x.Id));
+            Assert.Equal(new[] { first.Id }, dao.GetTransitIssuanceWithPaging(null, 1, 1, " ORDER BY OperationDate DESC", out count).Select(x => x.Id));
             Assert.Equal(2, count);
             Assert.Single(((IAbstractWebRegisterDAO<TransitIssuanceView>)dao).GetWithPaging(null, null, null, 1, 5, null, null, out count));
             Assert.Equal(LogReportConsts.RegisterTransit, new UnitOfWork(false).DbSet<LogSelect>().Single().RegisterName);

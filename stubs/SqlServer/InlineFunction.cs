@@ -126,6 +126,8 @@ namespace SqlServerStandIn
             var values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             for (var i = 0; i < parameters.Count; i++)
             {
+                if (i >= arguments.Count && !IsProcedure)
+                    throw new InvalidOperationException("An insufficient number of arguments were supplied for the function " + Name + ".");
                 var argument = i < arguments.Count ? arguments[i].Trim() : "DEFAULT";
                 values[parameters[i].Key] = "(" + (argument.Equals("DEFAULT", StringComparison.OrdinalIgnoreCase) ? parameters[i].Value : argument) + ")";
             }

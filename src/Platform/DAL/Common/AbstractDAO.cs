@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace IS.DaldeNia.Platform.DAL.Common
 {
@@ -20,8 +21,20 @@ namespace IS.DaldeNia.Platform.DAL.Common
         /// </summary>
         protected string GetPaging(string query, int start, int limit, string sort)
         {
+            sort = CheckSort(sort);
             return String.Format("select * from (select row_number() over(order by " + sort + ", Id) as _pagenumber, t.* from ({0}) t) q where _pagenumber between {1} and {2} order by " + sort,
                 query, start + 1, start + limit);
+        }
+
+        /// <summary>
+        /// The sort that the grid sends ("Column ASC, Other DESC", with or without ORDER BY) as it is; any other
+        /// text would run as SQL, so it is refused.
+        /// </summary>
+        protected static string CheckSort(string sort)
+        {
+            if (!String.IsNullOrEmpty(sort) && !Regex.IsMatch(sort, @"^\s*(ORDER\s+BY\s+)?[\w.\[\]]+(\s+(ASC|DESC))?(\s*,\s*[\w.\[\]]+(\s+(ASC|DESC))?)*\s*$", RegexOptions.IgnoreCase))
+                throw new ArgumentException("Недопустимая сортировка: " + sort, "sort");
+            return sort;
         }
 
         /// <summary>

@@ -34,16 +34,7 @@ namespace IS.DaldeNia.DAL.Registration
             string query = GetPaging(q, page, limit, sort);
             List<CarImnsView> result = this._unitOfWork.ExecuteQuery<CarImnsView>(query,
                 inspectorate_Id ?? 0, beginDate, endDate, isPhysical, isOnlyChangedPower, isPowerNotEmpty, cityDistrict ?? string.Empty, isAllOperation).ToList();
-            if (isOnlyRegistered)
-            {
-                List<CarImnsView> deregistrationList = result.Where(x => x.OperationType_Id == 14).ToList();
-                List<CarImnsView> filteredResult = result.Where(x => !deregistrationList.Exists(y => y.Car_Id == x.Car_Id)).ToList();
-                return filteredResult;
-            }
-            else
-            {
-                return result;
-            }
+            return result;
         }
 
         public List<CarImnsView2> GetReportCarImnsFormatGibdd(int page, long? inspectorate_Id, DateTime? beginDate, DateTime? endDate, bool? isPhysical,
@@ -67,17 +58,7 @@ namespace IS.DaldeNia.DAL.Registration
             string query = GetPaging(q, page, limit, sort);
             List<CarImnsView2> result = this._unitOfWork.ExecuteQuery<CarImnsView2>(query,
                 inspectorate_Id ?? 0, beginDate, endDate, isPhysical, isPowerNotEmpty, cityDistrict ?? string.Empty).ToList();
-
-            if (isOnlyRegistered)
-            {
-                List<CarImnsView2> deregistrationList = result.Where(x => x.TypeOperation == 62).ToList();
-                List<CarImnsView2> filteredResult = result.Where(x => !deregistrationList.Exists(y => y.Number == x.Number)).ToList();
-                return filteredResult;
-            }
-            else
-            {
-                return result;
-            }
+            return result;
         }
     }
 }

@@ -63,9 +63,10 @@ namespace IS.DaldeNia.DAL.Registration
             dateFrom = dateFrom.StartOfDay();
             dateTo = dateTo.EndOfDay();
             var isCheckupStr = "AND IsCheckup=1";
-            count = this._unitOfWork.ExecuteQuery<TempRegistrationView>($@"SELECT * FROM {viewName} WHERE Inspectorate_Id = ISNULL({{0}}, Inspectorate_Id) AND OperationDate BETWEEN ISNULL({{1}}, OperationDate) AND ISNULL({{2}}, OperationDate) {isCheckupStr}", new object[] { Inspectorate_Id, dateFrom, dateTo }).WhereDynamic(searchBy, searchByType).Count();
-            return this._unitOfWork.ExecuteQuery<TempRegistrationView>($@"SELECT * FROM {viewName} WHERE Inspectorate_Id = ISNULL({{0}}, Inspectorate_Id) AND OperationDate BETWEEN ISNULL({{1}}, OperationDate) AND ISNULL({{2}}, OperationDate) {isCheckupStr}ORDER BY {orderBy}", new object[] { Inspectorate_Id, dateFrom, dateTo }).ToList().
-                WhereDynamic(searchBy, searchByType).
+            var rows = this._unitOfWork.ExecuteQuery<TempRegistrationView>($@"SELECT * FROM {viewName} WHERE Inspectorate_Id = ISNULL({{0}}, Inspectorate_Id) AND OperationDate BETWEEN ISNULL({{1}}, OperationDate) AND ISNULL({{2}}, OperationDate) {isCheckupStr}ORDER BY {orderBy}", new object[] { Inspectorate_Id, dateFrom, dateTo }).ToList().
+                WhereDynamic(searchBy, searchByType).ToList();
+            count = rows.Count;
+            return rows.
                 OrderDynamic(sortString, orderBy).ToList().
                 Skip(start).ToList().
                 Take(limit).ToList();

@@ -1,4 +1,5 @@
 using System;
+using System.Data.Entity;
 using System.Linq;
 using IS.DaldeNia.Platform.DAL.Common;
 using IS.DaldeNia.Core.Data;
@@ -25,8 +26,8 @@ namespace IS.DaldeNia.DAL.Registration
 
         public LeasingRemoval GetByLeasingId(long leasingId)
         { 
-            var removals = DbSet.Where(x => x.Leasing_Id == leasingId).ToList();
-            return removals.FirstOrDefault(x => x.Inspectorate_Id == Current.Inspectorate_Id) ?? removals.FirstOrDefault();
+            var leasing = _unitOfWork.DbSet<Leasing>().Include(x => x.LeasingRemoval).SingleOrDefault(x => x.Id == leasingId);
+            return leasing == null ? null : LeasingDAO.GetCurrentRemoval(leasing);
         }
     }
 }

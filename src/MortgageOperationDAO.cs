@@ -150,9 +150,14 @@ namespace IS.DaldeNia.DAL.Registration
 
         public override void DeleteAndCommit(MortgageOperation operation)
         {
-            // The charge reference is removed before the operation itself is deleted.
-            DeleteGISGMPChargeReference(operation.Id);
             DeleteAndCommit(operation.Id);
+        }
+
+        public override void DeleteAndCommit(long id)
+        {
+            // The charge reference is removed before the operation itself is deleted.
+            DeleteGISGMPChargeReference(id);
+            base.DeleteAndCommit(id);
         }
 
     }

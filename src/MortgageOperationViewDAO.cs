@@ -33,9 +33,7 @@ namespace IS.DaldeNia.DAL.Registration
 
         public override void DeleteAndCommit(long id)
         {
-            var dao = new MortgageOperationDAO(_unitOfWork);
-            dao.DeleteGISGMPChargeReference(id);
-            dao.DeleteAndCommit(id);
+            new MortgageOperationDAO(_unitOfWork).DeleteAndCommit(id);
         }
 
         public static string GetPaging(string s, int start, int limit, string sort)

@@ -56,6 +56,7 @@ namespace IS.DaldeNia.DAL.Registration
             dateFrom = DateHelper.StartOfDay(dateFrom);
             dateTo = DateHelper.EndOfDay(dateTo);
             var inspectorate = Inspectorate_Id.HasValue ? new InspectorateDAO(_unitOfWork).GetById(Inspectorate_Id.Value) : null;
+            var inspectorateFilter = inspectorate == null || inspectorate.Code == 0 ? null as long? : inspectorate.Id;
 
             const string queryAppend = " AND IsCheckup=0 ";
             string _query =
@@ -68,13 +69,13 @@ namespace IS.DaldeNia.DAL.Registration
             {
                 Count =
                     _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + _query + ") t",
-                                                  inspectorate == null || inspectorate.Code == 0 ? null as long? : inspectorate.Id, dateFrom, dateTo).First()
+                                                  inspectorateFilter, dateFrom, dateTo).First()
             };
 
             return
                 _unitOfWork.ExecuteQuery<TempRegistrationView>(
                     GetPaging(_query, start, limit, sort),
-                    inspectorate == null || inspectorate.Code == 0 ? null as long? : inspectorate.Id, dateFrom, dateTo).ToList();
+                    inspectorateFilter, dateFrom, dateTo).ToList();
         }
 
         List<TempRegistrationView> IAbstractWebRegisterDAO<TempRegistrationView>.GetWithPaging(long? Inspectorate_Id, DateTime? dateFrom, DateTime? dateTo, int start, int limit, string sort,

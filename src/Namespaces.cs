@@ -1,4 +1,4 @@
-// Namespaces that the first commit's files import while using nothing from them yet.
+// Namespaces that the files import while using nothing from them.
 namespace IS.DaldeNia.Core.Data.Cache { }
 namespace IS.DaldeNia.Core.Data.Consts { }
 namespace IS.DaldeNia.Core.Data.Infrastructure.ParamQuery.NSI.CarType { }

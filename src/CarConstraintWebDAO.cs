@@ -28,7 +28,7 @@ namespace IS.DaldeNia.DAL.Registration
         /// </summary>
         public List<CarConstraint> Get(long car_Id, string sortBy, string defaultSortBy, IDictionary<string, SearchItem> searchBy, IDictionary<string, string> searchByType)
         {
-            var datas = DbSet.Where(x => x.Car.Id == car_Id)
+            var constraints = DbSet.Where(x => x.Car.Id == car_Id)
                 .Include(x => x.CarConstraintType)
                 .Include(x => x.CarConstraintRemoval)
                 .Include(x => x.Inspector)
@@ -37,12 +37,12 @@ namespace IS.DaldeNia.DAL.Registration
 
             // Each result is stamped with the current user's inspectorate so the web layer can
             // compare it with the record's own inspectorate.
-            foreach (CarConstraint ad in datas)
+            foreach (CarConstraint constraint in constraints)
             {
-                ad.CurrentInspectorate_Id = Current.Inspectorate_Id;
+                constraint.CurrentInspectorate_Id = Current.Inspectorate_Id;
             }
 
-            return datas;
+            return constraints;
         }       
 
     }

@@ -19,11 +19,11 @@ namespace IS.DaldeNia.DAL.Registration
             // Only CarArrivalQueryParam carries the car id; any other parameter type is rejected
             // before SQL is built.
             if (!(param is CarArrivalQueryParam)) throw new Exception("Ти параметров для выборки убытия/прибытия не является CarArrivalQueryParam.");
-            var tmpParam = (CarArrivalQueryParam)param;
+            var arrivalParam = (CarArrivalQueryParam)param;
             // A missing, zero or negative car id throws rather than returning the whole view.
-            if (!tmpParam.Car_Id.HasValue || tmpParam.Car_Id <= 0) throw new Exception("Отсутствует идентификатор ТС для запроса убития.прибытия.");
+            if (!arrivalParam.Car_Id.HasValue || arrivalParam.Car_Id <= 0) throw new Exception("Отсутствует идентификатор ТС для запроса убития.прибытия.");
             // The id is a long, so formatting it into the SQL text yields only digits.
-            return String.Format("SELECT * FROM vwCarDepartureArrival WHERE Car_Id = {0}", tmpParam.Car_Id);
+            return String.Format("SELECT * FROM vwCarDepartureArrival WHERE Car_Id = {0}", arrivalParam.Car_Id);
         }
     }
 }

@@ -26,12 +26,12 @@ namespace IS.DaldeNia.DAL.Registration
       // filters each part of the union separately.
       string updateStamp = updateTimestamp.HasValue ? $" WHERE UpdateTimestamp > {updateTimestamp}" : string.Empty;
       string imnsCarQuery= "SELECT * FROM fnReportCarImns({0}, {1}, {2}, {3}, {4}, {5}, {6},{7},DEFAULT) ";
-      string runnedImnsCarQuery = "UNION ALL Select * from fnReportStealingCarImns({0}, {1}, {2}, {3}) ";
+      string stolenImnsCarQuery = "UNION ALL Select * from fnReportStealingCarImns({0}, {1}, {2}, {3}) ";
       if (withStealings)
       {
         // Both functions read the same parameters by position, with the theft function using only
         // the first four.
-        carImns = _unitOfWork.ExecuteQuery<CarImnsView>($"{imnsCarQuery} {updateStamp} {runnedImnsCarQuery} {updateStamp}",
+        carImns = _unitOfWork.ExecuteQuery<CarImnsView>($"{imnsCarQuery} {updateStamp} {stolenImnsCarQuery} {updateStamp}",
                 inspectorate_Id, beginDate, endDate, isPhysical, isOnlyChangedPower, isPowerNotEmpty, cityDistrict ?? string.Empty, isAllOperation).ToList();
       }
       else
@@ -69,11 +69,11 @@ namespace IS.DaldeNia.DAL.Registration
 
       // Keeps one row per document, which is the most recent by protocol import date because the
       // list was sorted first.
-      List<IGrouping<Guid?, CarImnsViewError>> by = carimns.GroupBy(x => x.Document_Id).ToList();
+      List<IGrouping<Guid?, CarImnsViewError>> documentGroups = carimns.GroupBy(x => x.Document_Id).ToList();
       carimns.Clear();
-      foreach (IGrouping<Guid?, CarImnsViewError> cars in by)
+      foreach (IGrouping<Guid?, CarImnsViewError> documentGroup in documentGroups)
       {
-        carimns.Add(cars.FirstOrDefault());
+        carimns.Add(documentGroup.FirstOrDefault());
       }
 
       return carimns;
@@ -95,11 +95,11 @@ namespace IS.DaldeNia.DAL.Registration
 
       // Keeps the first row per document in the order the query returned them, since this overload
       // does not sort.
-      List<IGrouping<Guid?, CarImnsViewError>> by = carimns.GroupBy(x => x.Document_Id).ToList();
+      List<IGrouping<Guid?, CarImnsViewError>> documentGroups = carimns.GroupBy(x => x.Document_Id).ToList();
       carimns.Clear();
-      foreach (IGrouping<Guid?, CarImnsViewError> cars in by)
+      foreach (IGrouping<Guid?, CarImnsViewError> documentGroup in documentGroups)
       {
-        carimns.Add(cars.FirstOrDefault());
+        carimns.Add(documentGroup.FirstOrDefault());
       }
 
       return carimns;

@@ -27,8 +27,8 @@ namespace IS.DaldeNia.DAL.Registration
             }
             if (isOnlyRegistered)
                 q = "SELECT * FROM (" + q + ") t WHERE NOT EXISTS (SELECT 1 FROM (" + q + ") d WHERE d.OperationType_Id = 14 AND d.Car_Id = t.Car_Id)";
-            string queryLength = "SELECT COUNT(*) FROM (" + q + ") t";
-            count = this._unitOfWork.ExecuteQuery<int>(queryLength,
+            string countQuery = "SELECT COUNT(*) FROM (" + q + ") t";
+            count = this._unitOfWork.ExecuteQuery<int>(countQuery,
                 inspectorate_Id ?? 0, beginDate, endDate, isPhysical, isOnlyChangedPower, isPowerNotEmpty, cityDistrict ?? string.Empty, isAllOperation).First();
 
             string query = GetPaging(q, page, limit, sort);
@@ -51,8 +51,8 @@ namespace IS.DaldeNia.DAL.Registration
             }
             if (isOnlyRegistered)
                 q = "SELECT * FROM (" + q + ") t WHERE NOT EXISTS (SELECT 1 FROM (" + q + ") d WHERE d.TypeOperation = 62 AND d.Number = t.Number)";
-            string queryLength = "SELECT COUNT(*) FROM (" + q + ") t";
-            count = this._unitOfWork.ExecuteQuery<int>(queryLength,
+            string countQuery = "SELECT COUNT(*) FROM (" + q + ") t";
+            count = this._unitOfWork.ExecuteQuery<int>(countQuery,
                 inspectorate_Id ?? 0, beginDate, endDate, isPhysical, isPowerNotEmpty, cityDistrict ?? string.Empty).First();
 
             string query = GetPaging(q, page, limit, sort);

@@ -308,10 +308,10 @@ namespace IS.DaldeNia.DAL.Registration
             // each document for deletion. The change is committed only when the caller commits.
             foreach (var ad in aggregateDocumentList)
             {
-                var existPhotocopyList = _unitOfWork.DbSet<Photocopy>()
+                var hasPhotocopies = _unitOfWork.DbSet<Photocopy>()
                     .Where(x => x.Object_Id == ad.Id && x.ObjectType == "AggregateDocument").Any();
 
-                if (existPhotocopyList)
+                if (hasPhotocopies)
                 {
                     var photocopyList = _unitOfWork.DbSet<Photocopy>()
                   .Where(x => x.Object_Id == ad.Id && x.ObjectType == "AggregateDocument").ToList();
@@ -331,10 +331,10 @@ namespace IS.DaldeNia.DAL.Registration
         {
             foreach (var od in ownershipDocumentList)
             {
-                var existPhotocopyList = _unitOfWork.DbSet<Photocopy>()
+                var hasPhotocopies = _unitOfWork.DbSet<Photocopy>()
                     .Where(x => x.Object_Id == od.Id && x.ObjectType == "OwnershipDocument").Any();
 
-                if (existPhotocopyList)
+                if (hasPhotocopies)
                 {
                     var photocopyList = _unitOfWork.DbSet<Photocopy>()
                   .Where(x => x.Object_Id == od.Id && x.ObjectType == "OwnershipDocument").ToList();
@@ -632,9 +632,9 @@ namespace IS.DaldeNia.DAL.Registration
                             // ignored, so only theft reports can fail the check.
                             if ((((carId != null && !CarOperation.IsNotAggregateNumber(carOperation.WorkNumber))) && isRegistration))
                             {
-                                using (var unitOfWork2 = new UnitOfWork(false))
+                                using (var carViewUnitOfWork = new UnitOfWork(false))
                                 {
-                                    var carView = new CarViewDAO(unitOfWork2).GetByCarId(carId.Value);
+                                    var carView = new CarViewDAO(carViewUnitOfWork).GetByCarId(carId.Value);
                                     message = CarDAO.GetCheckNumberMessage(carView, "заводским номером");
                                     return carView;
                                 }
@@ -656,9 +656,9 @@ namespace IS.DaldeNia.DAL.Registration
 
                             if ((((carId != null && !CarOperation.IsNotAggregateNumber(carOperation.TransmissionNumber))) && isRegistration))
                             {
-                                using (var unitOfWork2 = new UnitOfWork(false))
+                                using (var carViewUnitOfWork = new UnitOfWork(false))
                                 {
-                                    var carView = new CarViewDAO(unitOfWork2).GetByCarId(carId.Value);
+                                    var carView = new CarViewDAO(carViewUnitOfWork).GetByCarId(carId.Value);
                                     message = CarDAO.GetCheckNumberMessage(carView, "номером КПП");
                                     return carView;
                                 }
@@ -680,9 +680,9 @@ namespace IS.DaldeNia.DAL.Registration
 
                             if ((((carId != null && !CarOperation.IsNotAggregateNumber(carOperation.EngineNumber))) && isRegistration))
                             {
-                                using (var unitOfWork2 = new UnitOfWork(false))
+                                using (var carViewUnitOfWork = new UnitOfWork(false))
                                 {
-                                    var carView = new CarViewDAO(unitOfWork2).GetByCarId(carId.Value);
+                                    var carView = new CarViewDAO(carViewUnitOfWork).GetByCarId(carId.Value);
                                     message = CarDAO.GetCheckNumberMessage(carView, "номером двигателя");
                                     return carView;
                                 }
@@ -704,9 +704,9 @@ namespace IS.DaldeNia.DAL.Registration
 
                             if ((((carId != null && !CarOperation.IsNotAggregateNumber(carOperation.MainAxleNumber))) && isRegistration))
                             {
-                                using (var unitOfWork2 = new UnitOfWork(false))
+                                using (var carViewUnitOfWork = new UnitOfWork(false))
                                 {
-                                    var carView = new CarViewDAO(unitOfWork2).GetByCarId(carId.Value);
+                                    var carView = new CarViewDAO(carViewUnitOfWork).GetByCarId(carId.Value);
                                     message = CarDAO.GetCheckNumberMessage(carView, "номером основного моста");
                                     return carView;
                                 }
@@ -730,9 +730,9 @@ namespace IS.DaldeNia.DAL.Registration
 
                             if ((((carId != null && !CarOperation.IsNotAggregateNumber(carOperation.OtherAxleNumbers))) && isRegistration))
                             {
-                                using (var unitOfWork2 = new UnitOfWork(false))
+                                using (var carViewUnitOfWork = new UnitOfWork(false))
                                 {
-                                    var carView = new CarViewDAO(unitOfWork2).GetByCarId(carId.Value);
+                                    var carView = new CarViewDAO(carViewUnitOfWork).GetByCarId(carId.Value);
                                     message = CarDAO.GetCheckNumberMessage(carView, "номером дополнительного моста");
                                     return carView;
                                 }
@@ -804,9 +804,9 @@ namespace IS.DaldeNia.DAL.Registration
                         if ((carId != null && !CarOperation.IsNotAggregateNumber(carOperation.WorkNumber)))
                         {                            
                             
-                            using (var unitOfWork2 = new UnitOfWork(false))
+                            using (var carViewUnitOfWork = new UnitOfWork(false))
                             {
-                                var carView = new CarViewDAO(unitOfWork2).GetByCarId(carId.Value);
+                                var carView = new CarViewDAO(carViewUnitOfWork).GetByCarId(carId.Value);
                                 message = CarDAO.GetCheckNumberMessage(carView, "заводским номером");
                                 return carView;
                             }
@@ -819,9 +819,9 @@ namespace IS.DaldeNia.DAL.Registration
                         if ((carId != null && !CarOperation.IsNotAggregateNumber(carOperation.TransmissionNumber)))
                         {
                             
-                            using (var unitOfWork2 = new UnitOfWork(false))
+                            using (var carViewUnitOfWork = new UnitOfWork(false))
                             {
-                                var carView = new CarViewDAO(unitOfWork2).GetByCarId(carId.Value);
+                                var carView = new CarViewDAO(carViewUnitOfWork).GetByCarId(carId.Value);
                                 message = CarDAO.GetCheckNumberMessage(carView, "номером КПП");
                                 return carView;
                             }
@@ -834,9 +834,9 @@ namespace IS.DaldeNia.DAL.Registration
                         if ((carId != null && !CarOperation.IsNotAggregateNumber(carOperation.EngineNumber)))
                         {
                             
-                            using (var unitOfWork2 = new UnitOfWork(false))
+                            using (var carViewUnitOfWork = new UnitOfWork(false))
                             {
-                                var carView = new CarViewDAO(unitOfWork2).GetByCarId(carId.Value);
+                                var carView = new CarViewDAO(carViewUnitOfWork).GetByCarId(carId.Value);
                                 message = CarDAO.GetCheckNumberMessage(carView, "номером двигателя");
                                 return carView;
                             }
@@ -848,9 +848,9 @@ namespace IS.DaldeNia.DAL.Registration
                         var carId = _unitOfWork.ExecuteQuery<long?>(sql, carOperation.MainAxleNumber).FirstOrDefault();
                         if ((carId != null && !CarOperation.IsNotAggregateNumber(carOperation.MainAxleNumber)))
                         {                            
-                            using (var unitOfWork2 = new UnitOfWork(false))
+                            using (var carViewUnitOfWork = new UnitOfWork(false))
                             {
-                                var carView = new CarViewDAO(unitOfWork2).GetByCarId(carId.Value);
+                                var carView = new CarViewDAO(carViewUnitOfWork).GetByCarId(carId.Value);
                                 message = CarDAO.GetCheckNumberMessage(carView, "номером основного моста");
                                 return carView;
                             }
@@ -862,9 +862,9 @@ namespace IS.DaldeNia.DAL.Registration
                         var carId = _unitOfWork.ExecuteQuery<long?>(sql, carOperation.OtherAxleNumbers).FirstOrDefault();
                         if ((carId != null && !CarOperation.IsNotAggregateNumber(carOperation.OtherAxleNumbers)))
                         {
-                            using (var unitOfWork2 = new UnitOfWork(false))
+                            using (var carViewUnitOfWork = new UnitOfWork(false))
                             {
-                                var carView = new CarViewDAO(unitOfWork2).GetByCarId(carId.Value);
+                                var carView = new CarViewDAO(carViewUnitOfWork).GetByCarId(carId.Value);
                                 message = CarDAO.GetCheckNumberMessage(carView, "номером дополнительного моста");
                                 return carView;
                             }
@@ -1037,7 +1037,7 @@ namespace IS.DaldeNia.DAL.Registration
             var operations = _unitOfWork.DbSet<CarOperation>()
                 .Where(e => e.Car_Id.Value == carId)
                 .OrderBy(e => e.OperationDate);
-            var t = operations.Select(e => new
+            var operationRows = operations.Select(e => new
             {
                 e.SvrSerie,
                 e.SvrNumber,
@@ -1047,7 +1047,7 @@ namespace IS.DaldeNia.DAL.Registration
                 OperationType = e.OperationType.Name,
                 OperationId = e.Id
             }).ToList();
-            foreach (var e in t)
+            foreach (var e in operationRows)
             {
                 PsmSvr carPsmSvr = new PsmSvr();
                 carPsmSvr.SvrSerie = e.SvrSerie;
@@ -1069,13 +1069,12 @@ namespace IS.DaldeNia.DAL.Registration
             return operations.Count();
         }
 
-        public string GetFullEmpoweredName(long carId)
+        public string GetFullEmpoweredName(long juridicalPerson_Id)
         {
             var juridicalPersons = _unitOfWork.DbSet<JuridicalPerson>()
-                .Where(e => e.Id == carId);
+                .Where(e => e.Id == juridicalPerson_Id);
             var juridicalPerson = juridicalPersons.FirstOrDefault();
-            // Looks up a juridical person by the Id passed in as carId. FirstOrDefault can return
-            // null, and then the property access throws.
+            // Looks up a juridical person by its Id. FirstOrDefault can return null, and then the property access throws.
             return juridicalPerson.FullEmpoweredName;
         }
 

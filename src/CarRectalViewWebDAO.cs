@@ -25,7 +25,7 @@ namespace IS.DaldeNia.DAL.Registration
             var condition = string.Empty;
             if (selectedItemsId != null && selectedItemsId.Count > 0)
             {
-                var ids = string.Join(",", (IEnumerable<long>)selectedItemsId);
+                var ids = string.Join(",", selectedItemsId);
                 condition = "SELECT * FROM (SELECT CAST(CASE WHEN rep.Id IN (" + ids + ") THEN 1 ELSE 0 END as bit) as IsChecked, rep.* from " + q + " rep) crvw WHERE 1 = 1 " + search;
             }
             else

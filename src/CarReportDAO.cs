@@ -77,7 +77,7 @@ namespace IS.DaldeNia.DAL.Registration
 					// Its sums therefore cover only the detail rows of this group, and totals of
 					// other groups never fall into it because they carry a different
 					// InspectorateCode.
-					var newGroup = new ReportKCH1ConsolidatedView()
+					var totalRow = new ReportKCH1ConsolidatedView()
 					{
 						InspectorateCode = group.Key,
 						InspectorateName = resultDetails.First(x => x.InspectorateCode == group.Key).InspectorateName,
@@ -131,7 +131,7 @@ namespace IS.DaldeNia.DAL.Registration
 					{
 						item.TempNumber = ++i;
 					}
-					resultDetails.Add(newGroup);
+					resultDetails.Add(totalRow);
 				}
 				// Sorting by code and then TempNumber puts each inspectorate's total row first,
 				// followed by its details in the order the function returned them.

@@ -151,8 +151,7 @@ namespace IS.DaldeNia.DAL.Registration
             if (operation == null)
                 return null;
             //берем док-т определенный тип
-            var operaionDocument = operation.OperationSpecialDocument.FirstOrDefault(x => x.SpecialDocumentType_Id == documentType);
-            return operaionDocument;
+            return operation.OperationSpecialDocument.FirstOrDefault(x => x.SpecialDocumentType_Id == documentType);
         }
 
         /// <summary>
@@ -376,13 +375,13 @@ namespace IS.DaldeNia.DAL.Registration
         /// <param name="startDate"></param>
         /// <param name="endDate"></param>
         /// <returns></returns>
-        public List<CarView> GetForJournal(Inspectorate inspectorate, DateTime? startDate, DateTime? endDate, bool showChages, bool onlyGrzChange, bool registeredUniversal, bool operationInspectorate)
+        public List<CarView> GetForJournal(Inspectorate inspectorate, DateTime? startDate, DateTime? endDate, bool showChanges, bool onlyGrzChange, bool registeredUniversal, bool operationInspectorate)
         {
             if (startDate.HasValue)
                 startDate = DateHelper.StartOfDay(startDate);
             endDate = DateHelper.EndOfDay(endDate);
 
-            if (!showChages)
+            if (!showChanges)
             {
                 if (!registeredUniversal)
                 //Старый код
@@ -586,10 +585,9 @@ namespace IS.DaldeNia.DAL.Registration
             deregistrationDateTo = DateHelper.EndOfDay(deregistrationDateTo);
             searchOnDate = DateHelper.EndOfDay(searchOnDate);
 
-            string loggerName = registerName;
             string loggerMessage = string.Format("Инспекция: {0}, дата регистрации c {1:dd.MM.yyyy} по {2:dd.MM.yyyy}, {3}", !inspectorate_Id.HasValue ? "Все" : inspectorate_Id.ToString(),
                 registrationDateFrom, registrationDateTo, (selectType == 1 ? "Учет" : (selectType == 2 ? "Архив" : "Все")));
-            LogSelectDAO.WriteLog(loggerName, loggerMessage);
+            LogSelectDAO.WriteLog(registerName, loggerMessage);
             return (_unitOfWork as UnitOfWork).spSearchCar(inspectorate_Id, reportDate, markName, markList, personList, actionTypeList,
                 personGroupList, selectType, registrationDateFrom, registrationDateTo, deregistrationDateFrom, deregistrationDateTo, svrDateFrom,
                 svrDateTo, checkupDateFrom, checkupDateTo, grz, svr, psm, color, engineModel, VIN, engineNumber, workNumber, transmissionNumber, mainAxleNumber,
@@ -602,7 +600,7 @@ namespace IS.DaldeNia.DAL.Registration
             string personName, string personNumber, string inn, string ogrn, int? enginePowerFrom, int? enginePowerTo, int? issueYearFrom, int? issueYearTo, int start, int limit, string sort, out int count, string kpp, string okatoCode, int selectTop = 1000000)
         {
             //проверяем соединение.
-            var err = _unitOfWork.ExecuteQuery<int>("SELECT 1").First();
+            _unitOfWork.ExecuteQuery<int>("SELECT 1").First();
 
             reportDate = DateHelper.EndOfDay(reportDate);
             registrationDateFrom = DateHelper.StartOfDay(registrationDateFrom);
@@ -667,16 +665,16 @@ namespace IS.DaldeNia.DAL.Registration
         public List<CarView> GetStealingRegisterCar()
         {
             var sql = "select * from fnGetStealingregisterCar()";
-            var _context = new UnitOfWork(false);
-            return (_context as UnitOfWorkBase).ExecuteQuery<CarView>(sql).ToList();
+            var unitOfWork = new UnitOfWork(false);
+            return unitOfWork.ExecuteQuery<CarView>(sql).ToList();
         }
 
 
         public List<CarView> GetStealingRegisterDiscardPsmSvrCar()
         {
             var sql = "select * from fnGetStealingRegisterDiscardPsmSvrCar()";
-            var _context = new UnitOfWork(false);
-            return (_context as UnitOfWorkBase).ExecuteQuery<CarView>(sql).ToList();
+            var unitOfWork = new UnitOfWork(false);
+            return unitOfWork.ExecuteQuery<CarView>(sql).ToList();
         }
 
         public List<CarView> GetByPersonNumber(Inspectorate inspectorate, long number, DateTime? endDate, bool onlyNotArchiveCars = false, DateTime? startDate = null)
@@ -697,15 +695,15 @@ namespace IS.DaldeNia.DAL.Registration
         /// <summary>
         /// Получить ТС по заводскому номеру и по подтвержденному талону
         /// </summary>
-        /// <param name="optionType">Тип операции</param>
+        /// <param name="operationType">Тип операции</param>
         /// <param name="workNumber">Введенный ТС</param>
         /// <param name="certificateSeries">Серия СТС от автомобиля</param>
         /// <param name="certificateNumber">Номер СТС от автомобиля</param>
         /// <param name="inspectionDate">для ТО - дата операции</param>
         /// <returns></returns>
-        public List<CarView> GetCarByWorkNumberAndSvr(long optionType, string workNumber, string certificateSeries, string certificateNumber, DateTime? inspectionDate = null, bool isShortFound = false)
+        public List<CarView> GetCarByWorkNumberAndSvr(long operationType, string workNumber, string certificateSeries, string certificateNumber, DateTime? inspectionDate = null, bool isShortFound = false)
         {
-            if (optionType == PlatformOperationTypeConsts.CheckupOperation)
+            if (operationType == PlatformOperationTypeConsts.CheckupOperation)
             {
                 if (!isShortFound)
                     return new CarViewForUSMTDAO(_unitOfWork).GetCarByWorkNumberAndSvr(workNumber, certificateSeries, certificateNumber, inspectionDate.Value);
@@ -749,10 +747,10 @@ namespace IS.DaldeNia.DAL.Registration
         /// <returns></returns>
         public List<CarView> GetForGEPSCheckupExpiredNotification()
         {
-            var optionDAO = new RegionOptionDAO(_unitOfWork) as PlatformRegionOptionDAO;
-            var fromDate = optionDAO.GetIntOption(308L);
+            var optionDAO = new RegionOptionDAO(_unitOfWork);
+            var months = optionDAO.GetIntOption(308L);
             var currDate = DateHelper.GetStartMonth(DateTime.Today);
-            var fromDT = currDate.AddMonths(-fromDate);
+            var fromDT = currDate.AddMonths(-months);
             var toDT = currDate;
             return _unitOfWork.ExecuteQuery<CarView>("SELECT * FROM vwCar WHERE IsArchive = 0 AND IsInStealing = 0 AND NextCheckupDate >= {0} AND NextCheckupDate < {1} ORDER BY IssuedGrz",
                     fromDT, toDT).ToList();

@@ -116,7 +116,7 @@ namespace IS.DaldeNia.DAL.Registration.Interface
         /// <summary>
         /// Метод выборки по номеру шасси, номеру СВР и фильтр ввида регистрации(временной/постоянной)
         /// </summary>
-        List<CarView> GetCarByWorkNumberAndSvr(long optionType, string workNumber, string certificateSeries, string certificateNumber, DateTime? inspectionDate = null, bool isShortFound = false);
+        List<CarView> GetCarByWorkNumberAndSvr(long operationType, string workNumber, string certificateSeries, string certificateNumber, DateTime? inspectionDate = null, bool isShortFound = false);
         /// <summary>
         /// Returns cars for the external export, starting from the given date.
         /// </summary>
@@ -159,7 +159,7 @@ namespace IS.DaldeNia.DAL.Registration.Interface
         /// <summary>
         /// Получение справочника Журнала регистрации(учета) ТС
         /// </summary>
-        List<CarView> GetForJournal(Inspectorate inspectorate, DateTime? startDate, DateTime? endDate, bool showChages, bool onlyGrzChange, bool registeredUniversal, bool operationInspectorate);
+        List<CarView> GetForJournal(Inspectorate inspectorate, DateTime? startDate, DateTime? endDate, bool showChanges, bool onlyGrzChange, bool registeredUniversal, bool operationInspectorate);
         /// <summary>
         /// Paged journal query. The total before paging is returned through count.
         /// </summary>

@@ -32,21 +32,21 @@ namespace IS.DaldeNia.DAL.Registration
         {
             if (entity.IsTempRegistration && !entity.IsCheckupForOtherInsp)
             {
-                var dao1 = new CheckupTempRegistrationCarOperationDAO(_unitOfWork);
-                dao1.DeleteAndCommit(entity.Id);
+                var checkupTempRegistrationDAO = new CheckupTempRegistrationCarOperationDAO(_unitOfWork);
+                checkupTempRegistrationDAO.DeleteAndCommit(entity.Id);
             }
             else if (!entity.IsTempRegistration && entity.IsCheckupForOtherInsp)
             {
-                var dao1 = new CheckupTempRegistrationCarOperationDAO(_unitOfWork);
-                dao1.DeleteAndCommit(entity.Id);
+                var checkupTempRegistrationDAO = new CheckupTempRegistrationCarOperationDAO(_unitOfWork);
+                checkupTempRegistrationDAO.DeleteAndCommit(entity.Id);
 
-                var dao2 = new TempRegistrationOperationDAO(_unitOfWork);
-                dao2.DeleteAndCommit(entity.TempRegistration_Id.Value);
+                var tempRegistrationDAO = new TempRegistrationOperationDAO(_unitOfWork);
+                tempRegistrationDAO.DeleteAndCommit(entity.TempRegistration_Id.Value);
             }
             else
             {
-                var dao1 = new CheckupRegisteredCarOperationDAO(_unitOfWork);
-                dao1.DeleteAndCommit(entity.Id);
+                var checkupRegisteredCarDAO = new CheckupRegisteredCarOperationDAO(_unitOfWork);
+                checkupRegisteredCarDAO.DeleteAndCommit(entity.Id);
             }
         }
 
@@ -80,18 +80,18 @@ namespace IS.DaldeNia.DAL.Registration
         {
             dateFrom = dateFrom.StartOfDay();
             dateTo = dateTo.EndOfDay();
-            string allCheckupSql = "SELECT * FROM vwCheckupOperationRegister WHERE ({0} IS NULL OR Inspectorate_Id={0}) AND ({1} IS NULL OR OperationDate<={1}) AND ({2} IS NULL OR OperationDate>={2}) ";
+            string query = "SELECT * FROM vwCheckupOperationRegister WHERE ({0} IS NULL OR Inspectorate_Id={0}) AND ({1} IS NULL OR OperationDate<={1}) AND ({2} IS NULL OR OperationDate>={2}) ";
             if (!string.IsNullOrWhiteSpace(search))
             {
-                allCheckupSql += search;
+                query += search;
             }
             if (isAllCheckup == null || isAllCheckup != true)
-                allCheckupSql += " AND CheckupSerie IS NOT NULL AND CheckupNumber IS NOT NULL ";
+                query += " AND CheckupSerie IS NOT NULL AND CheckupNumber IS NOT NULL ";
 
 
-            count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + allCheckupSql + ") t", Inspectorate_Id, dateTo, dateFrom).First();
+            count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + query + ") t", Inspectorate_Id, dateTo, dateFrom).First();
             return _unitOfWork.ExecuteQuery<CheckupOperationView>(
-                GetPaging(allCheckupSql, start, limit, sort),
+                GetPaging(query, start, limit, sort),
                     new object[] { Inspectorate_Id, dateTo, dateFrom }).ToList();
         }
 

@@ -38,32 +38,32 @@ namespace IS.DaldeNia.DAL.Registration
 
             if (entity.IsTempRegistration)
             {
-                var dao1 = new CheckupTempRegistrationCarOperationDAO(_unitOfWork);
-                dao1.DeleteAndCommit(entity.Id);
+                var checkupTempRegistrationDAO = new CheckupTempRegistrationCarOperationDAO(_unitOfWork);
+                checkupTempRegistrationDAO.DeleteAndCommit(entity.Id);
             }
             else
             {
-                var dao1 = new CheckupRegisteredCarOperationDAO(_unitOfWork);
-                dao1.DeleteAndCommit(entity.Id);
+                var checkupRegisteredCarDAO = new CheckupRegisteredCarOperationDAO(_unitOfWork);
+                checkupRegisteredCarDAO.DeleteAndCommit(entity.Id);
             }
 
         }
 
-        public List<CheckupOperationView> GetByCarIdOrGRZ(long Car_Id, string grz, string workNumber, long? personNumber, DateTime? registartionDate, DateTime? deregistrationDate)
+        public List<CheckupOperationView> GetByCarIdOrGRZ(long Car_Id, string grz, string workNumber, long? personNumber, DateTime? registrationDate, DateTime? deregistrationDate)
         {
-            registartionDate = registartionDate.StartOfDay();
+            registrationDate = registrationDate.StartOfDay();
             return _unitOfWork.ExecuteQuery<CheckupOperationView>(
                     @"SELECT Id, Operation_Id, OperationType_Id, Inspectorate_Id, SpecialDocumentSerie, SpecialDocumentNumber, ActSerieNumber, OperationDate, NextCheckupDate, Note, Car_Id,IsCheckupForOtherInsp, IsTempRegistration, SpecialMarks, ResultName,CheckupResultId,InspectorName, CheckupPerformedInspectorName,InspectorateCode,TempRegistration_Id,NumberOfAct, CarOperation_Id, WorkNumber
                 FROM " + viewName + " WHERE ((Car_Id IS NOT NULL AND Car_Id = @p0) AND OperationDate >= ISNULL(@p4, OperationDate)) " +
                           @"OR ((Car_Id IS NULL AND grz = @p1) AND OperationDate >= ISNULL(@p4, OperationDate) AND (@p5 IS NULL OR OperationDate < @p5)) " +
                           @"OR ((Grz IS NULL AND WorkNumber = @p2 AND PersonNumber = @p3) AND (@p5 IS NULL OR OperationDate < @p5)) " +@"ORDER BY " + orderBy,
-                    new object[] { Car_Id, grz, workNumber, personNumber, registartionDate, deregistrationDate })
+                    new object[] { Car_Id, grz, workNumber, personNumber, registrationDate, deregistrationDate })
                 .ToList();
         }
 
-        public CheckupOperationView GetLastCheckup(long carId, string grz, string workNUmber, long? personNumber, DateTime? operationDate)
+        public CheckupOperationView GetLastCheckup(long carId, string grz, string workNumber, long? personNumber, DateTime? operationDate)
         {
-            var res = GetByCarIdOrGRZ(carId, grz, workNUmber, personNumber, null, null).OrderBy(x => x.OperationDate).Where(x => x.OperationDate < operationDate).LastOrDefault();
+            var res = GetByCarIdOrGRZ(carId, grz, workNumber, personNumber, null, null).OrderBy(x => x.OperationDate).Where(x => x.OperationDate < operationDate).LastOrDefault();
             if (res != null)
             {
                 var docs = new OperationSpecialDocumentDAO(this._unitOfWork).GetByOperationId(res.Id);
@@ -90,8 +90,7 @@ namespace IS.DaldeNia.DAL.Registration
                     if (System.DateTime.Compare(Convert.ToDateTime(allListDocuments.ElementAt(max).OperationDate), Convert.ToDateTime(allListDocuments.ElementAt(i).OperationDate)) < 0)
                         max = i;
                 }
-                var c = allListDocuments.ElementAt(max);
-                return c;
+                return allListDocuments.ElementAt(max);
             }
             return new CheckupOperationView();
         }

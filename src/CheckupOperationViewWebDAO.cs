@@ -25,20 +25,20 @@ namespace IS.DaldeNia.DAL.Registration
         /// <param name="grz">ГРЗ.</param>
         /// <param name="workNumber">Заводской номер.</param>
         /// <param name="personNumber">Номер владельца.</param>
-        /// <param name="registartionDate">Дата регистрации.</param>
+        /// <param name="registrationDate">Дата регистрации.</param>
         /// <param name="deregistrationDate">Дата снятия с учета.</param>
         /// <param name="sort">Строка сортировки.</param>
-        /// <param name="v">Сортировка по умолчанию.</param>
+        /// <param name="defaultSort">Сортировка по умолчанию.</param>
         /// <param name="searchDictionary">Строка поиска для фильтра вида Colonka=0350 AND Colonka2 LIKE 4333.</param>
         /// <param name="searchTypeDictionary">Маска поиска для фильтра как Колонка - Тип Поиска как [NumberColumn]->[LikeType].</param>
         /// <returns>Список операций осмотра.</returns>
-        public List<CheckupOperationView> GetByCarIdOrGRZ(long car_Id, string grz, string workNumber, long? personNumber, DateTime? registartionDate, DateTime? deregistrationDate, string sort, string v, Dictionary<string, SearchItem> searchDictionary, Dictionary<string, string> searchTypeDictionary)
+        public List<CheckupOperationView> GetByCarIdOrGRZ(long car_Id, string grz, string workNumber, long? personNumber, DateTime? registrationDate, DateTime? deregistrationDate, string sort, string defaultSort, Dictionary<string, SearchItem> searchDictionary, Dictionary<string, string> searchTypeDictionary)
         {
-            registartionDate = registartionDate.StartOfDay();
+            registrationDate = registrationDate.StartOfDay();
             deregistrationDate = deregistrationDate.StartOfDay();
             return this._unitOfWork.ExecuteQuery<CheckupOperationView>(@"SELECT Id, Operation_Id, Inspectorate_Id, SpecialDocumentSerie, OperationTypeName,
                 SpecialDocumentNumber, ActSerieNumber, OperationDate, NextCheckupDate, Note, Car_Id,IsCheckupForOtherInsp, IsTempRegistration, SpecialMarks, ResultName,CheckupResultId,InspectorName, CheckupPerformedInspectorName,InspectorateCode,TempRegistration_Id,NumberOfAct AS CheckupNumberOfAct 
-                FROM " + viewName + @" WHERE ((Car_Id IS NOT NULL AND Car_Id = @p0) AND OperationDate >= @p4) OR ((Car_Id IS NULL AND grz = @p1) AND OperationDate >= @p4 AND (@p5 IS NULL OR OperationDate < @p5)) OR ((Grz IS NULL AND WorkNumber = @p2 AND PersonNumber = @p3) AND (@p5 IS NULL OR OperationDate < @p5)) ORDER BY " + orderBy, new object[] { car_Id, grz, workNumber, personNumber, registartionDate, deregistrationDate }).ToList().WhereDynamic(searchDictionary, searchTypeDictionary).OrderDynamic(sort, v).ToList();
+                FROM " + viewName + @" WHERE ((Car_Id IS NOT NULL AND Car_Id = @p0) AND OperationDate >= @p4) OR ((Car_Id IS NULL AND grz = @p1) AND OperationDate >= @p4 AND (@p5 IS NULL OR OperationDate < @p5)) OR ((Grz IS NULL AND WorkNumber = @p2 AND PersonNumber = @p3) AND (@p5 IS NULL OR OperationDate < @p5)) ORDER BY " + orderBy, new object[] { car_Id, grz, workNumber, personNumber, registrationDate, deregistrationDate }).ToList().WhereDynamic(searchDictionary, searchTypeDictionary).OrderDynamic(sort, defaultSort).ToList();
         }
     }
 }

@@ -28,16 +28,16 @@ namespace IS.DaldeNia.DAL.Registration
                 {
                     isCheckedStr = "CAST(CASE WHEN Id IN(" + String.Join(",", listSelectedIds) + ")THEN 1 ELSE 0 END AS BIT ) AS IsChecked, ";
                 }
-                var isArchive = IsArchive ? "AND DeregistrationDate < {1}" : "AND (DeregistrationDate >= {1} OR DeregistrationDate IS NULL)";
+                var archiveFilter = IsArchive ? "AND DeregistrationDate < {1}" : "AND (DeregistrationDate >= {1} OR DeregistrationDate IS NULL)";
 
-                var tViewName = "SELECT " + isCheckedStr + "* FROM " + viewName + " WHERE PersonNumber = {0} " + isArchive + " AND IsCheckup = 1";
-                tViewName = "SELECT * FROM (" + tViewName + ") t WHERE 1 = 1 " + (!String.IsNullOrWhiteSpace(search) ? search : String.Empty);
+                var query = "SELECT " + isCheckedStr + "* FROM " + viewName + " WHERE PersonNumber = {0} " + archiveFilter + " AND IsCheckup = 1";
+                query = "SELECT * FROM (" + query + ") t WHERE 1 = 1 " + (!String.IsNullOrWhiteSpace(search) ? search : String.Empty);
 
                 nowDateTime = nowDateTime.EndOfDay();
-                listIds = this._unitOfWork.ExecuteQuery<long>($@"SELECT Id FROM ({tViewName}) t", new object[] { personNumber, nowDateTime }).ToList();
+                listIds = this._unitOfWork.ExecuteQuery<long>($@"SELECT Id FROM ({query}) t", new object[] { personNumber, nowDateTime }).ToList();
 
                 count = new TotalCounterBase() { Count = listIds.Count };
-                return count.Count > 0 ? this._unitOfWork.ExecuteQuery<TempRegistrationView>(GetPagingWithIndex(tViewName, start, limit, sort), new object[] { personNumber, nowDateTime }).ToList() : new List<TempRegistrationView>();
+                return count.Count > 0 ? this._unitOfWork.ExecuteQuery<TempRegistrationView>(GetPagingWithIndex(query, start, limit, sort), new object[] { personNumber, nowDateTime }).ToList() : new List<TempRegistrationView>();
             }
             catch (Exception error)
             {

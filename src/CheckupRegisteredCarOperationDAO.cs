@@ -124,9 +124,9 @@ namespace IS.DaldeNia.DAL.Registration
             long? carOperationId = currentOperation.CarOperation_Id;
             if (carOperationId.HasValue)
             {
-                var _carOperationDAO = new CarOperationDAO(_unitOfWork);
+                var carOperationDAO = new CarOperationDAO(_unitOfWork);
                 //Рассчитать Car_Id
-                long carId = _carOperationDAO.GetCarIdByCarOperationId(carOperationId.Value);
+                long carId = carOperationDAO.GetCarIdByCarOperationId(carOperationId.Value);
                 //Update Car
                 _unitOfWork.ExecuteCommand(@"UPDATE CarSet SET Number = Number WHERE Id = {0}", carId);
             }

@@ -22,8 +22,8 @@ namespace IS.DaldeNia.DAL.Registration
             var result = DbSet.Include(x => x.OperationType).Include(x => x.CheckupResult).Include(x => x.Inspector).Single(x => x.Id == id);
             
             //PaymentDocument
-            var paymentDocumentTempRegistrationDAO = new OperationSpecialDocumentDAO(_unitOfWork);
-            paymentDocumentTempRegistrationDAO.Load(id);
+            var operationSpecialDocumentDAO = new OperationSpecialDocumentDAO(_unitOfWork);
+            operationSpecialDocumentDAO.Load(id);
 
             var paidActionDAO = new PaidActionDAO(_unitOfWork);
             paidActionDAO.Load(id);
@@ -88,8 +88,8 @@ namespace IS.DaldeNia.DAL.Registration
             // Documents are loaded only when an inspection exists.
             if (checkup != null)
             {
-                var paymentDocumentTempRegistrationDAO = new OperationSpecialDocumentDAO(_unitOfWork);
-                paymentDocumentTempRegistrationDAO.Load(checkup.Id);
+                var operationSpecialDocumentDAO = new OperationSpecialDocumentDAO(_unitOfWork);
+                operationSpecialDocumentDAO.Load(checkup.Id);
             }
         }
         

@@ -29,7 +29,7 @@ namespace IS.DaldeNia.DAL.Registration.Helper
                 // service code is checked by plate.
                 if (EPGUServiceCodeConsts.RegistrationList.Exists(x => x == argument.ServiceCode))//регистрация
                 {
-                    EPGUCarRegistrationStatement TransportData = new EPGUCarRegistrationStatement
+                    EPGUCarRegistrationStatement statement = new EPGUCarRegistrationStatement
                     {
                         WorkNumber = argument.WorkNumber,
                         EngineNumber = argument.EngineNumber,
@@ -42,18 +42,18 @@ namespace IS.DaldeNia.DAL.Registration.Helper
                     string checkWorknumberMsg = null;
                     // Each check writes to the same message variable, so only the results are used
                     // afterwards.
-                    var checkWorknumberResult = carOperationDAO.CheckNumbersWithoutStealing(TransportData, "WorkNumber", out checkWorknumberMsg);
+                    var checkWorknumberResult = carOperationDAO.CheckNumbersWithoutStealing(statement, "WorkNumber", out checkWorknumberMsg);
 
-                    var checkEngineResult = carOperationDAO.CheckNumbersWithoutStealing(TransportData, "EngineNumber", out checkWorknumberMsg);
-                    var checkTransmissionResult = carOperationDAO.CheckNumbersWithoutStealing(TransportData, "TransmissionNumber", out checkWorknumberMsg);
-                    var checkMainAxleResult = carOperationDAO.CheckNumbersWithoutStealing(TransportData, "MainAxleNumber", out checkWorknumberMsg);
-                    var checkOtherAxleResult = carOperationDAO.CheckNumbersWithoutStealing(TransportData, "OtherAxleNumbers", out checkWorknumberMsg);
+                    var checkEngineResult = carOperationDAO.CheckNumbersWithoutStealing(statement, "EngineNumber", out checkWorknumberMsg);
+                    var checkTransmissionResult = carOperationDAO.CheckNumbersWithoutStealing(statement, "TransmissionNumber", out checkWorknumberMsg);
+                    var checkMainAxleResult = carOperationDAO.CheckNumbersWithoutStealing(statement, "MainAxleNumber", out checkWorknumberMsg);
+                    var checkOtherAxleResult = carOperationDAO.CheckNumbersWithoutStealing(statement, "OtherAxleNumbers", out checkWorknumberMsg);
                     // The VIN is checked through CarDAO against a Car entity, not through the
                     // operation statement.
-                    Car transportData = new Car() { VIN = argument.VIN };
+                    Car car = new Car() { VIN = argument.VIN };
                     CarDAO carDAO = new CarDAO(unitOfWork);
-                    string cerDAOMsg = null;
-                    var checkCarVinResult = carDAO.CheckNumbersWithoutStealing(transportData, "VIN", out cerDAOMsg);
+                    string checkCarVinMsg = null;
+                    var checkCarVinResult = carDAO.CheckNumbersWithoutStealing(car, "VIN", out checkCarVinMsg);
                     // The order of this array sets priority: the first non-null result without a
                     // deregistration date is returned.
                     var checkResults = new object[] { checkWorknumberResult, checkEngineResult, checkTransmissionResult, checkMainAxleResult, checkOtherAxleResult, checkCarVinResult };

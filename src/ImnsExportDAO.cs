@@ -65,7 +65,7 @@ namespace IS.DaldeNia.DAL.Registration
         public List<ImnsExport> UpdateImnsExportError(CarImnsImportProtocol protocol)
         {
 
-            if(protocol.Document.InfoProtocol.Sign == string.Format("0{0}", 1))
+            if(protocol.Document.InfoProtocol.Sign == "01")
                 return null;
              
             // Errors tagged "СлужЧасть" concern the file as a whole, not a single record, and are
@@ -75,36 +75,35 @@ namespace IS.DaldeNia.DAL.Registration
                             x => x.IdentityError == "СлужЧасть").ToList();
 
             var result = new List<ImnsExport>();
-            var StringBulder = new StringBuilder();
+            var sharedMessage = new StringBuilder();
 
             if(errorsfortransport.Count > 0)
             {
 
                 foreach (var error in errorsfortransport)
                 {
-                    StringBulder.Append(error.TextMessageError + ".\r\n" + "Элемент: \"" + error.ErrorElement + "\"." +
+                    sharedMessage.Append(error.TextMessageError + ".\r\n" + "Элемент: \"" + error.ErrorElement + "\"." +
                         "\r\n" + "Значение \"" + error.InvalidValueElement + "\"\r\n");
                 }
 
                 //Ответка в которой сообщение протокол со сообщением о формат контроле, находится в том же фале,
                 //что и документ в целом
-                if (protocol.Document.InfoProtocol.Sign == string.Format("0{0}", 2))
+                if (protocol.Document.InfoProtocol.Sign == "02")
                 {
 
                     // With sign "02", every export record from the named file that has a
                     // Document_Id receives the shared message.
-                    var imn = DbSetView.Where(x => x.Document_Id != null && x.FileName == protocol.Document.InfoProtocol.FileName)
-                        .Select(d => d).ToList();
+                    var fileRecords = DbSetView.Where(x => x.Document_Id != null && x.FileName == protocol.Document.InfoProtocol.FileName).ToList();
 
-                    foreach (var item in imn)
+                    foreach (var item in fileRecords)
                     {
-                        item.Error = StringBulder.ToString();
+                        item.Error = sharedMessage.ToString();
 
                         item.DateImportProtocol = DateTime.Now;
                         item.DateAccept = protocol.Document.InfoProtocol.DateExportFile;
                         item.IsErrorCorrected = false;
                     }
-                    result = imn;
+                    result = fileRecords;
                 }
                else
                 {
@@ -112,7 +111,7 @@ namespace IS.DaldeNia.DAL.Registration
                     // is added to the error text of every record returned.
                     result = UpdateImnsExportError(protocol.Document);
                     foreach (var item in result)
-                        item.Error += "\r\n" + StringBulder.ToString();
+                        item.Error += "\r\n" + sharedMessage.ToString();
                 }
             }
             else

@@ -45,20 +45,20 @@ namespace IS.DaldeNia.DAL.Registration
             // All active insurers from every inspectorate are read, without the Inspectorate
             // include.
             var list = DbSet.Where(x => x.IsActive).ToList();
-            var list2 = new List<InsuranceCompany>();
+            var distinctList = new List<InsuranceCompany>();
 
             foreach (var item in list)
             {
                 // Duplicates are removed by exact Name, keeping the first row met. The order is
                 // whatever the database returns, so which inspectorate's row survives is not
                 // fixed.
-                if (!list2.Any(x => x.Name == item.Name))
+                if (!distinctList.Any(x => x.Name == item.Name))
                 {
-                    list2.Add(item);
+                    distinctList.Add(item);
                 }
             }
 
-            return list2;
+            return distinctList;
         }
 
         /// <summary>

@@ -31,23 +31,23 @@ namespace IS.DaldeNia.DAL.Registration
     {
       // Prefers the removal entered by the current user's inspectorate; if none matches, any
       // removal is used, and null is returned when the lease has none.
-      var val = item.LeasingRemoval.Where(x => x.Inspectorate_Id == Current.Inspectorate_Id).FirstOrDefault();
-      return val ?? item.LeasingRemoval.FirstOrDefault();
+      var currentRemoval = item.LeasingRemoval.Where(x => x.Inspectorate_Id == Current.Inspectorate_Id).FirstOrDefault();
+      return currentRemoval ?? item.LeasingRemoval.FirstOrDefault();
     }
 
     public override void DeleteAndCommit(long id)
     {
-      Leasing obj = GetByIdWithCar(id);
+      Leasing leasing = GetByIdWithCar(id);
       // A no-op update on the car row puts it into the same transaction before the lease is
       // deleted, so database triggers on CarSet fire and writers on that car are held off; it runs
       // while the car is still loaded.
-      _unitOfWork.ExecuteCommand("UPDATE CarSet SET Number = Number WHERE Id = {0}", obj.Car.Id);
+      _unitOfWork.ExecuteCommand("UPDATE CarSet SET Number = Number WHERE Id = {0}", leasing.Car.Id);
       base.DeleteAndCommit(id);
       // Scans are linked only by Object_Id and the "Leasing" type string, with no foreign key, so
       // they are not cascaded and are removed here by hand, then saved in a second commit.
-      foreach (Photocopy _PhotocopyCurrent in _unitOfWork.DbSet<Photocopy>().Where(x => x.Object_Id == id && x.ObjectType == "Leasing").ToList())
+      foreach (Photocopy photocopy in _unitOfWork.DbSet<Photocopy>().Where(x => x.Object_Id == id && x.ObjectType == "Leasing").ToList())
       {
-        _unitOfWork.DbSet<Photocopy>().Remove(_PhotocopyCurrent);
+        _unitOfWork.DbSet<Photocopy>().Remove(photocopy);
       }
       _unitOfWork.SaveChanges();
     }

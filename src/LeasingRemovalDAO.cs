@@ -15,10 +15,10 @@ namespace IS.DaldeNia.DAL.Registration
 
         public override void DeleteAndCommit(long id)
         {
-            var ldrId = DbSet.Where(x => x.Id == id).First().Leasing_Id;
-            if (ldrId.HasValue)
+            var leasingId = DbSet.Where(x => x.Id == id).First().Leasing_Id;
+            if (leasingId.HasValue)
             {
-                var carId = new LeasingDAO(_unitOfWork).GetByIdWithCar(ldrId.Value).Car.Id;
+                var carId = new LeasingDAO(_unitOfWork).GetByIdWithCar(leasingId.Value).Car.Id;
                 _unitOfWork.ExecuteCommand("UPDATE CarSet SET Number = Number WHERE Id = {0}", carId);
             }
             base.DeleteAndCommit(id);

@@ -102,15 +102,15 @@ namespace IS.DaldeNia.DAL.Registration
 
             // Filtering, sorting and paging run on the merged list, so the other-inspectorate rows
             // are counted and paged together with the owner's cars.
-            var list2 = list
+            var filteredList = list
                 .WhereDynamic(searchBy, searchByType)
                 .OrderDynamic(sortBy, defaultSortBy)
                 .ToList();
             
-            count = list2.Count();
-            list2 = list2.Skip((page - 1) * limit).Take(limit).ToList();
+            count = filteredList.Count();
+            filteredList = filteredList.Skip((page - 1) * limit).Take(limit).ToList();
 
-            return list2;
+            return filteredList;
         }
     }
 }

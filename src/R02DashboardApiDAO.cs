@@ -18,8 +18,6 @@ namespace IS.DaldeNia.DAL.Registration
             try
             {
 
-                string markGroupWhere = string.Empty;
-
                 //Проверяем группу марок
                 if (markGroup_Id.HasValue)
                 {
@@ -40,11 +38,11 @@ namespace IS.DaldeNia.DAL.Registration
             try
             {
                 string markGroupWhere = string.Empty;
-                string inspectortaeWhere = string.Empty;
+                string inspectorateWhere = string.Empty;
 
                 //Формируем условия поиска
                 if (markGroup_Id.HasValue) markGroupWhere = generateMarkGroupSql(markGroup_Id);
-                if (inspectorate_id.HasValue) inspectortaeWhere = @" AND c.Inspectorate_Id = {1}";
+                if (inspectorate_id.HasValue) inspectorateWhere = @" AND c.Inspectorate_Id = {1}";
 
 
                 return _unitOfWork.ExecuteQuery<R02DashboardCheckupByInspectorateView>(
@@ -62,7 +60,7 @@ JOIN
 WHERE 
     i.Code <> 0 
     AND ch.IsCheckupInOtherRegion = 0
-    AND YEAR(ch.OperationDate) = {2} " + markGroupWhere + inspectortaeWhere
+    AND YEAR(ch.OperationDate) = {2} " + markGroupWhere + inspectorateWhere
                     , markGroup_Id, inspectorate_id, DateTime.Now.Year).ToList();
             }
             catch (Exception exc)
@@ -76,11 +74,11 @@ WHERE
             try
             {
                 string markGroupWhere = string.Empty;
-                string inspectortaeWhere = string.Empty;
+                string inspectorateWhere = string.Empty;
 
                 //Формируем условия поиска
                 if (markGroup_Id.HasValue) markGroupWhere = generateMarkGroupSql(markGroup_Id);
-                if (inspectorate_id.HasValue) inspectortaeWhere = @" AND c.Inspectorate_Id = {1}";
+                if (inspectorate_id.HasValue) inspectorateWhere = @" AND c.Inspectorate_Id = {1}";
 
                 return _unitOfWork.ExecuteQuery<R02DashboardCarByGroupView>(
                     @"SELECT 
@@ -93,7 +91,7 @@ JOIN
 JOIN 
     vwMarkGroup mg(NOLOCK) ON mg.CarName_Id = m.CarName_Id
 WHERE 
-    c.IsArchive = 0 " + markGroupWhere + inspectortaeWhere +
+    c.IsArchive = 0 " + markGroupWhere + inspectorateWhere +
 " GROUP BY c.IssueYear ORDER BY c.IssueYear"
                     , markGroup_Id, inspectorate_id).ToList();
             }
@@ -108,11 +106,11 @@ WHERE
             try
             {
                 string markGroupWhere = string.Empty;
-                string inspectortaeWhere = string.Empty;
+                string inspectorateWhere = string.Empty;
 
                 //Формируем условия поиска
                 if (markGroup_Id.HasValue) markGroupWhere = generateMarkGroupSql(markGroup_Id);
-                if (inspectorate_id.HasValue) inspectortaeWhere = @" AND c.Inspectorate_Id = {1}";
+                if (inspectorate_id.HasValue) inspectorateWhere = @" AND c.Inspectorate_Id = {1}";
 
                 return _unitOfWork.ExecuteQuery<R02DashboardCarByGroupView>(
                     @"SELECT 
@@ -132,7 +130,7 @@ FROM(
     JOIN 
         vwMarkGroup mg(NOLOCK) ON mg.CarName_Id = m.CarName_Id
     WHERE 
-        c.IsArchive = 0 " + markGroupWhere + inspectortaeWhere + @") t
+        c.IsArchive = 0 " + markGroupWhere + inspectorateWhere + @") t
 GROUP BY GroupValue ORDER BY GroupValue"
                     , markGroup_Id, inspectorate_id).ToList();
             }
@@ -147,11 +145,11 @@ GROUP BY GroupValue ORDER BY GroupValue"
             try
             {
                 string markGroupWhere = string.Empty;
-                string inspectortaeWhere = string.Empty;
+                string inspectorateWhere = string.Empty;
 
                 //Формируем условия поиска
                 if (markGroup_Id.HasValue) markGroupWhere = generateMarkGroupSql(markGroup_Id);
-                if (inspectorate_id.HasValue) inspectortaeWhere = @" AND c.Inspectorate_Id = {1}";
+                if (inspectorate_id.HasValue) inspectorateWhere = @" AND c.Inspectorate_Id = {1}";
 
                 return _unitOfWork.ExecuteQuery<R02DashboardCarByGroupView>(
                     @"SELECT 
@@ -164,7 +162,7 @@ JOIN
 JOIN 
     vwMarkGroup mg(NOLOCK) ON mg.CarName_Id = m.CarName_Id
 WHERE 
-    c.IsArchive = 0 " + markGroupWhere + inspectortaeWhere +
+    c.IsArchive = 0 " + markGroupWhere + inspectorateWhere +
 " GROUP BY ISNULL(c.Category, 'НЕ УКАЗАНА') ORDER BY ISNULL(c.Category, 'НЕ УКАЗАНА')"
                     , markGroup_Id, inspectorate_id).ToList();
             }
@@ -179,11 +177,11 @@ WHERE
             try
             {
                 string markGroupWhere = string.Empty;
-                string inspectortaeWhere = string.Empty;
+                string inspectorateWhere = string.Empty;
 
                 //Формируем условия поиска
                 if (markGroup_Id.HasValue) markGroupWhere = generateMarkGroupSql(markGroup_Id);
-                if (inspectorate_id.HasValue) inspectortaeWhere = @" AND c.Inspectorate_Id = {1}";
+                if (inspectorate_id.HasValue) inspectorateWhere = @" AND c.Inspectorate_Id = {1}";
 
                 //Если за текущий год, то тянем данные из таблицы car, так как есть более свежие данные по техосмотрам
                 if (year == DateTime.Now.Year)
@@ -205,7 +203,7 @@ JOIN
 JOIN 
     vwMarkGroup mg(NOLOCK) ON mg.CarName_Id = m.CarName_Id
 WHERE 
-    c.IsArchive = 0 " + markGroupWhere + inspectortaeWhere, markGroup_Id, inspectorate_id, year - 10).ToList();
+    c.IsArchive = 0 " + markGroupWhere + inspectorateWhere, markGroup_Id, inspectorate_id, year - 10).ToList();
                 }
                 //иначе из таблицы истории statactionarycarhistory
                 else
@@ -227,7 +225,7 @@ JOIN
 JOIN 
     vwMarkGroup mg(NOLOCK) ON mg.CarName_Id = m.CarName_Id
 WHERE 
-    c.IsArchive = 0 " + markGroupWhere + inspectortaeWhere, markGroup_Id, inspectorate_id, year, year - 10, new DateTime(year,12,31)).ToList();
+    c.IsArchive = 0 " + markGroupWhere + inspectorateWhere, markGroup_Id, inspectorate_id, year, year - 10, new DateTime(year,12,31)).ToList();
                 }
             }
             catch (Exception exc)

@@ -169,14 +169,14 @@ SELECT OperationCount FROM [dbo].[fnReportOperation] ({0}, {1}, {2}, {3}) WHERE 
         {
             try
             {
-                var count = _unitOfWork.ExecuteQuery<decimal?>(@"
+                var sum = _unitOfWork.ExecuteQuery<decimal?>(@"
 SELECT OperationSum FROM [dbo].[fnReportOperation] ({0}, {1}, {2}, {3}) WHERE GroupNumber = 11 AND RowNumber = 0",
                     inspectorate_id,
                     dateFrom,
                     dateTo,
                     personGroup).FirstOrDefault();
 
-                return count.GetValueOrDefault();
+                return sum.GetValueOrDefault();
             }
             catch (Exception ex)
             {

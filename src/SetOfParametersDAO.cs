@@ -61,42 +61,42 @@ namespace IS.DaldeNia.DAL.Registration
         /// <summary>
         /// Сохраняет конфигурацию параметров
         /// </summary>
-        /// <param name="s"></param>
-        public void SaveConfiguration(SetOfParameters s)
+        /// <param name="template"></param>
+        public void SaveConfiguration(SetOfParameters template)
         {
             // Copies only name, note and parameters into a new entity; the inspectorate is looked
             // up again so the row links to the existing record instead of adding one.
-            SetOfParameters param = _unitOfWork.DbSet<SetOfParameters>().Create();
+            SetOfParameters newTemplate = _unitOfWork.DbSet<SetOfParameters>().Create();
 
-            param.Name = s.Name;
-            param.Note = s.Note;
-            param.Parameters = s.Parameters;
-            param.Inspectorate = _unitOfWork.DbSet<Inspectorate>().First(x => x.Id == s.Inspectorate.Id);
+            newTemplate.Name = template.Name;
+            newTemplate.Note = template.Note;
+            newTemplate.Parameters = template.Parameters;
+            newTemplate.Inspectorate = _unitOfWork.DbSet<Inspectorate>().First(x => x.Id == template.Inspectorate.Id);
 
-            _unitOfWork.DbSet<SetOfParameters>().Add(param);
+            _unitOfWork.DbSet<SetOfParameters>().Add(newTemplate);
             _unitOfWork.SaveChanges();
         }
 
         /// <summary>
         /// Переписывает конфигурацию параметров
         /// </summary>
-        /// <param name="s"></param>
-        public void ReSaveConfiguration(SetOfParameters s)
+        /// <param name="template"></param>
+        public void ReSaveConfiguration(SetOfParameters template)
         {
             // The template to replace is matched by name and note within the template's inspectorate;
             // First throws when none exists. Removal and insertion are stored by the single
             // SaveChanges below.
-            _unitOfWork.DbSet<SetOfParameters>().Remove(_unitOfWork.DbSet<SetOfParameters>().First(x => x.Name == s.Name &&
-                                                                        x.Note == s.Note && x.Inspectorate.Id == s.Inspectorate.Id));
+            _unitOfWork.DbSet<SetOfParameters>().Remove(_unitOfWork.DbSet<SetOfParameters>().First(x => x.Name == template.Name &&
+                                                                        x.Note == template.Note && x.Inspectorate.Id == template.Inspectorate.Id));
 
-            SetOfParameters param = _unitOfWork.DbSet<SetOfParameters>().Create();
+            SetOfParameters newTemplate = _unitOfWork.DbSet<SetOfParameters>().Create();
 
-            param.Name = s.Name;
-            param.Note = s.Note;
-            param.Parameters = s.Parameters;
-            param.Inspectorate = _unitOfWork.DbSet<Inspectorate>().First(x => x.Id == s.Inspectorate.Id);
+            newTemplate.Name = template.Name;
+            newTemplate.Note = template.Note;
+            newTemplate.Parameters = template.Parameters;
+            newTemplate.Inspectorate = _unitOfWork.DbSet<Inspectorate>().First(x => x.Id == template.Inspectorate.Id);
 
-            _unitOfWork.DbSet<SetOfParameters>().Add(param);
+            _unitOfWork.DbSet<SetOfParameters>().Add(newTemplate);
             _unitOfWork.SaveChanges();
         }
     }

@@ -68,15 +68,15 @@ namespace IS.DaldeNia.DAL.Registration
         {
             // Takes the first attached special document of the transit type. The type id comes
             // from the foreign key, or from the navigation property when the key is not set.
-            OperationSpecialDocument serie = operation.OperationSpecialDocument.Where(x => (x.SpecialDocumentType_Id ?? x.SpecialDocumentType.Id) == Platform.Core.Data.Consts.PlatformSpecialDocumentTypeConsts.Transit).FirstOrDefault();
+            OperationSpecialDocument transitDocument = operation.OperationSpecialDocument.Where(x => (x.SpecialDocumentType_Id ?? x.SpecialDocumentType.Id) == Platform.Core.Data.Consts.PlatformSpecialDocumentTypeConsts.Transit).FirstOrDefault();
 
             // Series, number and code are copied onto the operation from the transit document's
             // block.
-            if (serie != null)
+            if (transitDocument != null)
             {
-                operation.TransitSerie = serie.SpecialDocument.SpecialDocumentBlock.Serie;
-                operation.TransitNumber = serie.SpecialDocument.Number;
-                operation.TransitCode = serie.SpecialDocument.SpecialDocumentBlock.InternalSubtype.Code;
+                operation.TransitSerie = transitDocument.SpecialDocument.SpecialDocumentBlock.Serie;
+                operation.TransitNumber = transitDocument.SpecialDocument.Number;
+                operation.TransitCode = transitDocument.SpecialDocument.SpecialDocumentBlock.InternalSubtype.Code;
             }
             else
             {
@@ -109,15 +109,15 @@ namespace IS.DaldeNia.DAL.Registration
                 foreach (CarView carView in cars)
                 {
                     // Car_Id.Value assumes every view row returned for the PSM carries a car id.
-                    CarDeregistrationOperation current2 = derOperDAO.GetByCarId(carView.Car_Id.Value);
-                    if (current2 == null)
+                    CarDeregistrationOperation deregistration = derOperDAO.GetByCarId(carView.Car_Id.Value);
+                    if (deregistration == null)
                         continue;
 
                     // Only the calendar date is compared and the time of day is ignored. Both
                     // operation dates must have values.
-                    if (current2.OperationDate.Value.Year == current.OperationDate.Value.Year
-                        && current2.OperationDate.Value.Month == current.OperationDate.Value.Month
-                        && current2.OperationDate.Value.Day == current.OperationDate.Value.Day)
+                    if (deregistration.OperationDate.Value.Year == current.OperationDate.Value.Year
+                        && deregistration.OperationDate.Value.Month == current.OperationDate.Value.Month
+                        && deregistration.OperationDate.Value.Day == current.OperationDate.Value.Day)
                     {
                         // Runs SQL directly against the car row. The break means only the first
                         // car deregistered on the same day as this issuance is updated.

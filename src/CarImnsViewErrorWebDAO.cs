@@ -60,11 +60,9 @@ namespace IS.DaldeNia.DAL.Registration
             DateTime? minDate = _unitOfWork.DbSet<ImnsExport>().Where(c => c.DateImportProtocol >= beginDate && c.DateImportProtocol <= endDate).Min(p => p.DateOperation);
 
             string sqlResult = string.Empty;
-            string selectedIds = string.Empty;
 
-            selectedIds = String.Join("', '", selectedItems);
             sqlResult = @"SELECT * from fnReportCarImnsProtocol({0}, {1}, {2}, {3}, {4}, {5}) WHERE 1=1 ";
-            if (!string.IsNullOrWhiteSpace(selectedIds))
+            if (selectedItems.Any())
                 sqlResult = sqlResult + "AND Id IN (" + String.Join(", ", selectedItems.Select((x, i) => "{" + (i + 6) + "}")) + ") ";
 
                 sqlResult += search;
